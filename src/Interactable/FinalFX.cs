@@ -1,0 +1,41 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace Interactable
+{
+    /// <summary>
+    /// Shows one child per state; the last child stays on once reached.
+    /// </summary>
+    public class FinalFX : MonoBehaviour, IObjectComponent
+    {
+        private InteractableObject self;
+        private int CurrentStateIndex;
+
+        public void OnStartObject()
+        {
+            self = GetComponentInParent<InteractableObject>();
+
+            for (int i = 0; i < transform.childCount; ++i)
+            {
+                transform.GetChild(i).gameObject.SetActive(false);
+            }
+
+            // Child 0 is active at start.
+            transform.GetChild(CurrentStateIndex).gameObject.SetActive(true);
+
+            self.OnStateChange.AddListener(i => { SetNextState(); });
+        }
+
+        private void SetNextState()
+        {
+            // Extra state changes past the last child are ignored.
+            if (CurrentStateIndex >= transform.childCount - 1)
+                return;
+
+            transform.GetChild(CurrentStateIndex).gameObject.SetActive(false);
+            ++CurrentStateIndex;
+
+            transform.GetChild(CurrentStateIndex).gameObject.SetActive(true);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class OwlTest : MonoBehaviour
+{
+    [SerializeField]
+    private ValueContainer _isFound;
+}

@@ -1,0 +1,19 @@
+using game;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ScrollPanelMap : MonoBehaviour
+{
+    /// <summary>
+    /// Needs children named "Header" and "Text" with Text components. The key takes "_name" and
+    /// "_text" suffixes.
+    /// </summary>
+    public void SetText(string key)
+    {
+        this.gameObject.SetActive(true);
+        var nameText = transform.Find("Header").GetComponent<Text>();
+        var de = transform.Find("Text").GetComponent<Text>();
+        nameText.text = TextReplaceController.GetTextByKey(key + "_name");
+        de.text = TextReplaceController.GetTextByKey(key + "_text");
+    }
+}

@@ -1,0 +1,24 @@
+using System.Runtime.InteropServices;
+using UnityEngine;
+
+public class TestClose : MonoBehaviour
+{
+    private void OnApplicationFocus(bool focus)
+    {
+        if (!focus)
+        {
+            var i = GetActiveWindow();
+            ShowWindow(i, SW_MINIMIZE);
+        }
+    }
+
+
+    [DllImport("user32.dll")]
+    private static extern bool ShowWindow(System.IntPtr hwnd, int nCmdShow);
+
+    [DllImport("user32.dll")]
+    private static extern System.IntPtr GetActiveWindow();
+
+
+    private const int SW_MINIMIZE = 2;
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+/// <summary>
+/// Keeps this object at a fixed world offset from another transform without being parented to it.
+/// </summary>
+public class TransformFolower : MonoBehaviour
+{
+	[SerializeField] private Transform VirtualParent;
+	[SerializeField] private Vector3 VirtualLocalPosition;
+	void Start()
+    {
+		if (VirtualParent == null)
+			Destroy(this);
+	}
+
+    void Update()
+    {
+		transform.position = this.VirtualParent.position + this.VirtualLocalPosition;
+	}
+}
