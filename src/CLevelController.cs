@@ -2,6 +2,7 @@ using Interactable;
 using System.Collections;
 using System.Linq;
 using UnityEngine;
+namespace game;
 
 public class CLevelController : MonoBehaviour
 {

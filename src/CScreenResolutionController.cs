@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using UnityEngine;
+using game;
 
 public class CScreenResolutionController : MonoBehaviour
 {

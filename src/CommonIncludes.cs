@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+namespace game;
 
 /// <summary>
 /// Static helpers and build-wide constants shared by every scene; nothing here depends on an

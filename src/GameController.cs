@@ -1,4 +1,5 @@
 using UnityEngine;
+namespace game;
 
 public class GameController : MonoBehaviour
 {

@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+namespace game;
 
 public class SceneManager : MonoBehaviour
 {

@@ -221,7 +221,7 @@ namespace game
         /// Falls back to the built-in default dictionary when the config or its named file is
         /// missing.
         /// </summary>
-        public override IEnumerable<(XAttribute tag, XAttribute text)> LoadDictionaryElements()
+        public override IEnumerable<(XAttribute Key, XAttribute Value)> LoadDictionaryElements()
         {
             var result = TryLoadDictionaryElements();
             return result ?? GetDictionaryElements(LoadDefaultInstruction(DefaultConfigName));
