@@ -99,7 +99,7 @@ namespace UnityEngine
         public T[] GetBehaviours<T>() where T : StateMachineBehaviour => new T[0];
     }
 
-    public class Animation : Behaviour
+    public partial class Animation : Behaviour
     {
         public AnimationClip clip { get; set; }
         public bool isPlaying { get; private set; }
@@ -195,5 +195,5 @@ namespace UnityEngine
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
         }
     }
-    public class ParticleSystemRenderer : Renderer { }
+    public partial class ParticleSystemRenderer : Renderer { }
 }

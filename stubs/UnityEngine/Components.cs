@@ -7,7 +7,7 @@ using System.Linq;
 namespace UnityEngine
 {
     // ---- assets -----------------------------------------------------------------------------------
-    public class Texture : Object
+    public partial class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
@@ -18,7 +18,7 @@ namespace UnityEngine
     public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, DXT1 = 10, DXT5 = 12 }
 
-    public class Texture2D : Texture
+    public partial class Texture2D : Texture
     {
         internal byte[] Data;
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
@@ -32,7 +32,7 @@ namespace UnityEngine
         public static Texture2D blackTexture => new Texture2D(4, 4);
     }
 
-    public static class ImageConversion
+    public static partial class ImageConversion
     {
         // Reads the picture's size from a PNG or JPEG header; the pixels are not decoded.
         public static bool LoadImage(this Texture2D tex, byte[] data) => LoadImage(tex, data, false);
@@ -61,7 +61,7 @@ namespace UnityEngine
     }
 
     public enum SpriteMeshType { FullRect, Tight }
-    public class Sprite : Object
+    public partial class Sprite : Object
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
@@ -78,14 +78,14 @@ namespace UnityEngine
         public void OverrideGeometry(Vector2[] v, ushort[] t) { vertices = v; triangles = t; }
     }
 
-    public class Shader : Object
+    public partial class Shader : Object
     {
         static readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
         public static int PropertyToID(string name) { if (!_ids.TryGetValue(name, out var id)) _ids[name] = id = _ids.Count + 1; return id; }
         public static Shader Find(string name) => new Shader { name = name };
     }
 
-    public class Material : Object
+    public partial class Material : Object
     {
         readonly Dictionary<int, object> _props = new Dictionary<int, object>();
         public Material(Shader shader) { this.shader = shader; }
@@ -120,7 +120,7 @@ namespace UnityEngine
         public void DisableKeyword(string k) { }
     }
 
-    public sealed class MaterialPropertyBlock
+    public sealed partial class MaterialPropertyBlock
     {
         internal readonly Dictionary<int, object> Props = new Dictionary<int, object>();
         public void SetTexture(int id, Texture v) => Props[id] = v;
@@ -137,7 +137,7 @@ namespace UnityEngine
         public bool isEmpty => Props.Count == 0;
     }
 
-    public class Mesh : Object
+    public partial class Mesh : Object
     {
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
@@ -155,17 +155,17 @@ namespace UnityEngine
         public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; }
     }
 
-    public class Font : Object { public int fontSize { get; set; } = 14; }
-    public class Avatar : Object { public bool isValid => true; public bool isHuman => false; }
-    public class RuntimeAnimatorController : Object { public AnimationClip[] animationClips { get; set; } = new AnimationClip[0]; }
-    public class AnimationClip : Object
+    public partial class Font : Object { public int fontSize { get; set; } = 14; }
+    public partial class Avatar : Object { public bool isValid => true; public bool isHuman => false; }
+    public partial class RuntimeAnimatorController : Object { public AnimationClip[] animationClips { get; set; } = new AnimationClip[0]; }
+    public partial class AnimationClip : Object
     {
         public float length { get; set; } = 1f;
         public float frameRate { get; set; } = 60f;
         public void SampleAnimation(GameObject go, float time) { }
     }
 
-    public class AudioClip : Object
+    public partial class AudioClip : Object
     {
         public float length { get; private set; }
         public int samples { get; private set; }
@@ -214,9 +214,9 @@ namespace UnityEngine
         public new Bounds bounds => sprite == null ? new Bounds(transform.position, Vector3.zero)
             : new Bounds(transform.TransformPoint(sprite.bounds.center), Vector3.Scale(sprite.bounds.size, transform.lossyScale));
     }
-    public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh { get; set; } }
-    public class LineRenderer : Renderer
+    public partial class MeshRenderer : Renderer { }
+    public partial class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh { get; set; } }
+    public partial class LineRenderer : Renderer
     {
         Vector3[] _points = new Vector3[0];
         public int positionCount { get => _points.Length; set => Array.Resize(ref _points, value); }
@@ -228,13 +228,13 @@ namespace UnityEngine
         public Color startColor { get; set; }
         public Color endColor { get; set; }
     }
-    public class TrailRenderer : Renderer { public void Clear() { } public float time { get; set; } }
-    public class SpriteMask : Renderer
+    public partial class TrailRenderer : Renderer { public void Clear() { } public float time { get; set; } }
+    public partial class SpriteMask : Renderer
     {
         public Sprite sprite { get; set; }
         public float alphaCutoff { get; set; } = 0.2f;
     }
-    public class MeshFilter : Component
+    public partial class MeshFilter : Component
     {
         public Mesh sharedMesh { get; set; }
         public Mesh mesh { get => sharedMesh ??= new Mesh(); set => sharedMesh = value; }
@@ -273,7 +273,7 @@ namespace UnityEngine
         public Vector3 WorldToViewportPoint(Vector3 p) { var s = WorldToScreenPoint(p); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
         public Ray ScreenPointToRay(Vector3 p) => new Ray(ScreenToWorldPoint(p), Vector3.forward);
     }
-    public class RenderTexture : Texture { public RenderTexture(int w, int h, int d) { width = w; height = h; } }
+    public partial class RenderTexture : Texture { public RenderTexture(int w, int h, int d) { width = w; height = h; } }
     public struct Ray
     {
         public Vector3 origin, direction;
@@ -293,14 +293,14 @@ namespace UnityEngine
         public Canvas rootCanvas => GetComponentsInParent<Canvas>(true).LastOrDefault() ?? this;
         public static void ForceUpdateCanvases() { }
     }
-    public class CanvasGroup : Behaviour
+    public partial class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
         public bool ignoreParentGroups { get; set; }
     }
-    public class CanvasRenderer : Component { public void SetAlpha(float a) { } public float GetAlpha() => 1f; }
+    public partial class CanvasRenderer : Component { public void SetAlpha(float a) { } public float GetAlpha() => 1f; }
 
     // ---- audio --------------------------------------------------------------------------------------
     public partial class AudioSource : Behaviour
@@ -338,7 +338,7 @@ namespace UnityEngine
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
     }
-    public class AudioListener : Behaviour
+    public partial class AudioListener : Behaviour
     {
         public static float volume { get; set; } = 1f;
         public static bool pause { get; set; }
@@ -391,22 +391,22 @@ namespace UnityEngine
             return n;
         }
     }
-    public class BoxCollider2D : Collider2D
+    public partial class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = Vector2.one;
         protected override Rect LocalRect => new Rect(-size.x / 2f, -size.y / 2f, size.x, size.y);
     }
-    public class CircleCollider2D : Collider2D
+    public partial class CircleCollider2D : Collider2D
     {
         public float radius { get; set; } = 0.5f;
         protected override Rect LocalRect => new Rect(-radius, -radius, radius * 2f, radius * 2f);
     }
-    public class CapsuleCollider2D : Collider2D
+    public partial class CapsuleCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = Vector2.one;
         protected override Rect LocalRect => new Rect(-size.x / 2f, -size.y / 2f, size.x, size.y);
     }
-    public class PolygonCollider2D : Collider2D
+    public partial class PolygonCollider2D : Collider2D
     {
         public Vector2[] points { get; set; } = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
         public int pathCount => 1;
@@ -422,14 +422,14 @@ namespace UnityEngine
             }
         }
     }
-    public class EdgeCollider2D : Collider2D { public Vector2[] points { get; set; } = new Vector2[0]; }
+    public partial class EdgeCollider2D : Collider2D { public Vector2[] points { get; set; } = new Vector2[0]; }
     public struct ContactFilter2D
     {
         public bool useTriggers;
         public ContactFilter2D NoFilter() => this;
     }
     public enum RigidbodyType2D { Dynamic, Kinematic, Static }
-    public class Rigidbody2D : Component
+    public partial class Rigidbody2D : Component
     {
         public Vector2 velocity { get; set; }
         public float gravityScale { get; set; } = 1f;
@@ -439,26 +439,26 @@ namespace UnityEngine
         public void MovePosition(Vector2 p) => transform.position = p;
         public void AddForce(Vector2 f) { }
     }
-    public class Collider : Component
+    public partial class Collider : Component
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
         public virtual Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
-    public class BoxCollider : Collider
+    public partial class BoxCollider : Collider
     {
         public Vector3 size { get; set; } = Vector3.one;
         public Vector3 center { get; set; }
         public override Bounds bounds => new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale));
     }
-    public class SphereCollider : Collider { public float radius { get; set; } = 0.5f; }
-    public class MeshCollider : Collider { }
-    public class Rigidbody : Component { public bool isKinematic { get; set; } public Vector3 velocity { get; set; } }
-    public static class Physics2D
+    public partial class SphereCollider : Collider { public float radius { get; set; } = 0.5f; }
+    public partial class MeshCollider : Collider { }
+    public partial class Rigidbody : Component { public bool isKinematic { get; set; } public Vector3 velocity { get; set; } }
+    public static partial class Physics2D
     {
         public static Collider2D OverlapPoint(Vector2 point) => Object.FindObjectsOfType<Collider2D>().FirstOrDefault(c => c.OverlapPoint(point));
         public static Collider2D[] OverlapPointAll(Vector2 point) => Object.FindObjectsOfType<Collider2D>().Where(c => c.OverlapPoint(point)).ToArray();
     }
 
-    public class Light : Behaviour { public Color color { get; set; } = Color.white; public float intensity { get; set; } = 1f; }
+    public partial class Light : Behaviour { public Color color { get; set; } = Color.white; public float intensity { get; set; } = 1f; }
 }

@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 namespace StandIn
 {
-    public static class Driver
+    public static partial class Driver
     {
         public const float FrameTime = 0.02f;
 

@@ -17,7 +17,7 @@ namespace UnityEngine.Events
     public enum UnityEventCallState { Off, EditorAndRuntime, RuntimeOnly }
 
     [Serializable]
-    public abstract class UnityEventBase
+    public abstract partial class UnityEventBase
     {
         internal List<Delegate> _calls = new List<Delegate>();
 
@@ -50,7 +50,7 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    public class UnityEvent : UnityEventBase
+    public partial class UnityEvent : UnityEventBase
     {
         public UnityEvent() { }
         public void AddListener(UnityAction call) => AddCall(call);
@@ -59,7 +59,7 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    public class UnityEvent<T0> : UnityEventBase
+    public partial class UnityEvent<T0> : UnityEventBase
     {
         public UnityEvent() { }
         public void AddListener(UnityAction<T0> call) => AddCall(call);
@@ -68,7 +68,7 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
+    public partial class UnityEvent<T0, T1> : UnityEventBase
     {
         public UnityEvent() { }
         public void AddListener(UnityAction<T0, T1> call) => AddCall(call);
@@ -77,7 +77,7 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    public class UnityEvent<T0, T1, T2> : UnityEventBase
+    public partial class UnityEvent<T0, T1, T2> : UnityEventBase
     {
         public UnityEvent() { }
         public void AddListener(UnityAction<T0, T1, T2> call) => AddCall(call);

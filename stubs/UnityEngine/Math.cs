@@ -351,7 +351,7 @@ namespace UnityEngine
         public override string ToString() => "Center: " + m_Center + ", Extents: " + m_Extents;
     }
 
-    public static class Mathf
+    public static partial class Mathf
     {
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
@@ -406,7 +406,7 @@ namespace UnityEngine
         public static float PerlinNoise(float x, float y) => (float)(0.5 + 0.5 * Math.Sin(x * 12.9898 + y * 78.233));
     }
 
-    public static class Random
+    public static partial class Random
     {
         static System.Random _rng = new System.Random();
         public static void InitState(int seed) => _rng = new System.Random(seed);

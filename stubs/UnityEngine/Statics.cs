@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public static class Time
+    public static partial class Time
     {
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
@@ -38,7 +38,7 @@ namespace UnityEngine
         }
     }
 
-    public static class Input
+    public static partial class Input
     {
         internal static readonly HashSet<KeyCode> Held = new HashSet<KeyCode>(), Down = new HashSet<KeyCode>(), Up = new HashSet<KeyCode>();
         internal static readonly bool[] MouseHeld = new bool[3], MouseDown = new bool[3], MouseUp = new bool[3];
@@ -86,7 +86,7 @@ namespace UnityEngine
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
     public enum SystemLanguage { English = 10, Russian = 30, German = 15, French = 14, Korean = 23, Dutch = 6, Unknown = 42 }
 
-    public static class Application
+    public static partial class Application
     {
         static string _dataPath;
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
@@ -144,9 +144,9 @@ namespace UnityEngine
         public override string ToString() => width + " x " + height;
     }
     public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+    public static partial class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
-    public static class Screen
+    public static partial class Screen
     {
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
@@ -167,7 +167,7 @@ namespace UnityEngine
 
     public enum CursorMode { Auto = 0, ForceSoftware = 1 }
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
-    public static class Cursor
+    public static partial class Cursor
     {
         public static Texture2D Texture { get; private set; }
         public static Vector2 Hotspot { get; private set; }
@@ -177,7 +177,7 @@ namespace UnityEngine
         internal static void Reset() { Texture = null; visible = true; }
     }
 
-    public static class PlayerPrefs
+    public static partial class PlayerPrefs
     {
         static Dictionary<string, string> _values;
         static string FilePath => Path.Combine(Application.persistentDataPath, "playerprefs.txt");
@@ -216,7 +216,7 @@ namespace UnityEngine
 
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
-    public static class Debug
+    public static partial class Debug
     {
         public static event Action<string, LogType> Logged;
         static void Write(object message, LogType type)
@@ -247,7 +247,7 @@ namespace UnityEngine
         internal static void Reset() => Logged = null;
     }
 
-    public class AsyncOperation : YieldInstruction
+    public partial class AsyncOperation : YieldInstruction
     {
         internal string SceneName;
         public bool isDone { get; private set; }
@@ -257,7 +257,7 @@ namespace UnityEngine
         public event Action<AsyncOperation> completed;
         internal void Complete() { progress = 1f; isDone = true; completed?.Invoke(this); }
     }
-    public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
+    public partial class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
 }
 
 namespace UnityEngine.SceneManagement
@@ -286,7 +286,7 @@ namespace UnityEngine.SceneManagement
         public static bool operator !=(Scene a, Scene b) => a._handle != b._handle;
     }
 
-    public static class SceneManager
+    public static partial class SceneManager
     {
         public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityEngine.Events.UnityAction<Scene> sceneUnloaded;

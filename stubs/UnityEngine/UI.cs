@@ -22,14 +22,14 @@ namespace UnityEngine.EventSystems
     public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
     public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
 
-    public class BaseEventData
+    public partial class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
         public GameObject selectedObject { get; set; }
         public bool used { get; private set; }
         public void Use() => used = true;
     }
-    public class PointerEventData : BaseEventData
+    public partial class PointerEventData : BaseEventData
     {
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
@@ -46,7 +46,7 @@ namespace UnityEngine.EventSystems
         public bool dragging { get; set; }
     }
 
-    public class UIBehaviour : MonoBehaviour
+    public partial class UIBehaviour : MonoBehaviour
     {
         protected virtual void Awake() { }
         protected virtual void OnEnable() { }
@@ -64,7 +64,7 @@ namespace UnityEngine.EventSystems
         public bool IsDestroyed() => this == null;
     }
 
-    public class EventSystem : UIBehaviour
+    public partial class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; set; }
         public GameObject currentSelectedGameObject { get; private set; }
@@ -75,9 +75,9 @@ namespace UnityEngine.EventSystems
         public bool IsPointerOverGameObject(int pointerId) => false;
         protected override void OnEnable() { current = this; }
     }
-    public class StandaloneInputModule : UIBehaviour { }
-    public class Physics2DRaycaster : UIBehaviour { }
-    public class PhysicsRaycaster : UIBehaviour { }
+    public partial class StandaloneInputModule : UIBehaviour { }
+    public partial class Physics2DRaycaster : UIBehaviour { }
+    public partial class PhysicsRaycaster : UIBehaviour { }
 
     public enum EventTriggerType
     {
@@ -85,7 +85,7 @@ namespace UnityEngine.EventSystems
         UpdateSelected = 8, Select = 9, Deselect = 10, Move = 11, InitializePotentialDrag = 12, BeginDrag = 13, EndDrag = 14, Submit = 15, Cancel = 16
     }
 
-    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
+    public partial class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
     {
         [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
         [Serializable]
@@ -129,13 +129,13 @@ namespace UnityEngine.UI
     public interface ILayoutController { }
     public interface ICanvasElement { }
 
-    public static class LayoutRebuilder
+    public static partial class LayoutRebuilder
     {
         public static void MarkLayoutForRebuild(RectTransform rect) { }
         public static void ForceRebuildLayoutImmediate(RectTransform rect) { }
     }
 
-    public abstract class Graphic : UIBehaviour, ICanvasElement
+    public abstract partial class Graphic : UIBehaviour, ICanvasElement
     {
         Material _material;
         public virtual Color color { get; set; } = Color.white;
@@ -156,12 +156,12 @@ namespace UnityEngine.UI
         public virtual void SetLayoutDirty() { }
         public virtual void SetNativeSize() { }
     }
-    public abstract class MaskableGraphic : Graphic
+    public abstract partial class MaskableGraphic : Graphic
     {
         public bool maskable { get; set; } = true;
     }
 
-    public class Image : MaskableGraphic, ILayoutElement
+    public partial class Image : MaskableGraphic, ILayoutElement
     {
         public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
         public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
@@ -193,7 +193,7 @@ namespace UnityEngine.UI
         public virtual float flexibleHeight => -1;
         public virtual int layoutPriority => 0;
     }
-    public class RawImage : MaskableGraphic
+    public partial class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
         public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
@@ -203,7 +203,7 @@ namespace UnityEngine.UI
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum HorizontalWrapMode { Wrap, Overflow }
     public enum VerticalWrapMode { Truncate, Overflow }
-    public class Text : MaskableGraphic, ILayoutElement
+    public partial class Text : MaskableGraphic, ILayoutElement
     {
         string _text = "";
         public virtual string text { get => _text; set => _text = value ?? ""; }
@@ -258,7 +258,7 @@ namespace UnityEngine.UI
         public static Navigation defaultNavigation => new Navigation { mode = Mode.Automatic };
     }
 
-    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+    public partial class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
         public enum Transition { None, ColorTint, SpriteSwap, Animation }
         bool _interactable = true;
@@ -285,7 +285,7 @@ namespace UnityEngine.UI
         public virtual void OnDeselect(BaseEventData eventData) { }
     }
 
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public partial class Button : Selectable, IPointerClickHandler, ISubmitHandler
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         ButtonClickedEvent _onClick = new ButtonClickedEvent();
@@ -303,7 +303,7 @@ namespace UnityEngine.UI
         public virtual void OnSubmit(BaseEventData eventData) => Press();
     }
 
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public partial class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
         public enum ToggleTransition { None, Fade }
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
@@ -355,7 +355,7 @@ namespace UnityEngine.UI
         public virtual void OnSubmit(BaseEventData eventData) => InternalToggle();
     }
 
-    public class ToggleGroup : UIBehaviour
+    public partial class ToggleGroup : UIBehaviour
     {
         readonly List<Toggle> _toggles = new List<Toggle>();
         public bool allowSwitchOff { get; set; }
@@ -377,7 +377,7 @@ namespace UnityEngine.UI
         public void SetAllTogglesOff(bool sendCallback) => SetAllTogglesOff();
     }
 
-    public class Slider : Selectable
+    public partial class Slider : Selectable
     {
         public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
         [Serializable] public class SliderEvent : UnityEvent<float> { }
@@ -402,7 +402,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Scrollbar : Selectable
+    public partial class Scrollbar : Selectable
     {
         public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
@@ -415,7 +415,7 @@ namespace UnityEngine.UI
         public RectTransform handleRect { get; set; }
     }
 
-    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
+    public partial class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
         public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
@@ -465,7 +465,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Selectable, IPointerClickHandler, ISubmitHandler
+    public partial class InputField : Selectable, IPointerClickHandler, ISubmitHandler
     {
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
@@ -518,7 +518,7 @@ namespace UnityEngine.UI
         public void ForceLabelUpdate() { }
     }
 
-    public class Dropdown : Selectable
+    public partial class Dropdown : Selectable
     {
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
         public class OptionData { public string text; public Sprite image; public OptionData() { } public OptionData(string text) { this.text = text; } }
@@ -531,13 +531,13 @@ namespace UnityEngine.UI
         public void RefreshShownValue() { }
     }
 
-    public class Mask : UIBehaviour { public bool showMaskGraphic { get; set; } = true; }
-    public class RectMask2D : UIBehaviour { }
-    public class Shadow : UIBehaviour { public Color effectColor { get; set; } = Color.black; public Vector2 effectDistance { get; set; } }
-    public class Outline : Shadow { }
-    public class CanvasScaler : UIBehaviour { }
-    public class GraphicRaycaster : UIBehaviour { }
-    public class LayoutElement : UIBehaviour, ILayoutElement
+    public partial class Mask : UIBehaviour { public bool showMaskGraphic { get; set; } = true; }
+    public partial class RectMask2D : UIBehaviour { }
+    public partial class Shadow : UIBehaviour { public Color effectColor { get; set; } = Color.black; public Vector2 effectDistance { get; set; } }
+    public partial class Outline : Shadow { }
+    public partial class CanvasScaler : UIBehaviour { }
+    public partial class GraphicRaycaster : UIBehaviour { }
+    public partial class LayoutElement : UIBehaviour, ILayoutElement
     {
         public bool ignoreLayout { get; set; }
         public virtual void CalculateLayoutInputHorizontal() { }
@@ -550,13 +550,13 @@ namespace UnityEngine.UI
         public virtual float flexibleHeight { get; set; } = -1;
         public virtual int layoutPriority { get; set; } = 1;
     }
-    public abstract class LayoutGroup : UIBehaviour
+    public abstract partial class LayoutGroup : UIBehaviour
     {
         public RectOffset padding { get; set; } = new RectOffset();
         public TextAnchor childAlignment { get; set; }
     }
-    public class RectOffset { public int left, right, top, bottom; }
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    public partial class RectOffset { public int left, right, top, bottom; }
+    public abstract partial class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         public float spacing { get; set; }
         public bool childForceExpandWidth { get; set; } = true;
@@ -564,10 +564,10 @@ namespace UnityEngine.UI
         public bool childControlWidth { get; set; } = true;
         public bool childControlHeight { get; set; } = true;
     }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class GridLayoutGroup : LayoutGroup { public Vector2 cellSize { get; set; } = new Vector2(100, 100); public Vector2 spacing { get; set; } }
-    public class ContentSizeFitter : UIBehaviour
+    public partial class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public partial class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public partial class GridLayoutGroup : LayoutGroup { public Vector2 cellSize { get; set; } = new Vector2(100, 100); public Vector2 spacing { get; set; } }
+    public partial class ContentSizeFitter : UIBehaviour
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
         public FitMode horizontalFit { get; set; }
