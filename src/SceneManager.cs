@@ -33,7 +33,7 @@ public class SceneManager : MonoBehaviour
         MoveToScene(GetActiveSceneName());
     }
 
-    public void MoveToSceneFast(string name, float delay)
+    public void MoveToSceneFast(string name, float delay = 0)
     {
         if (name == "")
         {

@@ -17,7 +17,7 @@ namespace game
 
         private void Start()
         {
-            string levelName = SceneManager.GetActiveScene().name.Remove(0, 6);
+            string levelName = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name.Remove(0, 6);
             string prefKey = "G" + levelName + "_str_";
             for (int i = 1; i <= Loups.Count; i++)
             {
