@@ -48,10 +48,10 @@ namespace game
         private int GetCompleteExtraLevels()
         {
             int res = 0;
-            // Starts at index 1, so element 0 of the activators is never counted.
+            // Slot i of the activators stands for extra level 100 + i; slot 0 is not a level.
             for (int i = 1; i < _levelData.ExtraLevelActivators.Length; i++)
             {
-                if (ProfileProperty.GetLevelMedal(_levelData.ExtraLevelActivators[i]) > 0)
+                if (ProfileProperty.GetLevelMedal(100 + i) > 0)
                     ++res;
             }
             return res;

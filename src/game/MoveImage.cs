@@ -54,10 +54,10 @@ namespace game
         {
             if (direction.sqrMagnitude > 0)
             {
-                // Speed falls by 10 every frame with no lower bound, so the Min cap of 100 never
-                // takes effect; after 5 frames velocity is -50 times the direction.
+                // Speed falls by 10 every frame down to -100; the content moves against the
+                // direction, so the view scrolls toward it.
                 speed -= 10;
-                speed = Mathf.Min(speed, 100);
+                speed = Mathf.Max(speed, -100);
                 selfScroll.velocity = speed * direction;
             }
         }

@@ -1,0 +1,274 @@
+using System.Collections.Generic;
+using System.Linq;
+using StandIn;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using game;
+using static Host.Scenes;
+
+namespace Game.Tests
+{
+    public class MapTests : GameTest
+    {
+        // The map scene's objects, as its scene file would hold them (filled when "MapScene" loads).
+        Transform _map, _move;
+        readonly Dictionary<int, LevelButton> _levels = new Dictionary<int, LevelButton>();
+        MapBubble _bubble;
+        BonusChapterButton _bonus;
+        PresentRoom _room;
+        readonly List<PresentView> _gifts = new List<PresentView>();
+        readonly Dictionary<string, Award> _awards = new Dictionary<string, Award>();
+        GameObject _awardsWindow;
+        RectTransform _popup;
+        AchivmentChecker _checker;
+
+        /// <summary>Boots, sets up the player's progress, then opens the map.</summary>
+        void OpenMap(System.Action progress = null, bool run = true)
+        {
+            Boot();
+            Driver.RegisterScene("MapScene", BuildMap);
+            progress?.Invoke();
+            Driver.LoadScene("MapScene");
+            if (run) Driver.Frame();
+        }
+
+        void BuildMap()
+        {
+            _gifts.Clear();
+            var root = Driver.Object("Map", null, true);
+            root.AddComponent<Panel>();
+            _map = root.transform;
+            var view = Ui<ScrollRect>("ScrollView", _map);
+            view.gameObject.AddComponent<MoveImage>();
+            view.gameObject.AddComponent<ScrollViewSettings>();
+            _move = Node("Move", Node("Viewport", view.transform));
+            foreach (var id in new[] { 1, 2, 3, 4, 49, 50 })
+                Level<StandartLevelButton>(id, _move, new Vector3(id * 10, 5, 0));
+            foreach (var id in new[] { 101, 102 })
+                Level<ExtraLevelButton>(id, _move, new Vector3(id, -50, 0));
+            var ce = Driver.Object("CE", _map, true);
+            foreach (var id in new[] { 1001, 1002 })
+                Level<CollectionLevelButton>(id, ce.transform, new Vector3(id, 0, 0));
+
+            var bubbles = root.AddComponent<BubleController>();
+            _bubble = Driver.Object("MapBubble", _map, true).AddComponent<MapBubble>();
+            Ui<Text>("Text", Ui<Image>("Inner", _bubble.transform).transform);
+            bubbles.bubble = _bubble;
+            foreach (var button in _levels.Values.Select(l => l.GetComponent<Button>()))
+            {
+                var trigger = button.gameObject.AddComponent<EventTrigger>();
+                On(trigger, EventTriggerType.PointerEnter, () => bubbles.ShowBubble(button));
+                On(trigger, EventTriggerType.PointerExit, bubbles.HideBubble);
+            }
+
+            var bonus = Driver.Object("BonusChapter", _map, true);
+            bonus.AddComponent<Image>();
+            bonus.AddComponent<Button>().spriteState = new SpriteState { disabledSprite = Resources.Load<Sprite>("Map/bonus_locked") };
+            _bonus = Driver.Add<BonusChapterButton>(bonus, ("BonusChapterRequirementsTooltip", Driver.Object("Tooltip", _map, true)));
+            bonus.SetActive(true);
+
+            var room = Driver.Object("PresentRoom", _map, true);
+            Driver.Add<Panel>(room, ("Parent", root.GetComponent<Panel>()), ("IsIgnoreEsc", true));
+            foreach (var level in new[] { 3, 50 })
+            {
+                var gift = Driver.Object("Gift" + level, room.transform, true);
+                gift.AddComponent<Animator>();
+                _gifts.Add(Driver.Add<PresentView>(gift, ("_image", Ui<Image>("Image", gift.transform)), ("_indexUnlock", level)));
+                gift.SetActive(true);
+            }
+            _room = Driver.Add<PresentRoom>(room, ("_present", _gifts.ToList()));
+
+            _awardsWindow = Driver.Object("AwardsWindow", _map, true);
+            var awards = Driver.Object("Awards", Node("List", Node("Frame", _awardsWindow.transform)), true);
+            foreach (var (key, need, hidden) in new[] { ("ach_wood", 10, false), ("ach_stars", 2, true), ("ach_beer", 15, true) })
+            {
+                var go = Driver.Object(key, awards.transform, true);
+                go.AddComponent<Image>();
+                Ui<Image>("Image", go.transform).sprite = Resources.Load<Sprite>("Awards/" + key);
+                foreach (var text in new[] { "name", "text", "result" }) Ui<Text>(text, go.transform);
+                _awards[key] = Driver.Add<Award>(go, ("Level", need), ("HideSprite", hidden ? Resources.Load<Sprite>("Awards/hidden") : null));
+                go.SetActive(true);
+            }
+            awards.AddComponent<AwardsControl>();
+            awards.SetActive(true);
+            _awardsWindow.SetActive(true);
+            _popup = AchievmentPanel();
+            _checker = Ui<AchivmentChecker>("AchivmentChecker", _map);
+            Ui<CInGameAwards>("InGameAwards", _map);
+
+            root.SetActive(true);
+        }
+
+        LevelButton Level<T>(int id, Transform parent, Vector3 position) where T : LevelButton
+        {
+            var go = Driver.Object("Level_" + id, parent, true);
+            go.transform.localPosition = position;
+            go.AddComponent<Image>();
+            go.AddComponent<Button>();
+            Ui<Text>("LevelNumber", go.transform);
+            Ui<Image>("Image", Ui<Image>("OwlOnLVL", go.transform).transform);
+            var medals = Enumerable.Range(1, 3).Select(i => Driver.Object("Medal" + i, go.transform, true)).ToArray();
+            var button = Driver.Add<T>(go, ("_medals", medals));
+            go.SetActive(true);
+            return _levels[id] = button;
+        }
+
+        static RectTransform AchievmentPanel()
+        {
+            var panel = Driver.Object("AchievmentPanel", null, true);
+            Ui<Image>("Icon", panel.transform);
+            Ui<Image>("Frame", panel.transform);
+            Ui<Text>("Name", panel.transform);
+            panel.SetActive(true);
+            return (RectTransform)panel.transform;
+        }
+
+        static Transform Node(string name, Transform parent)
+        {
+            var go = Driver.Object(name, parent, true);
+            go.SetActive(true);
+            return go.transform;
+        }
+
+        static void On(EventTrigger trigger, EventTriggerType type, UnityEngine.Events.UnityAction action)
+        {
+            var entry = new EventTrigger.Entry { eventID = type };
+            entry.callback.AddListener(_ => action());
+            trigger.triggers.Add(entry);
+        }
+
+        static bool Shown(GameObject medal) => medal.activeSelf;
+        GameObject[] Medals(int id) => Driver.Get<GameObject[]>(_levels[id], "_medals");
+
+        [Fact]
+        public void BonusChapterIsLockedUntilLevel50HasAMedalAndTheTooltipShowsForThreeSeconds()
+        {
+            OpenMap();
+            var button = _bonus.GetComponent<Button>();
+            var tooltip = _bonus.BonusChapterRequirementsTooltip;
+            Assert.False(button.interactable);
+            Assert.Same(button.spriteState.disabledSprite, _bonus.GetComponent<Image>().sprite);
+            Driver.Click(_bonus.gameObject);
+            Assert.True(tooltip.activeSelf);
+            Driver.Run(2f);
+            Driver.Click(_bonus.gameObject);
+            Driver.Run(1f);
+            Assert.False(tooltip.activeSelf);
+
+            ProfileProperty.SetLevelMedal(50, 1);
+            _bonus.gameObject.SetActive(false);
+            _bonus.gameObject.SetActive(true);
+            Assert.True(button.interactable);
+            Driver.Click(_bonus.gameObject);
+            Assert.False(tooltip.activeSelf);
+        }
+
+        [Fact]
+        public void HoveringAnOpenLevelShowsItsNameInTheBubbleAndLeavingHidesIt()
+        {
+            OpenMap();
+            var level2 = _levels[2].gameObject;
+            Driver.Enter(level2);
+            Assert.True(_bubble.gameObject.activeSelf);
+            Assert.Equal("Level 2", _bubble.GetComponentInChildren<Text>().text);
+            Assert.Equal(level2.transform.position, _bubble.transform.position);
+            Driver.Exit(level2);
+            Assert.False(_bubble.gameObject.activeSelf);
+
+            level2.GetComponent<Button>().interactable = false;
+            Driver.Enter(level2);
+            Assert.False(_bubble.gameObject.activeSelf);
+            level2.GetComponent<Button>().interactable = true;
+            Driver.MouseButton(0, true);
+            Driver.Enter(level2);
+            Assert.False(_bubble.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void GiftsShowForLevelsWithMedalsAndANewOneUnlocksOnce()
+        {
+            OpenMap(() => ProfileProperty.SetLevelMedal(3, 2), run: false);
+            _room.CheckUnlock();
+            Driver.Frame();
+            Assert.True(_room.gameObject.activeSelf);
+            Assert.True(_gifts[0].GetComponent<Animator>().IsTriggerSet("isUnlock"));
+            Assert.True(_gifts[0].transform.Find("Image").gameObject.activeSelf);
+            Assert.False(_gifts[1].transform.Find("Image").gameObject.activeSelf);
+            Assert.True(ProfileProperty.GetUnlockItem(3));
+            Driver.PressKey(KeyCode.Escape);
+            Assert.True(_room.gameObject.activeSelf);
+            Driver.Run(5f);
+            Driver.PressKey(KeyCode.Escape);
+            Assert.False(_room.gameObject.activeSelf);
+
+            Driver.LoadScene("MapScene");
+            _room.CheckUnlock();
+            Driver.Frame();
+            Assert.False(_room.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ArrowsScrollTheMapAndTheInfoScrollShowsAKeysNameAndText()
+        {
+            OpenMap();
+            var view = _move.parent.parent.GetComponent<ScrollRect>();
+            Assert.Equal(25f, view.scrollSensitivity);
+            var arrows = view.GetComponent<MoveImage>();
+            arrows.LeftMove();
+            Driver.Frames(3);
+            Assert.Equal(new Vector2(30, 0), view.velocity);
+            Driver.Frames(20);
+            Assert.Equal(new Vector2(100, 0), view.velocity);
+            arrows.StopMove();
+            arrows.DownMove();
+            Driver.Frame();
+            Assert.Equal(new Vector2(0, 10), view.velocity);
+
+            var info = Driver.Object("InfoScroll", _map, true);
+            Ui<Text>("Header", info.transform);
+            Ui<Text>("Text", info.transform);
+            info.AddComponent<ScrollPanelMap>().SetText("map_info");
+            Assert.True(info.activeSelf);
+            Assert.Equal("The Nine Worlds", info.transform.Find("Header").GetComponent<Text>().text);
+            Assert.StartsWith("Roads join", info.transform.Find("Text").GetComponent<Text>().text);
+        }
+
+        [Fact]
+        public void AwardsCountOnTheMapAndInPlayShowAPopUpAndTheBoardShowsWhatIsEarned()
+        {
+            OpenMap(() =>
+            {
+                ProfileProperty.SetAchiment("ach_wood", 3);
+                ProfileProperty.SetLevelMedal(1, 3);
+                ProfileProperty.SetLevelMedal(2, 3);
+                ProfileProperty.SetLevelMedal(101, 1);
+            }, run: false);
+            _checker.CheckAchivment();
+            Assert.Equal(2, ProfileProperty.GetAchiment("ach_stars"));
+            Assert.Equal(1, ProfileProperty.GetAchiment("ach_beer"));
+            Driver.Run(1.5f);
+            Assert.Equal("Star Gatherer", _popup.GetChild(2).GetComponent<Text>().text);
+            Assert.Equal(100f, _popup.anchoredPosition.y);
+            Driver.Run(2f);
+            Assert.Equal(0f, _popup.anchoredPosition.y);
+
+            _awardsWindow.SetActive(true);
+            Assert.Equal(Color.white, _awards["ach_stars"].GetComponent<Image>().color);
+            Assert.Equal("Star Gatherer", _awards["ach_stars"].transform.Find("name").GetComponent<Text>().text);
+            Assert.NotEqual(Color.white, _awards["ach_wood"].GetComponent<Image>().color);
+            Assert.Equal("Collected: 3/10", _awards["ach_wood"].transform.Find("result").GetComponent<Text>().text);
+            Assert.Equal("Secret award", _awards["ach_beer"].transform.Find("name").GetComponent<Text>().text);
+
+            Driver.RegisterScene("Level_7", () => { AchievmentPanel(); Ui<CInGameAwards>("InGameAwards"); });
+            Driver.LoadScene("Level_7");
+            CInGameAwards.Instance.AddProgress("ach_wood", 7);
+            Assert.Equal(10, ProfileProperty.GetAchiment("ach_wood"));
+            ProfileManager.LoadProfile(ProfileManager.GetCurrentProfileName());
+            Assert.Equal(10, ProfileProperty.GetAchiment("ach_wood"));
+            Driver.Run(1.5f);
+            Assert.Equal("Woodcutter", GameObject.Find("AchievmentPanel").transform.GetChild(2).GetComponent<Text>().text);
+        }
+    }
+}
