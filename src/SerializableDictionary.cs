@@ -90,6 +90,9 @@ public class SerializableDictionary<TKey, TValue, TValueStorage> : SerializableD
 
 public static class SerializableDictionary
 {
+	/// <summary>
+	/// Holds one value for the three-argument SerializableDictionary.
+	/// </summary>
 	public class Storage<T>
 	{
 		public T data;
