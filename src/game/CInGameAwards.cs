@@ -264,7 +264,7 @@ namespace game
             {
                 float waitTime = _freeStartTime - Time.unscaledTime;
                 StartCoroutine(MovePanel(achiev , waitTime , panel));
-                _freeStartTime = Time.unscaledTime + _showTime + _spaceTime;
+                _freeStartTime = Mathf.Max(_freeStartTime, Time.unscaledTime) + _showTime + _spaceTime;
             }
 
             private IEnumerator MovePanel(Achievment achiev , float waitTime, RectTransform panel)

@@ -270,5 +270,42 @@ namespace Game.Tests
             Driver.Run(1.5f);
             Assert.Equal("Woodcutter", GameObject.Find("AchievmentPanel").transform.GetChild(2).GetComponent<Text>().text);
         }
+
+        [Fact]
+        public void ALevelsCountersAreAddedToTheProfileWhenItsResultsAreSaved()
+        {
+            Boot();
+            ProfileProperty.SetAchiment("ach_wood", 3);
+            GameController.CurrentLevelNumber = 4;
+            Driver.RegisterScene("Level_4", () => Ui<CInGameAwards>("InGameAwards"));
+            Driver.LoadScene("Level_4");
+            CInGameAwards.Instance.AddProgress("ach_wood", 9);
+            CInGameAwards.Instance.SaveResults();
+            GameController.CurrentLevelNumber = 8;
+            CInGameAwards.Instance.AddProgress("ach_magicWand", 2);
+            CInGameAwards.Instance.SaveResults();
+
+            ProfileManager.LoadProfile(ProfileManager.GetCurrentProfileName());
+            Assert.Equal(12, ProfileProperty.GetAchiment("ach_wood"));
+            Assert.Equal(1, ProfileProperty.GetAchiment("ach_1"));
+            Assert.Equal(1, ProfileProperty.GetAchiment("ach_nonMagicHeat"));
+            Assert.Equal(2, ProfileProperty.GetAchiment("ach_magicWand"));
+        }
+
+        [Fact]
+        public void TwoAwardsReachedTogetherPopUpOneAfterTheOther()
+        {
+            OpenMap(() => ProfileProperty.SetAchiment("ach_wood", 3));
+            Driver.RegisterScene("Level_7", () => { AchievmentPanel(); Ui<CInGameAwards>("InGameAwards"); });
+            Driver.LoadScene("Level_7");
+            CInGameAwards.Instance.AddProgress("ach_wood", 7);
+            CInGameAwards.Instance.AddProgress("ach_stars", 2);
+            var popup = GameObject.Find("AchievmentPanel").transform;
+            Driver.Run(1.5f);
+            Assert.Equal("Woodcutter", popup.GetChild(2).GetComponent<Text>().text);
+            Driver.Run(3.2f);
+            Assert.Equal("Star Gatherer", popup.GetChild(2).GetComponent<Text>().text);
+            Assert.Equal(100f, ((RectTransform)popup).anchoredPosition.y);
+        }
     }
 }
