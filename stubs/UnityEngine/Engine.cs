@@ -248,7 +248,7 @@ namespace UnityEngine
             foreach (var i in _invokes.ToArray())
             {
                 if (i.Owner == null) { _invokes.Remove(i); continue; }
-                if (Time.time < i.At || !i.Owner.isActiveAndEnabled && i.Repeat < 0 && !i.Owner.gameObject.activeInHierarchy) continue;
+                if (Time.time < i.At || !i.Owner.gameObject.activeInHierarchy) continue;
                 if (i.Repeat < 0) _invokes.Remove(i); else i.At += Math.Max(i.Repeat, 0.0001f);
                 SendMessage(i.Owner, i.Method);
             }

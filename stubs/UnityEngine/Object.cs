@@ -70,7 +70,7 @@ namespace UnityEngine
                 if (!includeInactive && !go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) { result.Add(go); continue; }
                 foreach (var c in go.Components)
-                    if (type.IsInstanceOfType(c) && (includeInactive || !(c is Behaviour b) || b.enabled)) result.Add(c);
+                    if (type.IsInstanceOfType(c) && !c._destroyed) result.Add(c);
             }
             return result.ToArray();
         }
