@@ -5,7 +5,7 @@ namespace game
         private static string _soundVolumeName = "sound_volume";
         private static string _musicVolumeName = "music_volume";
         private static string _isSystemCursorName = "isSystemCursor";
-        private static string _isShowHintName = "isHintName";
+        private static string _isShowHintName = "isShowHint";
 
         public static float GetSoundVolume()
         {
