@@ -57,13 +57,88 @@ namespace Host
         {
             var canvas = Driver.Object("Canvas", null, true);
             var root = canvas.AddComponent<Panel>();
-            var closed = Driver.Object("collection_close_panel", canvas.transform, true).AddComponent<Panel>();
-            Driver.Set(closed, "Parent", root);
-            var mode = Driver.Object("game_mode_panel", canvas.transform, true).AddComponent<Panel>();
-            Driver.Set(mode, "Parent", root);
+            var closed = SubPanel("collection_close_panel", canvas.transform, root);
+            var mode = SubPanel("game_mode_panel", canvas.transform, root);
             var menu = Driver.Add<CMainMenuScene>(canvas, ("collection_close_panel", closed), ("game_mode_panel", mode));
+            var buttons = Node("Buttons", canvas.transform);
+            root.ButtonHolder = buttons.gameObject;
+            Btn("Play_button", buttons, menu.MoveToMapSceneStandart);
+            Btn("Collection_button", buttons, menu.MoveToMapSceneCollection);
+            Btn("Cartoons_button", buttons, menu.MoveToAllCartoonScene);
+            Btn("Extras_button", buttons, menu.MoveToCollectorContentScene);
+            Btn("Quit_button", buttons, menu.QuitGame);
+            var players = SubPanel("PlayerPanel", canvas.transform, root);
+            BuildPlayers(players, Ui<Text>("Name", Btn("Player_button", buttons, players.Open).transform));
+            var credits = SubPanel("CreditsPanel", canvas.transform, root);
+            var lines = Node("Lines", credits.transform);
+            Driver.Add<CreditsPanel>(credits.gameObject, ("HeaderText", Ui<Text>("Header", lines)), ("BodyText", Ui<Text>("Body", lines)));
+            Btn("Credits_button", buttons, credits.Open);
             canvas.SetActive(true);
             return menu;
+        }
+
+        /// <summary>The player picker, open when the menu starts: slots, mode toggles, create and message panels.</summary>
+        static void BuildPlayers(Panel players, Text welcome)
+        {
+            var go = players.gameObject;
+            var control = go.AddComponent<NewPlayerControl>();
+            var list = Node("PlayersPanel", go.transform);
+            players.ButtonHolder = list.gameObject;
+            var slots = new System.Collections.Generic.List<Text>();
+            for (int i = 0; i < 3; i++)
+            {
+                var slot = Ui<Button>("Slot (" + i + ")", list);
+                slot.gameObject.AddComponent<Image>().enabled = false;
+                slot.onClick.AddListener(() => control.ButtonClick(slot));
+                slots.Add(Ui<Text>("Text", slot.transform));
+            }
+            var group = Ui<ToggleGroup>("Modes", list);
+            var modes = new System.Collections.Generic.List<Toggle>();
+            foreach (var name in new[] { "Easy", "Normal", "Hard" })
+            {
+                var toggle = Ui<Toggle>(name, group.transform);
+                toggle.group = group;
+                toggle.onValueChanged.AddListener(on => control.ReSetDifficultyByButtons());
+                modes.Add(toggle);
+            }
+            var buttons = Node("Buttons", list);
+            Btn("Create_button", buttons, () => control.ActivateCreatePanel(true));
+            Btn("Delete_button", buttons, control.DeleteActivePlayer);
+            Btn("Select_button", buttons, () => control.SelectActivePlayer(true));
+
+            var create = SubPanel("CreatePanel", go.transform, players);
+            var input = Ui<InputField>("InputField", create.transform);
+            input.onValueChanged.AddListener(text => control.OnTextChange());
+            var ok = Btn("Ok_button", create.transform, control.CreateNewPlayer);
+            var cancel = Btn("Cancel_button", create.transform, () => control.ActivateCreatePanel(false));
+            var message = SubPanel("MessagePanel", go.transform, players);
+            var messageText = Ui<Text>("Text", message.transform);
+            Btn("Ok_button", message.transform, message.Close);
+            foreach (var (field, value) in new (string, object)[] { ("textFields", slots), ("createPanel", create), ("createPanelCanselButton", cancel), ("createPanelOkButton", ok),
+                ("mesagePanel", message), ("inputField", input), ("messageField", messageText), ("modeButtons", modes), ("playerNameOnButton", welcome) })
+                Driver.Set(control, field, value);
+            go.SetActive(true);
+        }
+
+        static Panel SubPanel(string name, Transform parent, Panel parentPanel)
+        {
+            var panel = Driver.Object(name, parent, true).AddComponent<Panel>();
+            Driver.Set(panel, "Parent", parentPanel);
+            return panel;
+        }
+
+        static Transform Node(string name, Transform parent)
+        {
+            var go = Driver.Object(name, parent, true);
+            go.SetActive(true);
+            return go.transform;
+        }
+
+        static Button Btn(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
+        {
+            var button = Ui<Button>(name, parent);
+            button.onClick.AddListener(onClick);
+            return button;
         }
     }
 }

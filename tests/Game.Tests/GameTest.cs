@@ -46,6 +46,14 @@ namespace Game.Tests
                 Assert.True(Driver.RunUntil(() => Driver.ActiveScene == "MainMenuScene", 30f));
         }
 
+        /// <summary>Ends this run of the game and resets the stand-in and the statics; the files under Home stay.</summary>
+        protected void Restart()
+        {
+            Driver.Reset();
+            RestoreStatics();
+            Host.Scenes.Register();
+        }
+
         static IEnumerable<FieldInfo> GameStatics() => typeof(GameInitializer).Assembly.GetTypes()
             .Where(t => !t.IsGenericTypeDefinition)
             .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
