@@ -108,6 +108,8 @@ namespace Game.Tests
             Assert.True(Shown("PlayerPanel/CreatePanel"));
             Assert.Equal("Player", Find<InputField>("PlayerPanel/CreatePanel/InputField").text);
             Assert.False(Find<Button>("PlayerPanel/CreatePanel/Cancel_button").interactable);
+            Driver.PressKey(KeyCode.Escape);
+            Assert.True(Shown("PlayerPanel/CreatePanel"));
             Type("Astrid");
             Click("PlayerPanel/CreatePanel/Ok_button");
             Assert.False(Shown("PlayerPanel/CreatePanel"));
@@ -141,12 +143,12 @@ namespace Game.Tests
         public void SelectingAPlayerLoadsItsProfileAndDeletingOneRemovesItsFileAndSlot()
         {
             Boot();
-            SavePlayers("Astrid", "Bjorn");
+            SavePlayers("Astrid", "Bjorn", "Sigrun");
             ProfileManager.LoadProfile("Astrid");
             ProfileProperty.SetLevelMedal(2, 3);
             ProfileManager.SaveProfile();
             ToMenu();
-            Assert.Equal("Bjorn", ProfileManager.GetCurrentProfileName());
+            Assert.Equal("Sigrun", ProfileManager.GetCurrentProfileName());
             Click("Buttons/Player_button");
             Click("PlayerPanel/PlayersPanel/Slot (0)");
             Click("PlayerPanel/PlayersPanel/Buttons/Select_button");
@@ -156,11 +158,13 @@ namespace Game.Tests
 
             Click("Buttons/Player_button");
             Assert.True(Find<Image>("PlayerPanel/PlayersPanel/Slot (0)").enabled);
+            Assert.False(Find<Button>("PlayerPanel/PlayersPanel/Buttons/Create_button").interactable);
             Click("PlayerPanel/PlayersPanel/Slot (1)");
             Click("PlayerPanel/PlayersPanel/Buttons/Delete_button");
             Assert.False(File.Exists(ProfileFile("Bjorn")));
-            Assert.Equal(new[] { "Astrid", "", "" }, Slots);
-            Assert.False(ProfileManager.HasKey("PlayerName1"));
+            Assert.Equal(new[] { "Astrid", "Sigrun", "" }, Slots);
+            Assert.False(ProfileManager.HasKey("PlayerName2"));
+            Assert.True(Find<Button>("PlayerPanel/PlayersPanel/Buttons/Create_button").interactable);
         }
 
         [Fact]
