@@ -84,39 +84,37 @@ namespace Host
             var control = go.AddComponent<NewPlayerControl>();
             var list = Node("PlayersPanel", go.transform);
             players.ButtonHolder = list.gameObject;
-            var slots = new System.Collections.Generic.List<Text>();
+            control.textFields = new System.Collections.Generic.List<Text>();
             for (int i = 0; i < 3; i++)
             {
                 var slot = Ui<Button>("Slot (" + i + ")", list);
                 slot.gameObject.AddComponent<Image>().enabled = false;
                 slot.onClick.AddListener(() => control.ButtonClick(slot));
-                slots.Add(Ui<Text>("Text", slot.transform));
+                control.textFields.Add(Ui<Text>("Text", slot.transform));
             }
             var group = Ui<ToggleGroup>("Modes", list);
-            var modes = new System.Collections.Generic.List<Toggle>();
+            control.modeButtons = new System.Collections.Generic.List<Toggle>();
             foreach (var name in new[] { "Easy", "Normal", "Hard" })
             {
                 var toggle = Ui<Toggle>(name, group.transform);
                 toggle.group = group;
                 toggle.onValueChanged.AddListener(on => control.ReSetDifficultyByButtons());
-                modes.Add(toggle);
+                control.modeButtons.Add(toggle);
             }
             var buttons = Node("Buttons", list);
             Btn("Create_button", buttons, () => control.ActivateCreatePanel(true));
             Btn("Delete_button", buttons, control.DeleteActivePlayer);
             Btn("Select_button", buttons, () => control.SelectActivePlayer(true));
 
-            var create = SubPanel("CreatePanel", go.transform, players);
-            var input = Ui<InputField>("InputField", create.transform);
-            input.onValueChanged.AddListener(text => control.OnTextChange());
-            var ok = Btn("Ok_button", create.transform, control.CreateNewPlayer);
-            var cancel = Btn("Cancel_button", create.transform, () => control.ActivateCreatePanel(false));
-            var message = SubPanel("MessagePanel", go.transform, players);
-            var messageText = Ui<Text>("Text", message.transform);
-            Btn("Ok_button", message.transform, message.Close);
-            foreach (var (field, value) in new (string, object)[] { ("textFields", slots), ("createPanel", create), ("createPanelCanselButton", cancel), ("createPanelOkButton", ok),
-                ("mesagePanel", message), ("inputField", input), ("messageField", messageText), ("modeButtons", modes), ("playerNameOnButton", welcome) })
-                Driver.Set(control, field, value);
+            control.createPanel = SubPanel("CreatePanel", go.transform, players);
+            control.inputField = Ui<InputField>("InputField", control.createPanel.transform);
+            control.inputField.onValueChanged.AddListener(text => control.OnTextChange());
+            control.createPanelOkButton = Btn("Ok_button", control.createPanel.transform, control.CreateNewPlayer);
+            control.createPanelCanselButton = Btn("Cancel_button", control.createPanel.transform, () => control.ActivateCreatePanel(false));
+            control.mesagePanel = SubPanel("MessagePanel", go.transform, players);
+            control.messageField = Ui<Text>("Text", control.mesagePanel.transform);
+            Btn("Ok_button", control.mesagePanel.transform, control.mesagePanel.Close);
+            control.playerNameOnButton = welcome;
             go.SetActive(true);
         }
 
