@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using game;
 
 /// <summary>
 /// Gold (par) times per level, stored as a 3x3 table of difficulty by level type.

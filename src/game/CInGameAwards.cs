@@ -80,13 +80,13 @@ namespace game
                 level_awards.Add("ach_auror", 0);
                 level_awards.Add("ach_islandanchor", 0);
 
-                SceneManager.sceneLoaded += OnLevelFinishedLoading;
+                UnityEngine.SceneManagement.SceneManager.sceneLoaded += OnLevelFinishedLoading;
         }
 
             void OnDestroy()
             {
                 Instance = null;
-                SceneManager.sceneLoaded -= OnLevelFinishedLoading;
+                UnityEngine.SceneManagement.SceneManager.sceneLoaded -= OnLevelFinishedLoading;
             }
 
             public void SaveResults()

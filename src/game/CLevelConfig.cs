@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using game;
-using Dravirel.SimpleResourceManager;
 
 namespace game
 {

@@ -1,4 +1,3 @@
-using Constants;
 using Interactable;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,11 +1,9 @@
-using GameResources.I2.Scripts.I2.Loc;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
-using static CSettings;
 
 namespace game
 {

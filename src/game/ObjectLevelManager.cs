@@ -60,10 +60,6 @@ namespace game
                 }
             }
 
-            foreach (var road in FindObjectsOfType<Interactable.Railroad>())
-            {
-                road.OnLevelStart();
-            }
             ChangeDanger();
         }
 

@@ -148,7 +148,7 @@ public class People : MonoBehaviour
                     yield return MoveDirectlyTo(nextPos, moveTime);
                 }
                 
-                    nextRoadPoint.StepOn(speed);
+                    nextRoadPoint.StepOn.Invoke(speed);
             }
 
             nextPos = GetNextTarget();
@@ -531,7 +531,7 @@ public class People : MonoBehaviour
         }
     }
 
-    public void PauseMove(bool b)
+    public void PauseMove(bool b = false)
     {
         if(isArrived)
         {
@@ -581,7 +581,7 @@ public class People : MonoBehaviour
     }
     #endregion
 
-    public void ForceStop(bool isStop)
+    public void ForceStop(bool isStop = true)
     {
         isForceStop = isStop;
     }

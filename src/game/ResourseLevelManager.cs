@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using game.Interactable;
+using Interactable;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

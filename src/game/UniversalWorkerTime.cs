@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Interactable;
 using UnityEngine;
 using UnityEngine.UI;
