@@ -1,4 +1,3 @@
-using RotaryHeart.Lib.SerializableDictionary;
 using UnityEngine;
 
 namespace game
@@ -11,7 +10,8 @@ namespace game
             int cartoonidtemp = levelData.CeCartoonButton[_cartoonID];
             int leveltemp = ProfileProperty.GetLevelMedal(cartoonidtemp);
 
-            _cartoonButton.interactable = leveltemp > 0;
+            // As for the standard cartoons, 0 in the data means always open.
+            _cartoonButton.interactable = cartoonidtemp == 0 || leveltemp > 0;
         }
     }
 }

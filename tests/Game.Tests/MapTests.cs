@@ -22,16 +22,19 @@ namespace Game.Tests
         readonly Dictionary<string, Award> _awards = new Dictionary<string, Award>();
         GameObject _awardsWindow;
         RectTransform _popup;
-        AchivmentChecker _checker;
+        GameObject _ce;
+        CMapScene _scene;
+        Button _play;
+        readonly Dictionary<string, Button> _cartoons = new Dictionary<string, Button>();
 
         /// <summary>Boots, sets up the player's progress, then opens the map.</summary>
-        void OpenMap(System.Action progress = null, bool run = true)
+        void OpenMap(System.Action progress = null)
         {
             Boot();
             Driver.RegisterScene("MapScene", BuildMap);
             progress?.Invoke();
             Driver.LoadScene("MapScene");
-            if (run) Driver.Frame();
+            Driver.Frame();
         }
 
         void BuildMap()
@@ -48,9 +51,14 @@ namespace Game.Tests
                 Level<StandartLevelButton>(id, _move, new Vector3(id * 10, 5, 0));
             foreach (var id in new[] { 101, 102 })
                 Level<ExtraLevelButton>(id, _move, new Vector3(id, -50, 0));
-            var ce = Driver.Object("CE", _map, true);
+            _ce = Driver.Object("CE", _map, true);
             foreach (var id in new[] { 1001, 1002 })
-                Level<CollectionLevelButton>(id, ce.transform, new Vector3(id, 0, 0));
+                Level<CollectionLevelButton>(id, _ce.transform, new Vector3(id, 0, 0));
+            foreach (var name in new[] { "Cartoon_1", "Cartoon_2" }) Cartoon<StandartCartoonLevelButton>(name, _move);
+            foreach (var name in new[] { "CeCartoon_1", "CeCartoon_2" }) Cartoon<CeCartoonLevelButton>(name, _ce.transform);
+            Ui<Button>("ce_button", _map).onClick.AddListener(() => _ce.SetActive(true));
+            _play = Ui<Button>("Play", _map);
+            _play.onClick.AddListener(() => _scene.PlayLastLevel());
 
             var bubbles = root.AddComponent<BubleController>();
             _bubble = Driver.Object("MapBubble", _map, true).AddComponent<MapBubble>();
@@ -95,9 +103,12 @@ namespace Game.Tests
             awards.SetActive(true);
             _awardsWindow.SetActive(true);
             _popup = AchievmentPanel();
-            _checker = Ui<AchivmentChecker>("AchivmentChecker", _map);
+            var checker = Ui<AchivmentChecker>("AchivmentChecker", _map);
             Ui<CInGameAwards>("InGameAwards", _map);
 
+            _scene = Driver.Add<CMapScene>(root, ("achivmentChecker", checker), ("presentRoom", _room), ("debug_levels_count", 50));
+            foreach (var level in _levels.Values)
+                level.GetComponent<Button>().onClick.AddListener(() => _scene.MoveToGame(level.GetComponent<Button>()));
             root.SetActive(true);
         }
 
@@ -113,6 +124,15 @@ namespace Game.Tests
             var button = Driver.Add<T>(go, ("_medals", medals));
             go.SetActive(true);
             return _levels[id] = button;
+        }
+
+        void Cartoon<T>(string name, Transform parent) where T : CartoonLevelButton
+        {
+            var button = Ui<Button>(name, parent);
+            Driver.Add<T>(button.gameObject, ("_cartoonButton", button));
+            button.onClick.AddListener(() => _scene.SetAfterCartooneScene("MapScene"));
+            button.onClick.AddListener(() => _scene.MoveToCartoon(button));
+            _cartoons[name] = button;
         }
 
         static RectTransform AchievmentPanel()
@@ -143,9 +163,77 @@ namespace Game.Tests
         GameObject[] Medals(int id) => Driver.Get<GameObject[]>(_levels[id], "_medals");
 
         [Fact]
+        public void TheMapShowsOpenAndLockedLevelsMedalsOwlsNumbersAndScrollsToTheFurthestOpenLevel()
+        {
+            OpenMap(() =>
+            {
+                ProfileProperty.SetLevelMedal(1, 3);
+                ProfileProperty.SetLevelMedal(2, 1);
+                ProfileProperty.SetOwlLevel(2, 1);
+            });
+            bool Open(int id) => _levels[id].GetComponent<Button>().interactable;
+            Assert.True(Open(1) && Open(2) && Open(3) && Open(101) && Open(1001));
+            Assert.False(Open(4) || Open(50) || Open(102) || Open(1002));
+            Assert.All(Medals(1), m => Assert.True(Shown(m)));
+            Assert.Equal(new[] { true, false, false }, Medals(2).Select(Shown));
+            Assert.DoesNotContain(Medals(3), Shown);
+            Image Owl(int id) => _levels[id].transform.Find("OwlOnLVL/Image").GetComponent<Image>();
+            Assert.True(Owl(2).enabled);
+            Assert.False(Owl(1).enabled);
+            Assert.Equal("2", _levels[1002].transform.Find("LevelNumber").GetComponent<Text>().text);
+            Assert.Equal("standart_locked", _levels[4].GetComponent<Image>().sprite.name);
+            Assert.Equal("standart_next", _levels[3].GetComponent<Image>().sprite.name);
+            Assert.Equal(new Vector3(-30, -5, 0), _move.position);
+        }
+
+        [Fact]
+        public void ALevelButtonAndPlayLoadTheLevelThroughTheLoadingScreen()
+        {
+            OpenMap(() => { for (int id = 1; id < 50; id++) ProfileProperty.SetLevelMedal(id, 1); });
+            Driver.Click(_play);
+            Assert.Equal(50, GameController.CurrentLevelNumber);
+            Assert.Equal("LoadingScene", Driver.ActiveScene);
+            Assert.True(Driver.RunUntil(() => Driver.ActiveScene == "Level_50", 5f));
+
+            ProfileProperty.SetLevelMedal(50, 1);
+            Driver.LoadScene("MapScene");
+            Driver.Frame();
+            Driver.Click(_levels[2]);
+            Assert.Equal(2, GameController.CurrentLevelNumber);
+            Assert.True(Driver.RunUntil(() => Driver.ActiveScene == "Level_2", 5f));
+
+            Driver.LoadScene("MapScene");
+            Driver.Frame();
+            Driver.Click(_play);
+            Assert.Equal(1001, GameController.CurrentLevelNumber);
+            Assert.True(Driver.RunUntil(() => Driver.ActiveScene == "Level_1001", 5f));
+        }
+
+        [Fact]
+        public void ACartoonOpensWithItsLevelsMedalAndLoadsItsSceneRememberingTheMap()
+        {
+            OpenMap();
+            Assert.True(_cartoons["Cartoon_1"].interactable);
+            Assert.True(_cartoons["CeCartoon_1"].interactable);
+            Assert.False(_cartoons["Cartoon_2"].interactable);
+            Assert.False(_cartoons["CeCartoon_2"].interactable);
+            Driver.Click(_cartoons["Cartoon_1"]);
+            Assert.Equal("MapScene", ProfileManager.GetString("AfterCartooneScene", ""));
+            Assert.True(Driver.RunUntil(() => Driver.ActiveScene == "Cartoon_1", 5f));
+
+            ProfileProperty.SetLevelMedal(8, 1);
+            ProfileProperty.SetLevelMedal(1010, 2);
+            Driver.LoadScene("MapScene");
+            Driver.Frame();
+            Assert.True(_cartoons["Cartoon_2"].interactable);
+            Assert.True(_cartoons["CeCartoon_2"].interactable);
+        }
+
+        [Fact]
         public void BonusChapterIsLockedUntilLevel50HasAMedalAndTheTooltipShowsForThreeSeconds()
         {
             OpenMap();
+            Assert.False(_ce.activeSelf);
             var button = _bonus.GetComponent<Button>();
             var tooltip = _bonus.BonusChapterRequirementsTooltip;
             Assert.False(button.interactable);
@@ -163,34 +251,35 @@ namespace Game.Tests
             Assert.True(button.interactable);
             Driver.Click(_bonus.gameObject);
             Assert.False(tooltip.activeSelf);
+
+            GameController.CurrentLevelNumber = 1001;
+            Driver.LoadScene("MapScene");
+            Driver.Frame();
+            Assert.True(_ce.activeSelf);
         }
 
         [Fact]
         public void HoveringAnOpenLevelShowsItsNameInTheBubbleAndLeavingHidesIt()
         {
             OpenMap();
-            var level2 = _levels[2].gameObject;
-            Driver.Enter(level2);
+            Driver.Enter(_levels[2].gameObject);
+            Assert.False(_bubble.gameObject.activeSelf);
+            var level1 = _levels[1].gameObject;
+            Driver.Enter(level1);
             Assert.True(_bubble.gameObject.activeSelf);
-            Assert.Equal("Level 2", _bubble.GetComponentInChildren<Text>().text);
-            Assert.Equal(level2.transform.position, _bubble.transform.position);
-            Driver.Exit(level2);
+            Assert.Equal("Level 1", _bubble.GetComponentInChildren<Text>().text);
+            Assert.Equal(level1.transform.position, _bubble.transform.position);
+            Driver.Exit(level1);
             Assert.False(_bubble.gameObject.activeSelf);
-
-            level2.GetComponent<Button>().interactable = false;
-            Driver.Enter(level2);
-            Assert.False(_bubble.gameObject.activeSelf);
-            level2.GetComponent<Button>().interactable = true;
             Driver.MouseButton(0, true);
-            Driver.Enter(level2);
+            Driver.Enter(level1);
             Assert.False(_bubble.gameObject.activeSelf);
         }
 
         [Fact]
         public void GiftsShowForLevelsWithMedalsAndANewOneUnlocksOnce()
         {
-            OpenMap(() => ProfileProperty.SetLevelMedal(3, 2), run: false);
-            _room.CheckUnlock();
+            OpenMap(() => ProfileProperty.SetLevelMedal(3, 2));
             Driver.Frame();
             Assert.True(_room.gameObject.activeSelf);
             Assert.True(_gifts[0].GetComponent<Animator>().IsTriggerSet("isUnlock"));
@@ -204,7 +293,6 @@ namespace Game.Tests
             Assert.False(_room.gameObject.activeSelf);
 
             Driver.LoadScene("MapScene");
-            _room.CheckUnlock();
             Driver.Frame();
             Assert.False(_room.gameObject.activeSelf);
         }
@@ -244,8 +332,7 @@ namespace Game.Tests
                 ProfileProperty.SetLevelMedal(1, 3);
                 ProfileProperty.SetLevelMedal(2, 3);
                 ProfileProperty.SetLevelMedal(101, 1);
-            }, run: false);
-            _checker.CheckAchivment();
+            });
             Assert.Equal(2, ProfileProperty.GetAchiment("ach_stars"));
             Assert.Equal(1, ProfileProperty.GetAchiment("ach_beer"));
             Driver.Run(1.5f);
@@ -269,6 +356,17 @@ namespace Game.Tests
             Assert.Equal(10, ProfileProperty.GetAchiment("ach_wood"));
             Driver.Run(1.5f);
             Assert.Equal("Woodcutter", GameObject.Find("AchievmentPanel").transform.GetChild(2).GetComponent<Text>().text);
+        }
+
+        [Fact]
+        public void MapCheatsOpenEveryLevelAndTheBonusChapterAndOnlyACollectorsBuildOpensTheCollection()
+        {
+            var config = System.IO.Path.Combine(CopyAssets(), "Resources/GameControllerConfig.json");
+            System.IO.File.WriteAllText(config, System.IO.File.ReadAllText(config).Replace("\"COLLECTION\"", "\"MAP_CHEATS\""));
+            OpenMap(() => GameController.CurrentLevelNumber = 1001);
+            Assert.All(_levels.Values, l => Assert.True(l.GetComponent<Button>().interactable));
+            Assert.True(_bonus.GetComponent<Button>().interactable);
+            Assert.False(_ce.activeSelf);
         }
 
         [Fact]
