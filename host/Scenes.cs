@@ -73,6 +73,7 @@ namespace Host
             var lines = Node("Lines", credits.transform);
             Driver.Add<CreditsPanel>(credits.gameObject, ("HeaderText", Ui<Text>("Header", lines)), ("BodyText", Ui<Text>("Body", lines)));
             Btn("Credits_button", buttons, credits.Open);
+            Btn("Settings_button", buttons, BuildSettings(SubPanel("SettingsPanel", canvas.transform, root)).Open);
             canvas.SetActive(true);
             return menu;
         }
@@ -116,6 +117,25 @@ namespace Host
             Btn("Ok_button", control.mesagePanel.transform, control.mesagePanel.Close);
             control.playerNameOnButton = welcome;
             go.SetActive(true);
+        }
+
+        /// <summary>The settings panel: volume sliders, cursor, full-screen and hint toggles, an example sound.</summary>
+        static Panel BuildSettings(Panel settings)
+        {
+            var control = settings.gameObject.AddComponent<SettingsPanelControl>();
+            settings.gameObject.AddComponent<AudioSource>();
+            control.soundSlider = Ui<Slider>("Sound", settings.transform);
+            control.musicSlider = Ui<Slider>("Music", settings.transform);
+            control.cursorButton = Ui<Toggle>("Cursor", settings.transform);
+            control.full_screen_button = Ui<Toggle>("FullScreen", settings.transform);
+            control.hints_button = Ui<Toggle>("Hints", settings.transform);
+            control.soundSlider.onValueChanged.AddListener(value => control.applySettings());
+            control.musicSlider.onValueChanged.AddListener(value => control.applySettings());
+            control.cursorButton.onValueChanged.AddListener(on => control.applySettings());
+            control.hints_button.onValueChanged.AddListener(on => control.applySettings());
+            control.full_screen_button.onValueChanged.AddListener(on => control.changeVideoMode());
+            Btn("Ok_button", settings.transform, () => { control.saveSettings(); settings.Close(); });
+            return settings;
         }
 
         static Panel SubPanel(string name, Transform parent, Panel parentPanel)

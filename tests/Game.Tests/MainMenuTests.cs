@@ -209,6 +209,38 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SettingsChangeTheLiveVolumesCursorHintsAndScreenModeAndAreSaved()
+        {
+            Menu("Astrid");
+            var hint = Driver.Object("Hint");
+            Driver.Add<CTutorialHint>(hint);
+            hint.SetActive(true);
+            Assert.NotNull(Cursor.Texture);
+            Click("Buttons/Settings_button");
+            Assert.Equal(0.5f, Find<Slider>("SettingsPanel/Sound").value);
+            Find<Slider>("SettingsPanel/Sound").value = 0.8f;
+            Find<Slider>("SettingsPanel/Music").value = 0.3f;
+            Assert.Equal(0.8f, _menu.Find("SettingsPanel").GetComponent<AudioSource>().volume);
+            Assert.Equal(0.3f, GameObject.Find("SoundManager").GetComponent<AudioSource>().volume);
+            Click("SettingsPanel/Cursor");
+            Assert.Null(Cursor.Texture);
+            Click("SettingsPanel/Hints");
+            Assert.False(hint.activeSelf);
+            Click("SettingsPanel/FullScreen");
+            Assert.False(Screen.fullScreen);
+            Click("SettingsPanel/Ok_button");
+
+            ProfileManager.LoadProfile("Astrid");
+            Assert.Equal((80, 30), (ProfileManager.GetCommonProperty("sound_volume"), ProfileManager.GetCommonProperty("music_volume")));
+            Assert.False(ProfileCommonProperty.CheckShowHint());
+            Click("Buttons/Settings_button");
+            Assert.Equal((0.8f, true, false, false), (Find<Slider>("SettingsPanel/Sound").value, Find<Toggle>("SettingsPanel/Cursor").isOn,
+                Find<Toggle>("SettingsPanel/Hints").isOn, Find<Toggle>("SettingsPanel/FullScreen").isOn));
+            Click("SettingsPanel/Hints");
+            Assert.True(ProfileCommonProperty.CheckShowHint());
+        }
+
+        [Fact]
         public void TheSavedWindowModeIsAppliedAtStartAndAChangeFromOutsideIsSaved()
         {
             Boot();
