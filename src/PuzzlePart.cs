@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Interactable;
+using game;
 
 /// <summary>
 /// Collectible puzzle piece for the current level; picking it up is saved in the profile.

@@ -1,5 +1,4 @@
 using System.Collections;
-using TooltipPredictionSystems;
 using UnityEngine;
 using UnityEngine.Events;
 
