@@ -56,7 +56,7 @@ namespace Interactable
             bool needRes = IsNextWorkerCanCame(true);
             info.isAllTrue &= needRes;
 
-            if (needRes)
+            if (!needRes)
                 OnObjectUnreachable();
         }
         internal override void AddWorkerTarget(EventInfo info)
@@ -126,6 +126,9 @@ namespace Interactable
             ArrivedWorkersCount--;
             CallWorkerCount--;
             var w = workers[ArrivedWorkersCount];
+            // A released worker leaves its hard work and can be called again.
+            if (w.Worker is game.CWorker worker)
+                worker.isInactive = false;
             w.Worker.StopWorking(this, false);
             w.Worker = null;
             workers[ArrivedWorkersCount] = w;

@@ -61,6 +61,7 @@ namespace Interactable
             {
                 f = 1;
                 ClickCount = 0;
+                self.OnBubbleInfoUpdate.RemoveListener(BlockBubble);
             }
 
 

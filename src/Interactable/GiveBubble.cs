@@ -20,7 +20,7 @@ namespace Interactable {
                 return;
             }
 
-            if (Index >= Texts.Length){
+            if (Index >= Texts.Length - 1){
                 Index = Texts.Length - 2;
             }
         }

@@ -25,7 +25,7 @@ namespace Interactable {
                 return;
             }
 
-            if (Index >= Values.Length){
+            if (Index >= Values.Length - 1){
                 Index = Values.Length - 2;
             }
         }

@@ -98,13 +98,16 @@ namespace Interactable
             if (animator == null) return;
             animator.SetBool("isActive", isActive);
 
-            // For example, with 3 colours and 2 active, progress is 2/3. Reaching 1 also completes
-            // the state through CheckProgressStartEnd.
+            // For example, with 3 colours and 2 active, progress is 2/3. The last colour starts the
+            // work instead, which runs the state on to its end.
             CurrentActive += isActive ? 1 : -1;
-            Self.OnStateProgress.Invoke(new EventInfo { f = (float)CurrentActive / Types.Length });
             if (CurrentActive >= Types.Length)
             {
                 Self.workerController.StartWork();
+            }
+            else
+            {
+                Self.OnStateProgress.Invoke(new EventInfo { f = (float)CurrentActive / Types.Length });
             }
         }
 
