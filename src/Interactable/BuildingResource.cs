@@ -76,7 +76,7 @@ namespace Interactable
 
             // The next value is shown only while a further upgrade stays within the level's
             // upgrade limit.
-            if (GenerateResorceCount + UpgradeCount <= UpgradeCount * game.CLevelConfig.Instance.GetUprgadeCountByType(type) + 1)
+            if (GenerateResorceCount + UpgradeCount <= (long)UpgradeCount * game.CLevelConfig.Instance.GetUprgadeCountByType(type) + 1)
                 bubbleInfo.afterText = (GenerateResorceCount + UpgradeCount).ToString();
 
             if (GenerateResorceCount > 0)

@@ -120,9 +120,8 @@ namespace Interactable
             icon.sprite = FirstGreenSprite;
             
             var gettedWorkers = self.CurrentState.RequiredWorkers;
-            // Assumes the state needs at least one worker. Icons of a specific type show only if
-            // that type leads the list.
-            if (type != E_PEOPLE_TYPE.E_WORKER && type != gettedWorkers[0].workerType)
+            // Icons of a specific type show only if that type leads the list.
+            if (type != E_PEOPLE_TYPE.E_WORKER && (gettedWorkers.Count == 0 || type != gettedWorkers[0].workerType))
             {
                 icon.sprite = null;
                 return;
