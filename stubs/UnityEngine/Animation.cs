@@ -86,7 +86,7 @@ namespace UnityEngine
         public void CrossFade(string stateName, float duration, int layer) => Play(stateName, layer);
         public void CrossFade(int hash, float duration) => Play(hash);
         public void CrossFadeInFixedTime(string stateName, float duration) => Play(stateName);
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => _states.TryGetValue(layerIndex, out var s) ? s : default;
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => _states.TryGetValue(layerIndex, out var s) ? s : DefaultState(layerIndex);
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
         public bool IsInTransition(int layerIndex) => false;
