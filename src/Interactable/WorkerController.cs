@@ -110,10 +110,12 @@ namespace Interactable
 
             // With no required workers the work starts at once; otherwise it starts from
             // StartWorking after the last worker arrives.
+            // Time slots need no walking worker: the time worker takes them at once.
             if (self.CurrentState.RequiredWorkers.Count <= 0) Work = StartCoroutine(WorkInProgress());
-            else foreach (var worker in self.CurrentState.RequiredWorkers)
+            else foreach (var worker in self.CurrentState.RequiredWorkers.ToArray())
             {
-                CUnitController.AddWorkerTarget(this, worker.workerType);
+                if (worker.workerType == E_PEOPLE_TYPE.E_TIME) StartWorking(UniversalWorkerTime.instance);
+                else CUnitController.AddWorkerTarget(this, worker.workerType);
             }
         }
 

@@ -60,10 +60,19 @@ namespace Game.Tests
                 {
                     RuntimeHelpers.RunClassConstructor(f.DeclaringType.TypeHandle);
                     _statics[f] = f.GetValue(null);
+                    if (_statics[f] is System.Collections.IList l && !l.IsFixedSize) _contents[l] = l.Cast<object>().ToList();
+                    if (_statics[f] is System.Collections.IDictionary d) _contents[d] = d.Keys.Cast<object>().Select(k => (k, d[k])).ToList();
                 }
             }
             foreach (var kv in _statics) kv.Key.SetValue(null, kv.Value);
+            // A list or dictionary held by a static gets back the contents it had at first use.
+            foreach (var kv in _contents)
+            {
+                if (kv.Key is System.Collections.IList l) { l.Clear(); foreach (var item in (List<object>)kv.Value) l.Add(item); }
+                if (kv.Key is System.Collections.IDictionary d) { d.Clear(); foreach (var (k, v) in (List<(object, object)>)kv.Value) d[k] = v; }
+            }
         }
+        static readonly Dictionary<object, object> _contents = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 
         /// <summary>A copy of Assets in the temporary folder, for a test that changes data files.</summary>
         protected string CopyAssets()

@@ -300,16 +300,18 @@ namespace Game.Tests
     /// </summary>
     public abstract class LevelTest : GameTest, IDisposable
     {
-        protected LevelBuilder Level;
+        Func<LevelBuilder> _level;
+        /// <summary>The level as last built (a restart builds it again).</summary>
+        protected LevelBuilder Level => _level();
 
         protected LevelBuilder Play(int n, Action<LevelBuilder> setup = null)
         {
-            var level = LevelBuilder.Register(n, setup);
+            _level = LevelBuilder.Register(n, setup);
             Boot(toMainMenu: true);
             game.SceneManager.Instance.MoveToScene("Level_" + n);
             Assert.True(Driver.RunUntil(() => Driver.ActiveScene == "Level_" + n, 10f));
             Driver.Frames(2);
-            return Level = level();
+            return Level;
         }
 
         /// <summary>Closes the start panel and clicks through the intro dialog, if any.</summary>

@@ -97,5 +97,240 @@ namespace Game.Tests
             Assert.Equal(-25f, level.Bubble.bubble.transform.position.z);
             NoErrors();
         }
+    
+        [Fact]
+        public void HoveringABuildingShowsItsTitlePriceInRedWhenShortWorkersAndIncome()
+        {
+            var level = Play(1, b => b.Config.start_resorce = LevelBuilder.Res(("wood", 3)));
+            StartPlaying();
+            var bubble = level.Bubble.bubble.transform;
+            Driver.Enter(level.Farm.gameObject);
+            Driver.Frame();
+            Assert.NotEqual(-25f, bubble.position.z);
+            Driver.Run(0.2f);
+            Assert.Equal("Farm", bubble.Find("Title").GetComponent<Text>().text);
+            Assert.Equal(new Vector3(6, 1, -25), bubble.position);
+            var price = bubble.Find("NeedRow/text0").GetComponent<Text>();
+            Assert.Equal("5", price.text);
+            Assert.Equal(Color.red, price.color);
+            Assert.Same(LevelBuilder.Icon("wood"), bubble.Find("NeedRow/image0").GetComponent<Image>().sprite);
+            Assert.Equal("1", bubble.Find("WorkerNeedRow/text0").GetComponent<Text>().text);
+            Assert.Same(LevelBuilder.Icon("E_WORKER"), bubble.Find("WorkerNeedRow/image0").GetComponent<Image>().sprite);
+            Assert.Equal("3", bubble.Find("IncomeRow/text0").GetComponent<Text>().text);
+            Assert.Same(LevelBuilder.Icon("food"), bubble.Find("IncomeRow/image0").GetComponent<Image>().sprite);
+
+            Driver.Exit(level.Farm.gameObject);
+            Assert.Equal(-100f, bubble.position.z);
+            NoErrors();
+        }
+
+        [Fact]
+        public void GatheredResourcesRaiseTheCountersFloatUpAndItemsGoToTheInventory()
+        {
+            var hidden = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+            var level = Play(1, b =>
+            {
+                var income = b.Forest.GetComponent<StateController>().States[0].Incom.Resources;
+                income.AddResource(LevelBuilder.Icon("amulet"), 1);
+                income.AddResource(hidden, 1);
+            });
+            StartPlaying();
+            Click(level.Forest);
+            Assert.True(Driver.RunUntil(() => level.Resources.GetInventoryObjectCount(hidden) == 1, 10f));
+            Assert.Equal("10", level.Counters[1].text);
+
+            Assert.True(Driver.RunUntil(() => level.Counters[1].text == "15", 10f));
+            var slot = level.Inventory.GetChild(0);
+            Assert.True(slot.gameObject.activeSelf);
+            Assert.Same(LevelBuilder.Icon("amulet"), slot.Find("icon").GetComponent<Image>().sprite);
+            Assert.Equal("1", slot.GetComponentInChildren<Text>().text);
+            Assert.False(level.Inventory.GetChild(1).gameObject.activeSelf);
+            Text[] Floating() => level.IncomeTexts.GetComponentsInChildren<Text>().Where(t => t.text != "").ToArray();
+            var texts = Floating();
+            Assert.Equal(new[] { "5" }, texts.Select(t => t.text));
+            Assert.Same(LevelBuilder.Icon("wood"), texts.First().transform.Find("icon").GetComponent<Image>().sprite);
+            float y = texts.First().transform.position.y;
+            Driver.Run(0.6f);
+            Assert.Equal(new[] { "5", "1" }, Floating().Select(t => t.text));
+            Assert.True(texts.First().transform.position.y > y);
+            Driver.Run(3f);
+            Assert.Empty(Floating());
+            NoErrors();
+        }
+    
+        [Fact]
+        public void MeetingEveryObjectiveWinsTheLevelPlaysTheEndDialogAndTheFinaleAndShowsTheResult()
+        {
+            InteractableObject feast = null;
+            var level = Play(1, b =>
+            {
+                feast = b.Building("feast", new Vector3(0, 3), LevelBuilder.State("finish_dance", LevelBuilder.Res(), LevelBuilder.Res(), 1f));
+                feast.gameObject.AddComponent<FinishLevel>();
+            });
+            StartPlaying();
+            Assert.Equal(new[] { "Build a farm: 1", "Gather wood: 15", "" }, level.Goals.Select(t => t.text.Trim()));
+            Assert.False(level.Goals[2].gameObject.activeSelf);
+
+            Click(level.Farm);
+            Click(level.Forest);
+            Assert.True(Driver.RunUntil(() => level.Counters[1].text == "10", 10f));
+            Assert.True(Driver.RunUntil(() => !level.Goals[1].gameObject.activeSelf, 10f));
+            Assert.Equal("Gather wood: 15", level.Goals[0].text.Trim());
+            Assert.False(level.DialogPanel.gameObject.activeSelf);
+
+            Click(level.Forest);
+            Assert.True(Driver.RunUntil(() => level.DialogPanel.gameObject.activeSelf, 10f));
+            Assert.Equal("15", level.Counters[1].text);
+            Assert.Equal("The village will not starve this year.", level.DialogPanel.GetComponentInChildren<Text>().text);
+            Assert.False(level.Farm.GetComponent<Collider2D>().enabled);
+            Driver.Run(10f);
+            Assert.False(level.Result.gameObject.activeSelf);
+            Assert.NotNull(feast.GetComponent<StateController>().CurrentState);
+
+            Driver.Click(level.DialogNext);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(Driver.RunUntil(() => feast.GetComponent<StateController>().CurrentState == null, 2f));
+            Assert.False(feast.transform.Find("marker_V(Clone)").GetComponent<SpriteRenderer>().enabled);
+            Driver.Run(6f);
+            Assert.False(level.Result.gameObject.activeSelf);
+            Driver.Run(2f);
+            Assert.True(level.Result.gameObject.activeSelf);
+            Assert.Equal("Level 1", level.Result.title.text);
+            Assert.Matches(@"^Time: 0:[0-5]\d$", level.Result.time_text.text);
+            var medals = level.Result.transform.Find("medals");
+            Assert.All(new[] { 3, 4, 5 }, i => Assert.NotEqual(0f, medals.GetChild(i).GetComponent<Image>().color.a));
+            Assert.Equal(3, ProfileProperty.GetLevelMedal(1));
+            Driver.Click(level.Result.transform.Find("continue_button").gameObject);
+            Assert.True(Driver.RunUntil(() => Driver.ActiveScene == "MapScene", 10f));
+            NoErrors();
+        }
+    
+        [Fact]
+        public void TheMedalsDrainWithTimeAndTheResultSavesTheMedalForTheDifficulty()
+        {
+            var level = Play(2, b =>
+            {
+                ProfileManager.CurrentProfileDifficulty = DIFFICULTY_NAMES.NORMAL;
+                Driver.Add<CLevelsConfig>(LevelBuilder.Go("LevelsConfig", null), ("LevelsGoldTime", new System.Collections.Generic.List<float> { 0, 0, 20 })).gameObject.SetActive(true);
+            });
+            StartPlaying();
+            var medals = level.Timing.medalImages;
+            Assert.True(medals.All(m => m.gameObject.activeInHierarchy));
+            Driver.Run(5f);
+            Assert.Equal(1f, medals[2].fillAmount);
+
+            Click(level.Forest);
+            Driver.Run(10f);
+            Assert.Equal(0.5f, medals[2].fillAmount, 1);
+            Driver.Run(10.5f);
+            Assert.Equal(2, level.Timing.medal);
+            Assert.False(medals[2].gameObject.activeSelf);
+            Driver.Run(40f);
+            Assert.Equal(0.5f, medals[1].fillAmount, 1);
+
+            Click(level.Farm);
+            Assert.True(Driver.RunUntil(() => level.Result.gameObject.activeSelf, 15f));
+            Assert.Equal(2, level.Timing.medal);
+            var shown = level.Result.transform.Find("medals");
+            Assert.NotEqual(0f, shown.GetChild(4).GetComponent<Image>().color.a);
+            Assert.Equal(0f, shown.GetChild(5).GetComponent<Image>().color.a);
+            ProfileManager.LoadProfile(ProfileManager.GetCurrentProfileName());
+            Assert.Equal(2, ProfileProperty.GetLevelMedal(2));
+            ProfileManager.CurrentProfileDifficulty = DIFFICULTY_NAMES.HARD;
+            Assert.Equal(0, ProfileProperty.GetLevelMedal(2));
+            NoErrors();
+        }
+    
+        [Fact]
+        public void TheInGameMenuPausesAndRestartsAndTheResultContinuesToTheNextCartoon()
+        {
+            var level = Play(2, b => b.Config.next_cartoon = "Cartoon_1");
+            StartPlaying();
+            var music = Object.FindObjectOfType<SoundManager>().GetComponent<AudioSource>();
+            Assert.Equal("Level2", music.clip.name);
+            Driver.Click(level.Controller.transform.Find("menu_button").gameObject);
+            Assert.True(level.InGameMenu.gameObject.activeSelf);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(music.isPaused);
+            Driver.PressKey(KeyCode.Escape);
+            Assert.False(level.InGameMenu.gameObject.activeSelf);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(music.isPaused);
+
+            Driver.Click(level.Controller.transform.Find("menu_button").gameObject);
+            Driver.Click(level.InGameMenu.transform.Find("Restart").gameObject);
+            var confirm = level.InGameMenu.transform.Find("simple_panel");
+            Assert.True(confirm.gameObject.activeSelf);
+            Driver.Click(confirm.Find("yes_button").gameObject);
+            Assert.True(Driver.RunUntil(() => CLevelController.Instance != null && CLevelController.Instance != level.Controller, 10f));
+            Assert.Equal("Level_2", Driver.ActiveScene);
+            Driver.Frames(2);
+
+            StartPlaying();
+            Click(Level.Farm);
+            Assert.True(Driver.RunUntil(() => Level.Result.gameObject.activeSelf, 15f));
+            Driver.Click(Level.Result.transform.Find("continue_button").gameObject);
+            Assert.True(Driver.RunUntil(() => Driver.ActiveScene == "Cartoon_1", 10f));
+            Assert.Equal("MapScene", ProfileManager.GetString("AfterCartooneScene"));
+            NoErrors();
+        }
+    
+        [Fact]
+        public void TheWeatherCyclesFromTheFirstClickAndTheIndicatorShowsItAndTheTimeLeft()
+        {
+            var level = Play(1, b =>
+            {
+                b.Config.WeatherCycles.Add(new WeatherData { Weather = WeatherTypes.Day, Duration = 30 });
+                b.Config.WeatherCycles.Add(new WeatherData { Weather = WeatherTypes.Night, Duration = 20 });
+                var icons = Driver.Get<WeatherTypeToIconDictionary>(b.Weather, "_icons");
+                icons.Add(WeatherTypes.Day, LevelBuilder.Icon("day"));
+                icons.Add(WeatherTypes.Night, LevelBuilder.Icon("night"));
+            });
+            StartPlaying();
+            var icon = level.Weather.transform.Find("icon").GetComponent<Image>();
+            var bar = level.Weather.transform.Find("bar").GetComponent<Image>();
+            Driver.Run(5f);
+            Assert.Null(icon.sprite);
+            Assert.Equal(Color.gray, bar.color);
+            Assert.Equal(1f, bar.fillAmount);
+
+            Click(level.Forest);
+            Assert.Same(LevelBuilder.Icon("day"), icon.sprite);
+            Assert.Equal(Color.white, bar.color);
+            Driver.Run(15f);
+            Assert.Equal(0.5f, bar.fillAmount, 1);
+            Driver.Run(15f);
+            Assert.Same(LevelBuilder.Icon("night"), icon.sprite);
+            Driver.Run(10f);
+            Assert.Equal(0.5f, bar.fillAmount, 1);
+            Driver.Run(10f);
+            Assert.Same(LevelBuilder.Icon("day"), icon.sprite);
+            NoErrors();
+        }
+
+        [Fact]
+        public void ATimeStateStartsOnAClickOrByItselfAndEndsAfterItsTime()
+        {
+            InteractableObject mill = null;
+            var level = Play(1, b => mill = b.Building("mill", LevelBuilder.Points[5],
+                LevelBuilder.State("grind", LevelBuilder.Res(("wood", 2)), LevelBuilder.Res(), 2f, E_PEOPLE_TYPE.E_TIME),
+                LevelBuilder.State("dry", LevelBuilder.Res(), LevelBuilder.Res(), 3f, E_PEOPLE_TYPE.E_TIME),
+                LevelBuilder.State("ready", LevelBuilder.Res(), LevelBuilder.Res(), 1f, E_PEOPLE_TYPE.E_WORKER)));
+            StartPlaying();
+            var states = mill.GetComponent<StateController>();
+            Click(mill);
+            Assert.Equal("8", level.Counters[1].text);
+            Assert.True(mill.IsWorkInProgress);
+            Assert.DoesNotContain(Object.FindObjectsOfType<CWorker>(), w => w.GetTarget() != null);
+            Driver.Run(1.9f);
+            Assert.Equal("grind", states.CurrentState.StateName);
+            Driver.Run(0.2f);
+            Assert.Equal("dry", states.CurrentState.StateName);
+            Assert.True(mill.IsWorkInProgress);
+            Driver.Run(3f);
+            Assert.Equal("ready", states.CurrentState.StateName);
+            Assert.False(mill.IsWorkInProgress);
+            NoErrors();
+        }
     }
 }
