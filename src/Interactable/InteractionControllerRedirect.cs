@@ -12,7 +12,7 @@ namespace Interactable
         {
             MouseEnterInteraction.AddListener(ShowBubble);
             MouseLeftDownInteraction.AddListener(HideBubble);
-            MouseRightDownInteraction.AddListener(this.GetComponent<WorkerController>().CancelInvoke);
+            MouseRightDownInteraction.AddListener(this.GetComponent<WorkerController>().CancelInteraction);
             MouseExitInteraction.AddListener(HideBubble);
         }
     }

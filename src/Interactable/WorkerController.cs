@@ -251,11 +251,12 @@ namespace Interactable
             IsWorkTarget = false;
             
             var works = self.CurrentState.RequiredWorkers;
-            // Slots are freed in order up to the arrived count, which assumes arrivals fill the
-            // list from the front; the first worker is told it is the first to stop.
-            for (int i = 0; i < ArrivedWorkersCount; i++)
+            // Every filled slot is freed (arrivals fill the first free slot of their type, so not
+            // always from the front); the worker of slot 0 is told it is the first to stop.
+            for (int i = 0; i < works.Count; i++)
             {
                 var worker = works[i];
+                if (worker.Worker == null) continue;
                 worker.Worker.StopWorking(this, i == 0);
                 worker.Worker = null;
                 works[i] = worker;

@@ -32,6 +32,7 @@ namespace Game.Tests
         public CObjectivesController Objectives;
         public CLevelTiming Timing;
         public CBubble Bubble;
+        public Graph Graph;
         public CUnitController Base;
         public CWorker WorkerPrefab;
         public InteractableObject Farm, Forest;
@@ -102,9 +103,9 @@ namespace Game.Tests
             Go("near", step.transform).AddComponent<SpriteRenderer>();
             Go("far", step.transform).AddComponent<SpriteRenderer>();
             var waypoints = Root("Waypoints");
-            var graph = waypoints.AddComponent<Graph>();
-            graph.points.AddRange(Points.Select(p => new GraphVertice { point = p }));
-            for (int i = 0; i < Edges.Length; i += 2) graph.edges.Add(new Edge { start = Edges[i], end = Edges[i + 1] });
+            Graph = waypoints.AddComponent<Graph>();
+            Graph.points.AddRange(Points.Select(p => new GraphVertice { point = p }));
+            for (int i = 0; i < Edges.Length; i += 2) Graph.edges.Add(new Edge { start = Edges[i], end = Edges[i + 1] });
             Driver.Add<CWaypoints>(waypoints, ("stepPrefab", step));
 
             WorkerPrefab = Worker("worker", E_PEOPLE_TYPE.E_WORKER);
@@ -149,11 +150,13 @@ namespace Game.Tests
             return Driver.Add<CUnitController>(go, ("WorkerPrefrab", prefab), ("InitialWorkersNumber", workers));
         }
 
-        public InteractableObject Building(string name, Vector3 position, params State[] states)
+        public InteractableObject Building(string name, Vector3 position, params State[] states) => Building<InteractionController>(name, position, states);
+        public InteractableObject Building<T>(string name, Vector3 position, params State[] states) where T : InteractionController
         {
             var go = Root(name);
             go.transform.position = position;
             go.AddComponent<BoxCollider2D>();
+            go.AddComponent<T>();
             var image = Go("image", go.transform);
             image.AddComponent<SpriteRenderer>();
             image.AddComponent<HitImage>();

@@ -168,6 +168,7 @@ namespace Game.Tests
                 feast.gameObject.AddComponent<FinishLevel>();
             });
             StartPlaying();
+            Assert.False(level.Timing.medalImages[0].gameObject.activeInHierarchy);
             Assert.Equal(new[] { "Build a farm: 1", "Gather wood: 15", "" }, level.Goals.Select(t => t.text.Trim()));
             Assert.False(level.Goals[2].gameObject.activeSelf);
 
@@ -330,6 +331,107 @@ namespace Game.Tests
             Driver.Run(3f);
             Assert.Equal("ready", states.CurrentState.StateName);
             Assert.False(mill.IsWorkInProgress);
+            NoErrors();
+        }
+    
+        [Fact]
+        public void ABuildingBehindABlockerRefusesTheClickShowsTheStepsToTheBlockerAndFlashesIt()
+        {
+            InteractableObject rock = null, well = null;
+            var level = Play(1, b =>
+            {
+                b.Graph.points.Add(new GraphVertice { point = new Vector3(4, 0.5f) });
+                b.Graph.edges.Add(new Edge { start = 2, end = 7 });
+                rock = b.Building("rock", LevelBuilder.Points[2], LevelBuilder.State("clear", LevelBuilder.Res(("stone", 9)), LevelBuilder.Res(), 1f, E_PEOPLE_TYPE.E_WORKER));
+                Driver.Set(rock, "dangerWeight", 1);
+                well = b.Building("well", new Vector3(4, 0.5f), LevelBuilder.State("dig", LevelBuilder.Res(("wood", 2)), LevelBuilder.Res(), 1f, E_PEOPLE_TYPE.E_WORKER));
+            });
+            StartPlaying();
+            var tint = rock.GetComponentInChildren<HitImage>();
+            Click(well);
+            Assert.Equal("10", level.Counters[1].text);
+            Assert.DoesNotContain(Object.FindObjectsOfType<CWorker>(), w => w.GetTarget() != null);
+            var steps = GameObject.Find("Waypoints").transform;
+            Assert.True(steps.GetChild(1).gameObject.activeSelf);
+            Assert.False(steps.GetChild(0).gameObject.activeSelf);
+            Assert.False(steps.GetChild(2).gameObject.activeSelf);
+            Driver.Run(0.2f);
+            Assert.NotEqual(tint.GetNormalColor(), tint.TintColor);
+            NoErrors();
+        }
+
+        [Fact]
+        public void ARightClickWhenOnlyTheSecondSlotsWorkerHasArrivedRefundsAndFreesBothWorkers()
+        {
+            InteractableObject hall = null;
+            var level = Play(1, b =>
+            {
+                b.AddBase("valhalla", LevelBuilder.Points[6], b.Worker("valkyrie", E_PEOPLE_TYPE.E_VALKYRIE), 1);
+                hall = b.Building("hall", LevelBuilder.Points[1], LevelBuilder.State("feast", LevelBuilder.Res(("wood", 4)), LevelBuilder.Res(("food", 5)), 2f,
+                    E_PEOPLE_TYPE.E_VALKYRIE, E_PEOPLE_TYPE.E_WORKER));
+            });
+            StartPlaying();
+            Click(hall);
+            var walking = Object.FindObjectsOfType<CWorker>().Where(w => w.GetTarget() != null).ToArray();
+            Assert.Equal(2, walking.Length);
+            var worker = walking.Single(w => w.hero_type == E_PEOPLE_TYPE.E_WORKER);
+            Assert.True(Driver.RunUntil(() => Mathf.Abs(worker.transform.position.x - 2) < 0.01f, 3f));
+            Assert.All(walking, w => Assert.NotNull(w.GetTarget()));
+
+            Click(hall, 1);
+            Assert.Equal("10", level.Counters[1].text);
+            Assert.All(walking, w => Assert.Null(w.GetTarget()));
+            Assert.True(Driver.RunUntil(() => walking.All(w => w.IsInHome()), 10f));
+
+            Click(hall);
+            Assert.True(Driver.RunUntil(() => hall.GetComponent<StateController>().CurrentState == null, 10f));
+            NoErrors();
+        }
+
+        [Fact]
+        public void ARightClickOnARedirectedObjectRefundsItsPrice()
+        {
+            InteractableObject gate = null;
+            var level = Play(1, b =>
+            {
+                gate = b.Building<InteractionControllerRedirect>("gate", LevelBuilder.Points[1], LevelBuilder.State("open", LevelBuilder.Res(("wood", 4)), LevelBuilder.Res(), 2f, E_PEOPLE_TYPE.E_WORKER));
+                Driver.Get<UnityEngine.Events.UnityEvent>(gate.GetComponent<InteractionController>(), "MouseLeftDownInteraction").AddListener(gate.HandleInteraction);
+            });
+            StartPlaying();
+            Click(gate);
+            Assert.Equal("6", level.Counters[1].text);
+            Click(gate, 1);
+            Assert.Equal("10", level.Counters[1].text);
+            Assert.DoesNotContain(Object.FindObjectsOfType<CWorker>(), w => w.GetTarget() != null);
+            NoErrors();
+        }
+    
+        [Fact]
+        public void AWorseReplayKeepsTheBestMedalAndAResultShowsAtLeastOneMedal()
+        {
+            Play(2, b =>
+            {
+                ProfileManager.CurrentProfileDifficulty = DIFFICULTY_NAMES.NORMAL;
+                if (!CLevelsConfig.Instance)
+                    Driver.Add<CLevelsConfig>(LevelBuilder.Go("LevelsConfig", null), ("LevelsGoldTime", new System.Collections.Generic.List<float> { 0, 0, 20 })).gameObject.SetActive(true);
+            });
+            StartPlaying();
+            Click(Level.Farm);
+            Assert.True(Driver.RunUntil(() => Level.Result.gameObject.activeSelf, 15f));
+            Assert.Equal(3, ProfileProperty.GetLevelMedal(2));
+
+            Driver.Click(Level.Result.transform.Find("Restart").gameObject);
+            Assert.True(Driver.RunUntil(() => Level.Result != null && Level.StartPanel.gameObject.activeSelf, 10f));
+            Driver.Frames(2);
+            StartPlaying();
+            Click(Level.Forest);
+            Driver.Run(165f);
+            Assert.Equal(0, Level.Timing.medal);
+            Click(Level.Farm);
+            Assert.True(Driver.RunUntil(() => Level.Result.gameObject.activeSelf, 15f));
+            var shown = Level.Result.transform.Find("medals");
+            Assert.Equal(new[] { 1f, 0f, 0f }, new[] { 3, 4, 5 }.Select(i => shown.GetChild(i).GetComponent<Image>().color.a));
+            Assert.Equal(3, ProfileProperty.GetLevelMedal(2));
             NoErrors();
         }
     }
