@@ -49,7 +49,7 @@ namespace Game.Tests
             Assert.Equal(1f, Time.timeScale);
             NoErrors();
         }
-    
+
         [Fact]
         public void AClickedBuildingIsPaidAndAWorkerWalksAroundTheBlockerWorksAndCarriesTheIncomeHome()
         {
@@ -97,7 +97,7 @@ namespace Game.Tests
             Assert.Equal(-25f, level.Bubble.bubble.transform.position.z);
             NoErrors();
         }
-    
+
         [Fact]
         public void HoveringABuildingShowsItsTitlePriceInRedWhenShortWorkersAndIncome()
         {
@@ -157,7 +157,7 @@ namespace Game.Tests
             Assert.Empty(Floating());
             NoErrors();
         }
-    
+
         [Fact]
         public void MeetingEveryObjectiveWinsTheLevelPlaysTheEndDialogAndTheFinaleAndShowsTheResult()
         {
@@ -205,7 +205,7 @@ namespace Game.Tests
             Assert.True(Driver.RunUntil(() => Driver.ActiveScene == "MapScene", 10f));
             NoErrors();
         }
-    
+
         [Fact]
         public void TheMedalsDrainWithTimeAndTheResultSavesTheMedalForTheDifficulty()
         {
@@ -241,7 +241,7 @@ namespace Game.Tests
             Assert.Equal(0, ProfileProperty.GetLevelMedal(2));
             NoErrors();
         }
-    
+
         [Fact]
         public void TheInGameMenuPausesAndRestartsAndTheResultContinuesToTheNextCartoon()
         {
@@ -275,7 +275,7 @@ namespace Game.Tests
             Assert.Equal("MapScene", ProfileManager.GetString("AfterCartooneScene"));
             NoErrors();
         }
-    
+
         [Fact]
         public void TheWeatherCyclesFromTheFirstClickAndTheIndicatorShowsItAndTheTimeLeft()
         {
@@ -333,7 +333,7 @@ namespace Game.Tests
             Assert.False(mill.IsWorkInProgress);
             NoErrors();
         }
-    
+
         [Fact]
         public void ABuildingBehindABlockerRefusesTheClickShowsTheStepsToTheBlockerAndFlashesIt()
         {
@@ -405,7 +405,7 @@ namespace Game.Tests
             Assert.DoesNotContain(Object.FindObjectsOfType<CWorker>(), w => w.GetTarget() != null);
             NoErrors();
         }
-    
+
         [Fact]
         public void AWorseReplayKeepsTheBestMedalAndAResultShowsAtLeastOneMedal()
         {
