@@ -476,7 +476,7 @@ namespace Game.Tests
         static SpriteRenderer StatusIcon(InteractableObject o, E_PEOPLE_TYPE type)
         {
             var icon = Go("icon_" + type, o.transform);
-            var bar = Renderer("timebar", icon.GetComponent<Transform>());
+            var bar = Renderer("timebar", icon.transform);
             bar.size = new Vector2(2, 0.2f);
             bar.gameObject.AddComponent<CTimeBar>();
             Driver.Add<IconController>(icon, ("type", type), ("FirstGreenSprite", Icon("green")), ("FirstRedSprite", Icon("red")),
