@@ -145,14 +145,14 @@ namespace Host
             return panel;
         }
 
-        static Transform Node(string name, Transform parent)
+        public static Transform Node(string name, Transform parent)
         {
             var go = Driver.Object(name, parent, true);
             go.SetActive(true);
             return go.transform;
         }
 
-        static Button Btn(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
+        public static Button Btn(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
         {
             var button = Ui<Button>(name, parent);
             button.onClick.AddListener(onClick);

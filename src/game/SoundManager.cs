@@ -27,9 +27,10 @@ namespace game
             _instance = this;
             DontDestroyOnLoad(gameObject);
             _config = config;
+            // The first source is the one the soundtrack list takes over while the music pauses.
+            _buttons = gameObject.AddComponent<AudioSource>();
             _music = gameObject.AddComponent<AudioSource>();
             _music.loop = true;
-            _buttons = gameObject.AddComponent<AudioSource>();
             _soundVolume = ProfileCommonProperty.GetSoundVolume();
             _musicVolume = ProfileCommonProperty.GetMusicVolume();
             UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => StartSceneMusic();

@@ -221,7 +221,7 @@ namespace Game.Tests
             Find<Slider>("SettingsPanel/Sound").value = 0.8f;
             Find<Slider>("SettingsPanel/Music").value = 0.3f;
             Assert.Equal(0.8f, _menu.Find("SettingsPanel").GetComponent<AudioSource>().volume);
-            Assert.Equal(0.3f, GameObject.Find("SoundManager").GetComponent<AudioSource>().volume);
+            Assert.Equal(0.3f, GameObject.Find("SoundManager").GetComponents<AudioSource>().Single(s => s.loop).volume);
             Click("SettingsPanel/Cursor");
             Assert.Null(Cursor.Texture);
             Click("SettingsPanel/Hints");

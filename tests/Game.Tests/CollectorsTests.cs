@@ -1,0 +1,216 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using StandIn;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using game;
+using static Host.Scenes;
+
+namespace Game.Tests
+{
+    public class CollectorsTests : GameTest
+    {
+        // The collector's scene's objects, as its scene file would hold them (filled when it loads).
+        Transform _root;
+        readonly Dictionary<string, GameObject> _panels = new Dictionary<string, GameObject>();
+        readonly List<Transform> _tracks = new List<Transform>();
+        readonly List<ToggleSpriteSwap> _guides = new List<ToggleSpriteSwap>();
+        GameObject _ceOnly;
+        Text _message;
+
+        void Open(System.Action progress = null)
+        {
+            Boot();
+            Driver.RegisterScene("CollectorsContent", BuildContent);
+            progress?.Invoke();
+            Driver.LoadScene("CollectorsContent");
+            Driver.Frame();
+        }
+
+        void BuildContent()
+        {
+            _panels.Clear();
+            _tracks.Clear();
+            _guides.Clear();
+            var canvas = Driver.Object("Canvas", null, true);
+            _root = canvas.transform;
+            var prefabs = Driver.Object("Prefabs", _root, true).transform;
+            // The message panel finds its text while active, then waits closed.
+            var messages = Driver.Object("MessagePanel", _root, true);
+            var simple = Node("SimpleMessagePanel", messages.transform);
+            _message = Ui<Text>("Text", simple);
+            var message = Driver.Add<MessagePanel>(messages, ("SimpleMessagePanel", simple.gameObject));
+            messages.SetActive(true);
+
+            var wallpapers = Panel("Wallpapers");
+            var wallpaper = Driver.Add<WallpapersPanelCE>(wallpapers, ("CurrentWallpaperImage", Ui<Image>("Image", wallpapers.transform)),
+                ("CurrentWallpaperText", Ui<Text>("Counter", wallpapers.transform)), ("MessagePanel", message));
+            Btn("Next", wallpapers.transform, wallpaper.NextWallpaper);
+            Btn("Previous", wallpapers.transform, wallpaper.PreviousWallpaper);
+            Btn("Save", wallpapers.transform, wallpaper.SaveCurrentWallpaper);
+
+            var music = Panel("Soundtrack");
+            music.AddComponent<ToggleGroup>().allowSwitchOff = true;
+            var row = Node("Track", prefabs);
+            Ui<Text>("Title", row);
+            Ui<Image>("Play", row).gameObject.AddComponent<Toggle>();
+            Ui<Button>("Save", row);
+            var tracks = new[] { ("Theme", 2f), ("Battle", 3f) }.Select(t => Asset<MusicTrackItem>(t.Item1, i =>
+            {
+                i.MusicTrack = AudioClip.Create(t.Item1, (int)(t.Item2 * 44100), 1, 44100, false);
+                i.Filename = t.Item1;
+            })).ToList();
+            Driver.Add<MusicListCe>(music, ("MusicTracks", tracks), ("MusicTrackPrefab", row.gameObject), ("MessagePanel", message));
+
+            var owls = Panel("Owls");
+            Driver.Add<OwlCollectionPanel>(owls, ("Owls", Enumerable.Range(1, 2).Select(n => Asset<OwlItem>("Owl" + n, i =>
+            {
+                i.NotCollected = Resources.Load<Texture2D>("Owls/not_collected");
+                i.Owl = Node("OwlPrefab" + n, prefabs).gameObject;
+                var model = Node("Model", i.Owl.transform).gameObject;
+                model.AddComponent<Animator>();
+                model.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { mainTexture = Resources.Load<Texture2D>("Owls/owl" + n) };
+            })).ToList()));
+
+            var characters = Panel("Characters");
+            var gallery = Driver.Add<CharactersPanel>(characters, ("CharacterImage", Ui<Image>("Image", characters.transform)),
+                ("CharacterDescription", Ui<Text>("Description", characters.transform)), ("NavigationCounter", Ui<Text>("Counter", characters.transform)),
+                ("CharactersData", new[] { "smith", "seer" }.Select(n => Asset<CharacterItem>(n, i =>
+                {
+                    i.CharacterImage = Resources.Load<Sprite>("Characters/" + n);
+                    i.NameKey = "char_" + n + "_name";
+                    i.DescriptionKey = "char_" + n + "_text";
+                })).ToList()));
+            Btn("Next", characters.transform, gallery.NextCharacter);
+            Btn("Previous", characters.transform, gallery.PreviousCharacter);
+
+            var guide = Panel("Guide");
+            var display = Node("Display", guide.transform).gameObject;
+            Driver.Add<GuideDisplayPanel>(display, ("WalkthroughImage", Ui<Image>("Screenshot", display.transform)),
+                ("WalkthroughText", Ui<Text>("Text", display.transform)));
+            Ui<Scrollbar>("Scrollbar", display.transform);
+            var group = Ui<ToggleGroup>("Levels", guide.transform);
+            foreach (var item in new[] { Resources.Load<WalkthroughItem>("Walkthroughs/Level1"), Asset<WalkthroughItem>("Level2", i => i.LevelNumber = 2) })
+            {
+                var go = Driver.Object("Level" + item.LevelNumber, group.transform, true);
+                go.AddComponent<Image>();
+                var toggle = go.AddComponent<ToggleSpriteSwap>();
+                toggle.group = group;
+                toggle.StateOnSprite = Resources.Load<Sprite>("Guide/selected");
+                Ui<Text>("Label", go.transform);
+                Driver.Add<GuideButton>(go, ("WalkthroughData", item));
+                go.SetActive(true);
+                _guides.Add(toggle);
+            }
+            OldGuide(Node("OldGuide", guide.transform));
+
+            var ce = Driver.Add<PanelCeController>(canvas, ("InitialActivePanel", wallpapers));
+            var menu = Node("Menu", _root);
+            foreach (var panel in _panels)
+                Btn(panel.Key, menu, () => ce.ActiveOnscreenPanel = panel.Value);
+            Btn("MainMenu", menu, ce.ToMainMenu);
+            _ceOnly = Driver.Object("Extras", _root, true);
+            _ceOnly.AddComponent<DisableIfNotCE>();
+            _ceOnly.SetActive(true);
+            canvas.SetActive(true);
+            message.HideSimpleMessagePanel();
+        }
+
+        /// <summary>The older guide: a page of level names, a pointer, up and down buttons, a screenshot and the texts.</summary>
+        static void OldGuide(Transform guide)
+        {
+            Ui<Text>("CurentLevel", guide);
+            Ui<Image>("ScreenImage", guide);
+            var levels = Node("Levels", guide);
+            for (int i = 0; i < 5; i++)
+                Ui<Text>("Name" + i, levels).rectTransform.anchoredPosition = new Vector2(0, -20 * i);
+            Ui<Image>("Pointer", levels);
+            Ui<Button>("ButtonUP", levels);
+            Ui<Button>("ButtonDown", levels);
+            var strings = Ui<ScrollRect>("Strings", guide);
+            strings.verticalScrollbar = Ui<Scrollbar>("Scrollbar", strings.transform);
+            Ui<Text>("task_body", strings.transform);
+            Ui<Text>("strategy_body", strings.transform);
+            guide.gameObject.SetActive(false);
+            Driver.Add<GuidePanelController>(guide.gameObject, ("Strings", strings.transform));
+            guide.gameObject.SetActive(true);
+        }
+
+        GameObject Panel(string name) => _panels[name] = Driver.Object(name, _root, true);
+
+        static T Asset<T>(string name, System.Action<T> fill) where T : ScriptableObject
+        {
+            var asset = ScriptableObject.CreateInstance<T>();
+            asset.name = name;
+            fill(asset);
+            return asset;
+        }
+
+        void Click(string path) => Driver.Click(_root.Find(path).gameObject);
+        string Text(string path) => _root.Find(path).GetComponent<Text>().text;
+
+        [Fact]
+        public void WallpapersStepWithACounterAndSaveBothSizesToThePicturesFolderOnce()
+        {
+            Open();
+            Assert.Equal("1/2", Text("Wallpapers/Counter"));
+            var first = _root.Find("Wallpapers/Image").GetComponent<Image>().sprite;
+            Click("Wallpapers/Next");
+            Assert.Equal("2/2", Text("Wallpapers/Counter"));
+            Click("Wallpapers/Next");
+            Assert.Equal("2/2", Text("Wallpapers/Counter"));
+            Click("Wallpapers/Previous");
+            Click("Wallpapers/Previous");
+            Assert.Equal("1/2", Text("Wallpapers/Counter"));
+            Assert.Same(first, _root.Find("Wallpapers/Image").GetComponent<Image>().sprite);
+
+            Click("Wallpapers/Save");
+            var folder = GameController.ImagesSavePath;
+            Assert.StartsWith(Home, folder);
+            var saved = Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f).ToArray();
+            Assert.Equal(2, saved.Length);
+            var name = saved[0].Substring(Application.productName.Length + 1).Replace(" 16x9.png", "");
+            Assert.Equal(new[] { $"{Application.productName} {name} 16x9.png", $"{Application.productName} {name} 4x3.png" }, saved);
+            var source = Path.Combine(Application.streamingAssetsPath, "Wallpapers/1920X1080", name + ".png");
+            Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(Path.Combine(folder, saved[0])));
+            Assert.Equal("The files are saved to " + folder, _message.text);
+            Assert.True(_message.gameObject.activeInHierarchy);
+
+            File.WriteAllText(Path.Combine(folder, saved[1]), "mine");
+            Click("Wallpapers/Save");
+            Assert.Equal("mine", File.ReadAllText(Path.Combine(folder, saved[1])));
+        }
+
+        [Fact]
+        public void TheSoundtrackPlaysOneTrackAtATimeInPlaceOfTheMusicFollowsOnSavesAndGivesTheMusicBack()
+        {
+            Open();
+            var music = Driver.Get<AudioSource>(Object.FindObjectOfType<SoundManager>(), "_music");
+            Assert.True(music.isPlaying);
+            Click("Menu/Soundtrack");
+            var rows = Enumerable.Range(0, 2).Select(i => _root.Find("Soundtrack").GetChild(i)).ToArray();
+            Assert.Equal(new[] { "Theme", "Battle" }, rows.Select(r => r.Find("Title").GetComponent<Text>().text));
+            Driver.Click(rows[0].Find("Play"));
+            var player = Driver.Get<AudioSource>(_root.Find("Soundtrack").GetComponent<MusicListCe>(), "_audioSource");
+            Assert.True(music.isPaused);
+            Assert.Equal("Theme", player.clip.name);
+            Assert.True(player.isPlaying);
+            Driver.Run(2f);
+            Assert.Equal("Battle", player.clip.name);
+            Assert.True(player.isPlaying);
+            Assert.Equal(new[] { false, true }, rows.Select(r => r.Find("Play").GetComponent<Toggle>().isOn));
+
+            Driver.Click(rows[0].Find("Save"));
+            var saved = Path.Combine(GameController.AudioSavePath, Application.productName + " Theme.mp3");
+            Assert.Equal(File.ReadAllBytes(Path.Combine(Application.streamingAssetsPath, "Music/Theme.mp3")), File.ReadAllBytes(saved));
+            Assert.Equal("The file is saved to " + GameController.AudioSavePath, _message.text);
+
+            Click("Menu/Owls");
+            Assert.False(player.isPlaying);
+            Assert.True(music.isPlaying);
+            Assert.Equal("MainMenu", music.clip.name);
+        }
+    }
+}
