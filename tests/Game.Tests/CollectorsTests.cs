@@ -212,5 +212,178 @@ namespace Game.Tests
             Assert.True(music.isPlaying);
             Assert.Equal("MainMenu", music.clip.name);
         }
+
+        [Fact]
+        public void OwlsWhosePieceWasFoundAreAliveAndTheOthersShowTheNotCollectedTexture()
+        {
+            Open(() => ProfileProperty.SetOwlLevel(2, 1));
+            Click("Menu/Owls");
+            var owls = _root.Find("Owls");
+            Assert.Equal(2, owls.childCount);
+            Renderer Model(int i) => owls.GetChild(i).GetComponentInChildren<MeshRenderer>();
+            Assert.False(owls.GetChild(0).GetComponentInChildren<Animator>().enabled);
+            Assert.Equal("not_collected", Model(0).sharedMaterial.mainTexture.name);
+            Assert.True(owls.GetChild(1).GetComponentInChildren<Animator>().enabled);
+            Assert.Equal("owl2", Model(1).sharedMaterial.mainTexture.name);
+        }
+
+        [Fact]
+        public void CharactersStepWithTheirPictureNameDescriptionAndCounter()
+        {
+            Open();
+            Click("Menu/Characters");
+            Assert.Equal("Brynja - The village smith.", Text("Characters/Description"));
+            Assert.Equal("1/2", Text("Characters/Counter"));
+            Click("Characters/Previous");
+            Assert.Equal("1/2", Text("Characters/Counter"));
+            Click("Characters/Next");
+            Click("Characters/Next");
+            Assert.Equal("Olvir - He reads the runes.", Text("Characters/Description"));
+            Assert.Equal("2/2", Text("Characters/Counter"));
+            Assert.Equal("seer", _root.Find("Characters/Image").GetComponent<Image>().sprite.name);
+        }
+
+        [Fact]
+        public void TheGuideOpensLevelsWithAMedalAndShowsTheirWalkthroughAndTheOlderGuidePagesThroughTheLevels()
+        {
+            Open(() => ProfileProperty.SetLevelMedal(1, 2));
+            Click("Menu/Guide");
+            Driver.Frame();
+            Assert.Equal("Level 1", _guides[0].GetComponentInChildren<Text>().text);
+            Assert.True(_guides[0].isOn);
+            Assert.False(_guides[1].interactable);
+            Assert.Equal("selected", _guides[0].image.sprite.name);
+            var display = _root.Find("Guide/Display");
+            Assert.Equal("Level1_screen", display.Find("Screenshot").GetComponent<Image>().sprite.name);
+            Assert.Equal(new[] { "Level 1", "", "Goals:", " - Gather 10 food", " - Build the hall", "",
+                "1) Send a worker to the farm.", "2) Build the hall with the wood.", "" }, Text("Guide/Display/Text").Split('\n'));
+            Driver.Click(_guides[1]);
+            Assert.False(_guides[1].isOn);
+
+            var old = _root.Find("Guide/OldGuide").GetComponent<GuidePanelController>();
+            Assert.Equal("Level 1", Text("Guide/OldGuide/CurentLevel"));
+            Assert.Equal("Feed the village.", Text("Guide/OldGuide/Strings/task_body"));
+            old.moveGroup(1);
+            old.SetActivIndexByCurentGroup(1);
+            Assert.Equal("Level 7", Text("Guide/OldGuide/CurentLevel"));
+            Assert.Equal("Keep two workers on the wood.", Text("Guide/OldGuide/Strings/strategy_body"));
+            Assert.Equal("7_VH3_Sign", _root.Find("Guide/OldGuide/ScreenImage").GetComponent<Image>().sprite.name);
+            for (int i = 0; i < 12; i++) old.moveGroup(1);
+            Assert.Equal("Level B15", Text("Guide/OldGuide/Levels/Name4"));
+            Assert.False(_root.Find("Guide/OldGuide/Levels/ButtonDown").GetComponent<Button>().interactable);
+        }
+
+        [Fact]
+        public void OnePanelShowsAtATimeAndTheButtonGoesBackToTheMainMenu()
+        {
+            Open();
+            Assert.True(_panels["Wallpapers"].activeSelf);
+            Assert.True(_ceOnly.activeSelf);
+            Click("Menu/Characters");
+            Assert.Equal(new[] { "Characters" }, _panels.Where(p => p.Value.activeSelf).Select(p => p.Key));
+            Click("Menu/MainMenu");
+            Assert.True(Driver.RunUntil(() => Driver.ActiveScene == "MainMenuScene", 10f));
+        }
+
+        [Fact]
+        public void ABuildWithoutTheCollectionFlagSwitchesCollectorOnlyObjectsOff()
+        {
+            var config = Path.Combine(CopyAssets(), "Resources/GameControllerConfig.json");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("\"COLLECTION\"", "\"CHEATS\""));
+            Open();
+            Assert.False(_ceOnly.activeSelf);
+        }
+
+        [Fact]
+        public void InALevelTheMenuShowsItsWalkthroughAndTheOlderGuidePagesItsTipsWhilePausingTime()
+        {
+            Boot();
+            GameObject menu = null, guide = null;
+            Driver.RegisterScene("Level_1", () =>
+            {
+                menu = Driver.Object("InGameMenu", null, true);
+                menu.AddComponent<InGameMenu>();
+                var walkthrough = Node("Walkthrough", menu.transform);
+                walkthrough.gameObject.AddComponent<InGameMenuWalkthrough>();
+                var display = Driver.Object("Display", walkthrough, true);
+                Driver.Add<GuideDisplayPanel>(display, ("WalkthroughImage", Ui<Image>("Screenshot", display.transform)),
+                    ("WalkthroughText", Ui<Text>("Text", display.transform)));
+                Ui<Scrollbar>("Scrollbar", display.transform);
+                display.SetActive(true);
+                guide = Driver.Object("Guide", null, true);
+                Driver.Add<GuideController>(guide, ("IndexText", Ui<Text>("Index", guide.transform)), ("CurentText", Ui<Text>("Text", guide.transform)),
+                    ("Loups", Enumerable.Range(0, 3).Select(i => Ui<Image>("Loup" + i, guide.transform)).ToList()), ("InactivColor", Color.black));
+            });
+            SceneManager.Instance.MoveToScene("Level_1");
+            Assert.True(Driver.RunUntil(() => Driver.ActiveScene == "Level_1", 10f));
+            menu.SetActive(true);
+            Driver.Frame();
+            Assert.Equal(0f, Time.timeScale);
+            Assert.StartsWith("Level 1\n", menu.transform.Find("Walkthrough/Display/Text").GetComponent<Text>().text);
+            Assert.Equal("Level1_screen", menu.transform.Find("Walkthrough/Display/Screenshot").GetComponent<Image>().sprite.name);
+            menu.SetActive(false);
+
+            var tips = guide.GetComponent<GuideController>();
+            tips.OnOff();
+            Driver.Frame();
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Equal("1/2", guide.transform.Find("Index").GetComponent<Text>().text);
+            Assert.Equal("Click a building to send a worker.", guide.transform.Find("Text").GetComponent<Text>().text);
+            Assert.False(guide.transform.Find("Loup2").gameObject.activeSelf);
+            tips.GoNext();
+            tips.GoNext();
+            Assert.Equal("2/2", guide.transform.Find("Index").GetComponent<Text>().text);
+            Assert.Equal(Color.white, guide.transform.Find("Loup1").GetComponent<Image>().color);
+            Assert.Equal(Color.black, guide.transform.Find("Loup0").GetComponent<Image>().color);
+            tips.OnOff();
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void TheLastTrackIsFollowedByTheFirstATrackTurnedOffStaysOffAndNothingFollowsWithoutFocus()
+        {
+            Open();
+            Click("Menu/Soundtrack");
+            var list = _root.Find("Soundtrack").GetComponent<MusicListCe>();
+            Toggle Play(int i) => _root.Find("Soundtrack").GetChild(i).Find("Play").GetComponent<Toggle>();
+            var player = Driver.Get<AudioSource>(list, "_audioSource");
+            Driver.Click(Play(1));
+            Driver.Run(3f);
+            Assert.True(Play(0).isOn);
+            Assert.Equal("Theme", player.clip.name);
+            Driver.Click(Play(0));
+            Driver.Run(3f);
+            Assert.False(player.isPlaying || Play(0).isOn || Play(1).isOn);
+
+            Driver.Click(Play(0));
+            Driver.Send(list, "OnApplicationFocus", false);
+            Driver.Run(3f);
+            Assert.False(Play(1).isOn);
+            Driver.Send(list, "OnApplicationFocus", true);
+            Driver.Frame();
+            Assert.True(Play(1).isOn);
+            Assert.Equal("Battle", player.clip.name);
+        }
+
+        [Fact]
+        public void AWallpaperWithoutItsWideFileSavesTheOtherAndStillTellsTheFolder()
+        {
+            Directory.Delete(Path.Combine(CopyAssets(), "StreamingAssets/Wallpapers/1920X1080"), true);
+            Open();
+            Click("Wallpapers/Save");
+            Assert.EndsWith(" 4x3.png", Assert.Single(Directory.GetFiles(GameController.ImagesSavePath)));
+            Assert.Equal("The files are saved to " + GameController.ImagesSavePath, _message.text);
+        }
+
+        [Fact]
+        public void WithoutAMedalOnTheFirstLevelTheGuideChoosesNothing()
+        {
+            Open();
+            Click("Menu/Guide");
+            Driver.Frame();
+            Assert.False(_guides[0].interactable || _guides[0].isOn);
+            Assert.Equal(Color.clear, _root.Find("Guide/Display/Screenshot").GetComponent<Image>().color);
+            Assert.Equal("", Text("Guide/Display/Text"));
+        }
     }
 }
