@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using game;
 using static Host.Scenes;
+using static Game.Tests.CollectorsTests;
 
 namespace Game.Tests
 {
@@ -15,7 +16,6 @@ namespace Game.Tests
         // The collector's scene's objects, as its scene file would hold them (filled when it loads).
         Transform _root;
         readonly Dictionary<string, GameObject> _panels = new Dictionary<string, GameObject>();
-        readonly List<Transform> _tracks = new List<Transform>();
         readonly List<ToggleSpriteSwap> _guides = new List<ToggleSpriteSwap>();
         GameObject _ceOnly;
         Text _message;
@@ -32,7 +32,6 @@ namespace Game.Tests
         void BuildContent()
         {
             _panels.Clear();
-            _tracks.Clear();
             _guides.Clear();
             var canvas = Driver.Object("Canvas", null, true);
             _root = canvas.transform;
@@ -87,10 +86,7 @@ namespace Game.Tests
             Btn("Previous", characters.transform, gallery.PreviousCharacter);
 
             var guide = Panel("Guide");
-            var display = Node("Display", guide.transform).gameObject;
-            Driver.Add<GuideDisplayPanel>(display, ("WalkthroughImage", Ui<Image>("Screenshot", display.transform)),
-                ("WalkthroughText", Ui<Text>("Text", display.transform)));
-            Ui<Scrollbar>("Scrollbar", display.transform);
+            Display(guide.transform);
             var group = Ui<ToggleGroup>("Levels", guide.transform);
             foreach (var item in new[] { Resources.Load<WalkthroughItem>("Walkthroughs/Level1"), Asset<WalkthroughItem>("Level2", i => i.LevelNumber = 2) })
             {
@@ -118,8 +114,18 @@ namespace Game.Tests
             message.HideSimpleMessagePanel();
         }
 
+        /// <summary>The panel that shows a walkthrough: screenshot, text and its scroll bar.</summary>
+        internal static void Display(Transform parent)
+        {
+            var display = Driver.Object("Display", parent, true);
+            Driver.Add<GuideDisplayPanel>(display, ("WalkthroughImage", Ui<Image>("Screenshot", display.transform)),
+                ("WalkthroughText", Ui<Text>("Text", display.transform)));
+            Ui<Scrollbar>("Scrollbar", display.transform);
+            display.SetActive(true);
+        }
+
         /// <summary>The older guide: a page of level names, a pointer, up and down buttons, a screenshot and the texts.</summary>
-        static void OldGuide(Transform guide)
+        internal static void OldGuide(Transform guide)
         {
             Ui<Text>("CurentLevel", guide);
             Ui<Image>("ScreenImage", guide);
@@ -295,51 +301,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void InALevelTheMenuShowsItsWalkthroughAndTheOlderGuidePagesItsTipsWhilePausingTime()
-        {
-            Boot();
-            GameObject menu = null, guide = null;
-            Driver.RegisterScene("Level_1", () =>
-            {
-                menu = Driver.Object("InGameMenu", null, true);
-                menu.AddComponent<InGameMenu>();
-                var walkthrough = Node("Walkthrough", menu.transform);
-                walkthrough.gameObject.AddComponent<InGameMenuWalkthrough>();
-                var display = Driver.Object("Display", walkthrough, true);
-                Driver.Add<GuideDisplayPanel>(display, ("WalkthroughImage", Ui<Image>("Screenshot", display.transform)),
-                    ("WalkthroughText", Ui<Text>("Text", display.transform)));
-                Ui<Scrollbar>("Scrollbar", display.transform);
-                display.SetActive(true);
-                guide = Driver.Object("Guide", null, true);
-                Driver.Add<GuideController>(guide, ("IndexText", Ui<Text>("Index", guide.transform)), ("CurentText", Ui<Text>("Text", guide.transform)),
-                    ("Loups", Enumerable.Range(0, 3).Select(i => Ui<Image>("Loup" + i, guide.transform)).ToList()), ("InactivColor", Color.black));
-            });
-            SceneManager.Instance.MoveToScene("Level_1");
-            Assert.True(Driver.RunUntil(() => Driver.ActiveScene == "Level_1", 10f));
-            menu.SetActive(true);
-            Driver.Frame();
-            Assert.Equal(0f, Time.timeScale);
-            Assert.StartsWith("Level 1\n", menu.transform.Find("Walkthrough/Display/Text").GetComponent<Text>().text);
-            Assert.Equal("Level1_screen", menu.transform.Find("Walkthrough/Display/Screenshot").GetComponent<Image>().sprite.name);
-            menu.SetActive(false);
-
-            var tips = guide.GetComponent<GuideController>();
-            tips.OnOff();
-            Driver.Frame();
-            Assert.Equal(0f, Time.timeScale);
-            Assert.Equal("1/2", guide.transform.Find("Index").GetComponent<Text>().text);
-            Assert.Equal("Click a building to send a worker.", guide.transform.Find("Text").GetComponent<Text>().text);
-            Assert.False(guide.transform.Find("Loup2").gameObject.activeSelf);
-            tips.GoNext();
-            tips.GoNext();
-            Assert.Equal("2/2", guide.transform.Find("Index").GetComponent<Text>().text);
-            Assert.Equal(Color.white, guide.transform.Find("Loup1").GetComponent<Image>().color);
-            Assert.Equal(Color.black, guide.transform.Find("Loup0").GetComponent<Image>().color);
-            tips.OnOff();
-            Assert.Equal(1f, Time.timeScale);
-        }
-
-        [Fact]
         public void TheLastTrackIsFollowedByTheFirstATrackTurnedOffStaysOffAndNothingFollowsWithoutFocus()
         {
             Open();
@@ -384,6 +345,68 @@ namespace Game.Tests
             Assert.False(_guides[0].interactable || _guides[0].isOn);
             Assert.Equal(Color.clear, _root.Find("Guide/Display/Screenshot").GetComponent<Image>().color);
             Assert.Equal("", Text("Guide/Display/Text"));
+        }
+    }
+
+    public class CollectorsLevelTests : LevelTest
+    {
+        GameObject _guide, _oldGuide;
+
+        /// <summary>Level 1 with a walkthrough in its in-game menu, the tips and the older guide, both closed.</summary>
+        LevelBuilder PlayWithGuides() => Play(1, b =>
+        {
+            var walkthrough = Node("Walkthrough", b.InGameMenu.transform);
+            walkthrough.gameObject.AddComponent<InGameMenuWalkthrough>();
+            Display(walkthrough);
+            _guide = Driver.Object("Guide", b.Controller.transform, true);
+            Driver.Add<GuideController>(_guide, ("IndexText", Ui<Text>("Index", _guide.transform)), ("CurentText", Ui<Text>("Text", _guide.transform)),
+                ("Loups", Enumerable.Range(0, 3).Select(i => Ui<Image>("Loup" + i, _guide.transform)).ToList()), ("InactivColor", Color.black));
+            var tips = _guide.GetComponent<GuideController>();
+            Btn("guide_button", b.Controller.transform, tips.OnOff);
+            _oldGuide = Node("OldGuide", b.Controller.transform).gameObject;
+            OldGuide(_oldGuide.transform);
+            _oldGuide.SetActive(false);
+        });
+
+        string Text(GameObject root, string path) => root.transform.Find(path).GetComponent<Text>().text;
+
+        [Fact]
+        public void TheInGameMenuShowsTheLevelsWalkthroughAndTheTipsPageWhilePausingTime()
+        {
+            var level = PlayWithGuides();
+            StartPlaying();
+            Driver.Click(level.Controller.transform.Find("menu_button"));
+            Assert.Equal(0f, Time.timeScale);
+            var menu = level.InGameMenu.gameObject;
+            Assert.StartsWith("Level 1\n", Text(menu, "Walkthrough/Display/Text"));
+            Assert.Equal("Level1_screen", menu.transform.Find("Walkthrough/Display/Screenshot").GetComponent<Image>().sprite.name);
+            Driver.PressKey(KeyCode.Escape);
+
+            Driver.Click(level.Controller.transform.Find("guide_button"));
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Equal("1/2", Text(_guide, "Index"));
+            Assert.Equal("Click a building to send a worker.", Text(_guide, "Text"));
+            Assert.False(_guide.transform.Find("Loup2").gameObject.activeSelf);
+            var tips = _guide.GetComponent<GuideController>();
+            tips.GoNext();
+            tips.GoNext();
+            Assert.Equal("2/2", Text(_guide, "Index"));
+            Assert.Equal(Color.white, _guide.transform.Find("Loup1").GetComponent<Image>().color);
+            Assert.Equal(Color.black, _guide.transform.Find("Loup0").GetComponent<Image>().color);
+            Driver.Click(level.Controller.transform.Find("guide_button"));
+            Assert.Equal(1f, Time.timeScale);
+            NoErrors();
+        }
+
+        [Fact]
+        public void InALevelTheOlderGuideShowsThatLevelsPageWithoutTheList()
+        {
+            PlayWithGuides();
+            _oldGuide.SetActive(true);
+            Driver.Frame();
+            Assert.False(_oldGuide.transform.Find("Levels").gameObject.activeSelf);
+            Assert.Equal("Level 1", Text(_oldGuide, "CurentLevel"));
+            Assert.Equal("Feed the village.", Text(_oldGuide, "Strings/task_body"));
         }
     }
 }
