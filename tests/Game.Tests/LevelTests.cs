@@ -247,7 +247,7 @@ namespace Game.Tests
         {
             var level = Play(2, b => b.Config.next_cartoon = "Cartoon_1");
             StartPlaying();
-            var music = Object.FindObjectOfType<SoundManager>().GetComponent<AudioSource>();
+            var music = Object.FindObjectOfType<SoundManager>().GetComponents<AudioSource>().Single(s => s.loop);
             Assert.Equal("Level2", music.clip.name);
             Driver.Click(level.Controller.transform.Find("menu_button").gameObject);
             Assert.True(level.InGameMenu.gameObject.activeSelf);
