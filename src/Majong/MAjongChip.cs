@@ -128,12 +128,12 @@ namespace Majong
             {
                 SelectionImage.color = disableColor;
 
+                if (selectedCoroutine != null)
+                {
+                    StopCoroutine(selectedCoroutine);
+                }
                 if (b)
                 {
-                    if (selectedCoroutine != null)
-                    {
-                        StopCoroutine(selectedCoroutine);
-                    }
                     selectedCoroutine = StartCoroutine(
                         game.CommonIncludes.UniversalTimeLerp(0, 1, 0.25f, (float a) => { SelectionImage.color = new Color(enableColor.r, enableColor.g, enableColor.b, a); })
                     );
@@ -143,9 +143,7 @@ namespace Majong
 
         public void SetCompleted()
         {
-            // Throws if no tile ever registered a notification, so every tile needs at least one
-            // neighbour.
-            notifications(this);
+            notifications?.Invoke(this);
             StartCoroutine(CompleteAnim());
             GetComponent<Collider2D>().enabled = false;
             isCompleted = true;

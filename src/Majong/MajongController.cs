@@ -202,12 +202,16 @@ namespace Majong
             {
                 activeChips[0].SetCompleted();
 
-                var chip = new List<MajongChip>(Layers[0].transform.GetComponentsInChildren<MajongChip>()).Find(c => !c.gameObject.activeSelf && !c.IsCompleted);
-                chip.ChangeTypeS(activeChips[0].GetTypeS());
+                var chip = new List<MajongChip>(Layers[0].transform.GetComponentsInChildren<MajongChip>(true)).Find(c => !c.gameObject.activeSelf && !c.IsCompleted);
+                chip.ChipImage.sprite = activeChips[0].GetTypeS();
+                chip.Controller = this;
                 chip.gameObject.SetActive(true);
 
+                layersSize[activeChips[0].Layer]--;
+                layersSize[chip.Layer]++;
                 allChips.Remove(activeChips[0]);
                 allChips.Add(chip);
+                notCompletedChips.Remove(activeChips[0]);
 
                 activeChips.Clear();
                 disabledChips.Clear();
@@ -267,9 +271,8 @@ namespace Majong
 
             disabledChips.AddRange(activeChips);
 
-            // With an odd number left, the last tile has no partner and Random.Range(1, 1) gives
-            // index 1, which is out of range.
-            while (disabledChips.Count > 0)
+            // With an odd number left, the last tile has no partner and keeps its type.
+            while (disabledChips.Count > 1)
             {
                 int chip1 = 0;
                 int chip2 = UnityEngine.Random.Range(1, disabledChips.Count);
