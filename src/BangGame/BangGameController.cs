@@ -1,4 +1,5 @@
 using MiniGame;
+using game;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
