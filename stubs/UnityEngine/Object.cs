@@ -13,7 +13,12 @@ namespace UnityEngine
         internal bool _destroyed;
         string _name = "";
 
-        public string name { get => _name; set => _name = value ?? ""; }
+        // A component's name is its game object's name.
+        public string name
+        {
+            get => this is Component c && c._gameObject != null ? c._gameObject._name : _name;
+            set { if (this is Component c && c._gameObject != null) c._gameObject._name = value ?? ""; else _name = value ?? ""; }
+        }
         public HideFlags hideFlags { get; set; }
         public int GetInstanceID() => _id;
         public override string ToString() => name + " (" + GetType().Name + ")";
