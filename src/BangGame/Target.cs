@@ -34,8 +34,6 @@ namespace BangGame
             yield return new WaitForSeconds(startPause);
             collider.enabled = true;
             yield return Move(startPosition + Vector3.Scale(Delta, transform.localScale), Speed);
-            // Move has already divided Speed by the travel distance, so this wait uses the changed
-            // value. For example, Speed 1 over distance 2 gives 0.5, so the wait is 4 s.
             yield return new WaitForSeconds(2 / Speed);
             collider.enabled = false;
             GetComponentInChildren<Animator>().SetTrigger("bang");
@@ -74,11 +72,9 @@ namespace BangGame
         protected virtual IEnumerator Move(Vector3 to, float speed)
         {
             Vector3 start = transform.position;
-            // This permanently changes the Speed field, and each call divides it again. On the
-            // first call the trip lasts distance / Speed seconds; for example, distance 2 at Speed
-            // 1 takes 2 s.
-            Speed /= (start - to).magnitude;
-            for (float t = 0; t < 1; t += Time.deltaTime * Speed)
+            // The trip lasts distance / speed seconds; for example, distance 2 at speed 1 takes 2 s.
+            speed /= (start - to).magnitude;
+            for (float t = 0; t < 1; t += Time.deltaTime * speed)
             {
                 transform.position = Vector3.Lerp(start, to, t);
                 yield return null;

@@ -167,6 +167,7 @@ namespace NutsGame
             _startPanel.OnStartPanelClose.AddListener(() =>
             {
                 StartGame();
+                _dialogPanel.MainStart(Resources.Load<game.LevelDialog>("Dialogs/" + game.SceneManager.Instance.GetActiveSceneName()));
             });
             _startPanel.gameObject.SetActive(true);
         }
@@ -178,9 +179,8 @@ namespace NutsGame
             while (true)
             {
                 // Checked before advancing time, so the final tick still shows the bar at or near
-                // empty. Lives are compared with exactly 0; a bad catch and a crush in one tick
-                // could skip past it.
-                if (_gameplayTimePassed >= TimeOnLevel || _currentLives == 0)
+                // empty.
+                if (_gameplayTimePassed >= TimeOnLevel || _currentLives <= 0)
                 {
                     FinishGame();
                     break;
