@@ -1,5 +1,4 @@
 using UnityEngine;
-using CELL_TYPES = game.CGameManager.CELL_TYPES;
 
 namespace game
 {
