@@ -332,8 +332,7 @@ namespace game
             foreach (var gen in generators)
                 gen.ChangeGenerateTime(0 - addCount);
 
-            // Uses the same duration index as MORE_RES.
-            yield return new WaitForSeconds(SkillActiveTime[4]);
+            yield return new WaitForSeconds(SkillActiveTime[2]);
 
             foreach (var gen in generators)
                 gen.ChangeGenerateTime(0 + addCount);

@@ -37,7 +37,8 @@ namespace game
             universalObject = config.universalObject;
             stopCount = config.stopCount;
                 
-            gameObject.GetComponentInChildren<Image>().enabled = false;
+            self = gameObject.GetComponentInChildren<Image>();
+            self.enabled = false;
 
             parent = _parent;
 
@@ -53,11 +54,7 @@ namespace game
                     if(button.name == tipObjectName)
                         tipButton = button;
                 }
-                if (!tipButton)
-                {
-                    parent.ArowDeactiv();
-                }
-                else
+                if (tipButton)
                 {
                     tipObject = tipButton.gameObject;
                 }
@@ -111,8 +108,6 @@ namespace game
             isShow = false;
 
             if(stopCount <= 0) parent.ArowDeactiv();
-
-            self = gameObject.GetComponentInChildren<Image>();
 
             if (config.isHide)
             {

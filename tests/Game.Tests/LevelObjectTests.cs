@@ -73,7 +73,7 @@ namespace Game.Tests
         }
 
         /// <summary>A production building: its base phase (three stages) and, beside it, the stock a worker takes home.</summary>
-        static (InteractableObject hall, InteractableObject stock) Mill(LevelBuilder b, E_UPGRADE_TYPE type)
+        internal static (InteractableObject hall, InteractableObject stock) Mill(LevelBuilder b, E_UPGRADE_TYPE type)
         {
             var mill = Go("mill", null);
             b.Roots.Add(mill);
