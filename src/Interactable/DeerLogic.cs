@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Boo.Lang;
+using System.Collections.Generic;
 
 using game;
 
