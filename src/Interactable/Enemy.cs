@@ -104,6 +104,14 @@ namespace Interactable
 
         protected override void Arrived()
         {
+            // Arrived is called from inside the move that has just ended, which would go on to
+            // consume a new road; the next leg starts a frame later, once that move is over.
+            StartCoroutine(NextLeg());
+        }
+
+        private IEnumerator NextLeg()
+        {
+            yield return null;
             _Patrol.MoveNext();
         }
 

@@ -184,9 +184,10 @@ namespace Interactable
             stateController.OnStartObject();
             GetComponent<InteractionController>().OnStartObject();
             // Only the components on this object and on its direct children are started. Deeper
-            // descendants are not.
+            // descendants are not, nor children that these components create (they start their own).
+            int childCount = transform.childCount;
             GetComponents<IObjectComponent>().ToList().ForEach(c => c.OnStartObject());
-            for (int i = 0; i < transform.childCount; i++)
+            for (int i = 0; i < childCount; i++)
             {
                 transform.GetChild(i).GetComponents<IObjectComponent>().ToList().ForEach(c => c.OnStartObject());
             }
