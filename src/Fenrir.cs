@@ -73,10 +73,11 @@ public class Fenrir : MonoBehaviour
 
     public void KillBoss()
     {
-        // Removing listeners first stops ChangePauseState from firing again from the timer.
-        timer.OnTimerComplete.RemoveAllListeners();
-        timer.gameObject.SetActive(false);
+        // A pause in progress ends first (weather unpaused); removing the listeners and hiding the
+        // timer after that leaves no phase running.
         if(isPauseActive)
             ChangePauseState();
+        timer.OnTimerComplete.RemoveAllListeners();
+        timer.gameObject.SetActive(false);
     }
 }
