@@ -110,10 +110,12 @@ namespace Interactable
 
             // With no required workers the work starts at once; otherwise it starts from
             // StartWorking after the last worker arrives.
+            // Time slots need no walking worker: the time worker takes them at once.
             if (self.CurrentState.RequiredWorkers.Count <= 0) Work = StartCoroutine(WorkInProgress());
-            else foreach (var worker in self.CurrentState.RequiredWorkers)
+            else foreach (var worker in self.CurrentState.RequiredWorkers.ToArray())
             {
-                CUnitController.AddWorkerTarget(this, worker.workerType);
+                if (worker.workerType == E_PEOPLE_TYPE.E_TIME) StartWorking(UniversalWorkerTime.instance);
+                else CUnitController.AddWorkerTarget(this, worker.workerType);
             }
         }
 
@@ -249,11 +251,12 @@ namespace Interactable
             IsWorkTarget = false;
             
             var works = self.CurrentState.RequiredWorkers;
-            // Slots are freed in order up to the arrived count, which assumes arrivals fill the
-            // list from the front; the first worker is told it is the first to stop.
-            for (int i = 0; i < ArrivedWorkersCount; i++)
+            // Every filled slot is freed (arrivals fill the first free slot of their type, so not
+            // always from the front); the worker of slot 0 is told it is the first to stop.
+            for (int i = 0; i < works.Count; i++)
             {
                 var worker = works[i];
+                if (worker.Worker == null) continue;
                 worker.Worker.StopWorking(this, i == 0);
                 worker.Worker = null;
                 works[i] = worker;
