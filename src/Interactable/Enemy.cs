@@ -142,11 +142,11 @@ namespace Interactable
                     MoveToPoint(Waypoints[moveIndex]);
                     yield return null;
                 }
-                // When the path loops back to point 1 the walk restarts from that repeat;
-                // otherwise it retraces the path back down to point 1 and goes forward again.
+                // When the path loops back to point 1 the walk goes round again from the point
+                // after it; otherwise it retraces the path back down to point 1 and goes forward again.
                 if(cycleIndex > 0)
                 {
-                    moveIndex = cycleIndex;
+                    moveIndex = 2;
                 }
                 else
                 {

@@ -73,6 +73,14 @@ namespace Game.Tests
             return fly;
         }
 
+        /// <summary>A building whose one short job, when done, calls what the scene wired to it.</summary>
+        static InteractableObject Lever(LevelBuilder b, string name, Vector3 at, UnityEngine.Events.UnityAction pulled)
+        {
+            var lever = b.Building(name, at, LevelBuilder.State("pull", LevelBuilder.Res(), LevelBuilder.Res(), 0.5f, E_PEOPLE_TYPE.E_WORKER));
+            lever.GetComponent<StateController>().States[0].interaction.EndInteraction.AddListener(pulled);
+            return lever;
+        }
+
         static bool At(Component c, int point) => ((Vector2)(c.transform.position - P[point])).magnitude < 0.05f;
 
         static Point Way(int point) => CWaypoints.Instance.GetNearPoint(P[point]);
@@ -135,6 +143,18 @@ namespace Game.Tests
             NoErrors();
         }
 
+        /// <summary>A nest at the first point of its route, whose enemy prefab (a raider with a radar zone) heroes fight.</summary>
+        static InteractableObject Nest(LevelBuilder b, string name, int count, float timer, params int[] route)
+        {
+            var raider = Prefab(b, Enemy<Enemy>(b, name + "_raider", P[route[0]], Fight("raid")));
+            Driver.Set(raider.GetComponent<StateController>(), "CycleIndex", 0);
+            LevelBuilder.Go("radar_zone", raider.transform).AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 100f);
+            var nest = b.Building(name, P[route[0]], Fight("burn"));
+            Route(nest, route);
+            Driver.Add<EnemyBase>(nest.gameObject, ("EnemyPrefrab", raider), ("MaxCount", count), ("Timer", timer));
+            return nest;
+        }
+
         [Fact]
         public void ANestReleasesEnemiesOnItsTimerThatPatrolAndScareWorkersHomeUntilTheNestIsDestroyed()
         {
@@ -144,12 +164,7 @@ namespace Game.Tests
                 Heroes(b);
                 Crew(b, "clicker", E_PEOPLE_TYPE.E_CLICK);
                 field = b.Building("field", P[5], LevelBuilder.State("reap", LevelBuilder.Res(), LevelBuilder.Res(("food", 2)), 20f, E_PEOPLE_TYPE.E_CLICK));
-                var raider = Prefab(b, Enemy<Enemy>(b, "raider", P[6], Fight("raid")));
-                Driver.Set(raider.GetComponent<StateController>(), "CycleIndex", 0);
-                LevelBuilder.Go("radar_zone", raider.transform).AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 100f);
-                nest = b.Building("nest", P[6], Fight("burn"));
-                Route(nest, 6, 5, 4);
-                Driver.Add<EnemyBase>(nest.gameObject, ("EnemyPrefrab", raider), ("MaxCount", 3), ("Timer", 3f));
+                nest = Nest(b, "nest", 3, 3f, 6, 5, 4);
             });
             StartPlaying();
             var raiders = nest.GetComponentsInChildren<Enemy>(true);
@@ -176,9 +191,9 @@ namespace Game.Tests
         }
 
         /// <summary>A T-Rex at P5 on the road P5, P6, P3, scaring workers from P4 to P6.</summary>
-        static InteractableObject TRex(LevelBuilder b, State state)
+        static InteractableObject TRex(LevelBuilder b, params State[] states)
         {
-            var trex = Enemy<EnemyTRex>(b, "trex", P[5], state);
+            var trex = Enemy<EnemyTRex>(b, "trex", P[5], states);
             LevelBuilder.Go("StartRotation", trex.transform).transform.position = P[5] + Vector3.down;
             TimeBar(trex);
             Route(trex, 5, 6, 3);
@@ -570,23 +585,181 @@ namespace Game.Tests
         public void TheDeerWalksFromItsFirstGraphPointToItsSecondWhenCalled()
         {
             DeerLogic deer = null;
+            InteractableObject lever = null;
             var level = Play(1, b =>
             {
                 var animal = b.Building("deer", P[4], Fight("graze"));
                 LevelBuilder.Go("StartRotation", animal.transform).transform.position = P[6] + Vector3.down;
                 Route(animal, 4, 6);
                 deer = Driver.Add<DeerLogic>(animal.gameObject, ("deerAnimator", animal.transform.Find("image").gameObject.AddComponent<Animator>()));
-                b.Farm.GetComponent<StateController>().States[0].interaction.EndInteraction.AddListener(deer.MoveToPoint);
+                lever = Lever(b, "lever", P[2], deer.MoveToPoint);
             });
             StartPlaying();
             var animator = deer.transform.Find("image").GetComponent<Animator>();
 
-            Click(level.Farm);
+            Click(lever);
             Assert.True(Driver.RunUntil(() => animator.GetBool("isMove"), 10f));
             Assert.True(At(deer, 4));
             Assert.True(Driver.RunUntil(() => At(deer, 5), 1f));
             Assert.True(Driver.RunUntil(() => !animator.GetBool("isMove"), 1f));
             Assert.True(At(deer, 6));
+            NoErrors();
+        }
+
+        [Fact]
+        public void APatrollingEnemyHaltsForHeroesSentToItWalksOnWhenTheyAreCalledBackAndOnceKilledComesBackFromItsNest()
+        {
+            InteractableObject nest = null;
+            Play(1, b => { Heroes(b); nest = Nest(b, "nest", 1, 2f, 6, 5, 4); });
+            StartPlaying();
+            var raider = nest.GetComponentInChildren<Enemy>(true);
+            var animator = raider.transform.Find("image").GetComponent<Animator>();
+            Assert.True(Driver.RunUntil(() => raider.gameObject.activeSelf, 2.5f));
+            Driver.Run(0.3f);
+
+            Click(raider);
+            Assert.True(animator.IsTriggerSet("Stop"));
+            var halted = raider.transform.position;
+            Driver.Run(0.5f);
+            Assert.Equal(halted, raider.transform.position);
+            Click(raider, 1);
+            Driver.Run(0.2f);
+            Assert.NotEqual(halted, raider.transform.position);
+
+            Click(raider);
+            Assert.True(Driver.RunUntil(() => !raider.gameObject.activeSelf, 10f));
+            Assert.True(animator.IsTriggerSet("LosingFight"));
+            Assert.NotNull(Object.FindObjectOfType<DeathFx>());
+            Driver.Run(1.5f);
+            Assert.False(raider.gameObject.activeSelf);
+            Assert.True(Driver.RunUntil(() => raider.gameObject.activeSelf, 1f));
+            Assert.True(At(raider, 6));
+            NoErrors();
+        }
+
+        [Fact]
+        public void APatrolOfTwoPointsIsOneTripAndOneThatComesBackToItsSecondPointGoesRoundThatLoop()
+        {
+            InteractableObject trip = null, loop = null;
+            Play(1, b =>
+            {
+                trip = Nest(b, "trip", 1, 1f, 4, 5);
+                loop = Nest(b, "loop", 1, 1f, 2, 1, 3, 5, 1);
+                foreach (var nest in new[] { trip, loop })
+                    Driver.Set(Driver.Get<InteractableObject>(nest.GetComponent<EnemyBase>(), "EnemyPrefrab"), "dangerWeight", 0);
+            });
+            StartPlaying();
+            var tripper = trip.GetComponentInChildren<Enemy>(true);
+            var looper = loop.GetComponentInChildren<Enemy>(true);
+            Assert.True(Driver.RunUntil(() => At(tripper, 5), 2f));
+            foreach (var point in new[] { 3, 5, 4, 1, 2, 3, 5, 4 })
+                Assert.True(Driver.RunUntil(() => At(looper, point), 2f), "at " + point);
+            Assert.True(At(tripper, 5));
+            NoErrors();
+        }
+
+        [Fact]
+        public void ANestWithAStartTimerReleasesSoonerAndHoldsItsEnemiesWhileHeroesAreSentToIt()
+        {
+            InteractableObject nest = null;
+            Play(1, b =>
+            {
+                Heroes(b);
+                nest = Nest(b, "nest", 2, 4f, 6, 5);
+                Driver.Set(nest.GetComponent<EnemyBase>(), "useStartTimer", true);
+                Driver.Set(nest.GetComponent<EnemyBase>(), "StartTimerDiff", 3f);
+                var burn = LevelBuilder.State("burn", LevelBuilder.Res(), LevelBuilder.Res(), 1f, E_PEOPLE_TYPE.E_HERO_SMALL, E_PEOPLE_TYPE.E_HERO_SMALL);
+                Driver.Set(nest.GetComponent<StateController>(), "states", new List<State> { burn });
+            });
+            StartPlaying();
+            var raiders = nest.GetComponentsInChildren<Enemy>(true);
+            int Out() => raiders.Count(r => r.gameObject.activeSelf);
+            Driver.Run(0.8f);
+            Assert.Equal(0, Out());
+            Assert.True(Driver.RunUntil(() => Out() == 1, 0.4f));
+
+            Click(nest);
+            Driver.Run(5f);
+            Assert.Equal(1, Out());
+            Click(nest, 1);
+            Assert.True(Driver.RunUntil(() => Out() == 2, 0.2f));
+            NoErrors();
+        }
+
+        [Fact]
+        public void TheTRexsSecondTriggerWaitsForTheFirstWhichThenSendsItPastItsFirstRoadPointToItsLast()
+        {
+            InteractableObject trex = null, first = null, second = null;
+            Play(1, b =>
+            {
+                trex = TRex(b, Fight("guard"), Fight("leave"));
+                first = Lever(b, "first", P[2], trex.GetComponent<EnemyTRex>().SetFirtstTrigger);
+                second = Lever(b, "second", P[1], trex.GetComponent<EnemyTRex>().SetSecondTrigger);
+            });
+            StartPlaying();
+            var states = trex.GetComponent<StateController>();
+
+            Click(second);
+            Assert.True(Driver.RunUntil(() => second.GetComponent<StateController>().CurrentState == null, 5f));
+            Driver.Run(1f);
+            Assert.True(At(trex, 5));
+            Click(first);
+            Assert.True(Driver.RunUntil(() => At(trex, 6), 10f));
+            Assert.True(Driver.RunUntil(() => At(trex, 3), 2f));
+            Assert.True(Driver.RunUntil(() => states.CurrentState.StateName == "leave", 0.1f));
+            NoErrors();
+        }
+
+        [Fact]
+        public void ARetreatingEnemysReturnTimerWaitsWhileHeroesAreOnTheirWayAndARunawayFliesOnAfterItsLastFight()
+        {
+            RetreatingEnemy wolf = null;
+            Play(1, b =>
+            {
+                Heroes(b);
+                wolf = Flyer<RetreatingEnemy>(b, "wolf", P[1], Fight("first"), Fight("last"));
+                Route(wolf, 1, 2, 3);
+                Driver.Set(wolf, "ReturnTime", 2f);
+                Driver.Set(wolf, "IsRunAway", true);
+            });
+            StartPlaying();
+            var states = wolf.GetComponent<StateController>();
+
+            Click(wolf);
+            Assert.True(Driver.RunUntil(() => Way(2).IsDangerous, 10f));
+            Driver.Run(1.8f);
+            Click(wolf);
+            Assert.True(Driver.RunUntil(() => states.CurrentState == null, 10f));
+            Assert.NotNull(Object.FindObjectOfType<DeathFx>());
+            Assert.True(Driver.RunUntil(() => At(wolf, 3), 3f));
+            Assert.True(wolf.transform.Find("image").gameObject.activeSelf);
+            Assert.False(Way(3).IsDangerous);
+            NoErrors();
+        }
+
+        [Fact]
+        public void AnIslandWithLatencyLeavesOnlyAfterItButComesBackAtOnce()
+        {
+            FlyingIsland island = null;
+            Play(1, b =>
+            {
+                island = Island(b, LevelBuilder.State("launch", LevelBuilder.Res(), LevelBuilder.Res(), 0.5f, E_PEOPLE_TYPE.E_WORKER),
+                    LevelBuilder.State("recall", LevelBuilder.Res(), LevelBuilder.Res(), 0.5f, E_PEOPLE_TYPE.E_WORKER));
+                Driver.Set(island, "useLatency", true);
+            });
+            StartPlaying();
+            var states = island.GetComponent<StateController>();
+
+            Click(island);
+            Assert.True(Driver.RunUntil(() => states.CurrentState.StateName == "recall", 5f));
+            Driver.Run(2.9f);
+            Assert.Equal(P[5], island.transform.position);
+            Assert.True(Driver.RunUntil(() => island.transform.position.y > P[5].y, 0.2f));
+            Driver.Run(2f);
+            Click(island);
+            Assert.True(Driver.RunUntil(() => states.CurrentState.StateName == "launch", 5f));
+            Driver.Run(1f);
+            Assert.Equal(P[5].y + 1.5f, island.transform.position.y, 1);
             NoErrors();
         }
     }
