@@ -105,9 +105,9 @@ namespace Game.Tests
 
         static CWorker InPlay(E_PEOPLE_TYPE type) => Object.FindObjectsOfType<CWorker>().Single(w => w.hero_type == type);
 
-        static game.CTimeBar TimeBar(Component owner, string name = "timebar")
+        static game.CTimeBar TimeBar(Component owner)
         {
-            var bar = LevelBuilder.Go(name, owner.transform);
+            var bar = LevelBuilder.Go("timebar", owner.transform);
             bar.AddComponent<SpriteRenderer>().size = new Vector2(2, 0.2f);
             return bar.AddComponent<game.CTimeBar>();
         }
