@@ -104,6 +104,14 @@ namespace Interactable
 
         protected override void Arrived()
         {
+            // Arrived is called from inside the move that has just ended, which would go on to
+            // consume a new road; the next leg starts a frame later, once that move is over.
+            StartCoroutine(NextLeg());
+        }
+
+        private IEnumerator NextLeg()
+        {
+            yield return null;
             _Patrol.MoveNext();
         }
 
@@ -134,11 +142,11 @@ namespace Interactable
                     MoveToPoint(Waypoints[moveIndex]);
                     yield return null;
                 }
-                // When the path loops back to point 1 the walk restarts from that repeat;
-                // otherwise it retraces the path back down to point 1 and goes forward again.
+                // When the path loops back to point 1 the walk goes round again from the point
+                // after it; otherwise it retraces the path back down to point 1 and goes forward again.
                 if(cycleIndex > 0)
                 {
-                    moveIndex = cycleIndex;
+                    moveIndex = 2;
                 }
                 else
                 {
