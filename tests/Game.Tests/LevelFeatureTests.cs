@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using game;
 using Interactable;
@@ -452,14 +453,14 @@ namespace Game.Tests
             {
                 darkness = Go("darkness", null);
                 b.Roots.Add(darkness);
-                Driver.Add<DarknessActivator>(darkness, ("ObjectsToBlock", new System.Collections.Generic.List<GameObject> { b.Farm.gameObject }));
+                Driver.Add<DarknessActivator>(darkness, ("ObjectsToBlock", new List<GameObject> { b.Farm.gameObject }));
                 var boss = Go("hati", null);
                 b.Roots.Add(boss);
                 boss.transform.position = Points[6];
                 boss.AddComponent<Animator>();
                 var bar = Go("timer", boss.transform);
                 bar.AddComponent<SpriteRenderer>().size = new Vector2(2, 0.2f);
-                hati = Driver.Add<Hati>(boss, ("darknessHolders", new System.Collections.Generic.List<GameObject> { darkness }),
+                hati = Driver.Add<Hati>(boss, ("darknessHolders", new List<GameObject> { darkness }),
                     ("spawnTime", 1f), ("darknessActiveTime", 2f), ("timer", bar.AddComponent<CTimeBar>()));
                 Driver.Set(b.Controller, "DeathEnemyAnimationPrefab", Go("death", b.Prefabs).AddComponent<PrefabLoader>());
             });
