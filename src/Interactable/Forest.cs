@@ -76,7 +76,7 @@ namespace Interactable {
             foreach (InteractableObject tree in Trees){
                 if (tree.CurrentState.StateName != ActiveStateName) continue;
                 if (tree.IsWorkTarget || tree.IsWorkInProgress){
-                    tree.HandleInteraction();
+                    tree.workerController.CancelInteraction();
                     if (!tree.IsWorkInProgress){
                         TreeCount++;
                         return;
