@@ -128,6 +128,9 @@ namespace Interactable
 
         void OnTargetWeatherFinished()
         {
+            // A job still walked to was paid at the weather price, so it is cancelled (and
+            // refunded) before the normal price comes back.
+            self.workerController.CancelInteraction();
             foreach (var state in stateController.States)
             {
                 if (state.StateName == targetStateName)
@@ -151,9 +154,6 @@ namespace Interactable
                 priceChangedMarkObject.gameObject.SetActive(false);
             }
             self.OnBubbleInfoUpdate.AddListener(OnBubbleInfoUpdate);
-            // Any running job was started at the weather price, so it is cancelled when the
-            // weather ends.
-            self.workerController.CancelInteraction();
         }
     }
 }

@@ -33,6 +33,8 @@ namespace Game.Tests
             return prefab;
         }
 
+        static string Row(LevelBuilder level, string row) => level.Bubble.bubble.transform.Find(row + "/text0").GetComponent<Text>().text;
+
         static Button UiButton(LevelBuilder b, string name, UnityAction action)
         {
             var button = Go(name, b.Controller.transform, true).AddComponent<Button>();
@@ -195,6 +197,55 @@ namespace Game.Tests
             Assert.True(trees[2].IsWorkInProgress);
             Assert.Equal("9", level.Counters[0].text);
             Assert.Equal("3", TreesLeft(level, wood));
+            NoErrors();
+        }
+
+        [Fact]
+        public void AtNightTheStateTakesTheNightPriceAndWorkersAndWhenDayComesAWalkedToJobIsRefundedAtThatPrice()
+        {
+            InteractableObject forge = null;
+            var level = Play(1, b =>
+            {
+                b.Config.WeatherCycles.Add(new WeatherData { Weather = WeatherTypes.Day, Duration = 5 });
+                b.Config.WeatherCycles.Add(new WeatherData { Weather = WeatherTypes.Night, Duration = 1 });
+                forge = b.Building("forge", Points[5], State("smelt", Res(("wood", 2)), Res(("gold", 1)), 1f, E_PEOPLE_TYPE.E_WORKER));
+                Go("day_mark", b.Prefabs).AddComponent<SpriteRenderer>();
+                Go("night_mark", b.Prefabs).AddComponent<SpriteRenderer>();
+                var worker = new RequiredWorker { workerType = E_PEOPLE_TYPE.E_WORKER, Animation = "work" };
+                Driver.Add<WeatherStateChanger>(forge.gameObject, ("targetWeather", WeatherTypes.Night), ("targetStateName", "smelt"),
+                    ("stagePriceToRewrite", new StagePrice { Resources = Res(("wood", 6)) }), ("rewriteWorker", true),
+                    ("workersToRewrite", new List<RequiredWorker> { worker, worker }),
+                    ("regularMark", b.Prefabs.Find("day_mark")), ("priceChangedMark", b.Prefabs.Find("night_mark")));
+            });
+            StartPlaying();
+            var title = level.Bubble.bubble.transform.Find("Title").GetComponent<Text>();
+            var dayMark = forge.transform.Find("day_mark(Clone)").gameObject;
+            var nightMark = forge.transform.Find("night_mark(Clone)").gameObject;
+            Driver.Enter(forge.gameObject);
+            Driver.Run(0.3f);
+            Driver.Exit(forge.gameObject);
+            Assert.Equal("forge_name\nOnly at night", title.text);
+            Assert.True(dayMark.activeSelf);
+            Assert.False(nightMark.activeSelf);
+
+            Click(level.Forest);
+            Assert.True(Driver.RunUntil(() => nightMark.activeSelf, 6f));
+            Assert.False(dayMark.activeSelf);
+            Driver.Enter(forge.gameObject);
+            Driver.Run(0.3f);
+            Driver.Exit(forge.gameObject);
+            Assert.Equal("forge_name", title.text);
+            Assert.Equal("6", Row(level, "NeedRow"));
+
+            Assert.Equal("15", level.Counters[1].text);
+            Click(forge);
+            Assert.Equal("9", level.Counters[1].text);
+            Assert.Equal(2, Object.FindObjectsOfType<CWorker>().Count(w => w.GetTarget() != null));
+            Assert.True(Driver.RunUntil(() => dayMark.activeSelf, 2f));
+            Assert.Equal("15", level.Counters[1].text);
+            Assert.DoesNotContain(Object.FindObjectsOfType<CWorker>(), w => w.GetTarget() != null);
+            Assert.False(forge.IsWorkTarget);
+            Assert.Single(Now(forge).RequiredWorkers);
             NoErrors();
         }
     }
