@@ -15,8 +15,7 @@ public class SkiController : MonoBehaviour, Interactable.IObjectComponent
     public void RemoveController()
     {
         skiControllers.Remove(this);
-        // Fires when exactly one controller remains; a static list keeps entries across scene
-        // loads unless removed.
+        // Fires when exactly one controller remains.
         if (skiControllers.Count == 1)
         {
             _res.AddResourse();
@@ -26,6 +25,8 @@ public class SkiController : MonoBehaviour, Interactable.IObjectComponent
 
     public void OnStartObject()
     {
+        // Pieces of an earlier load of the level are destroyed: they no longer count.
+        skiControllers.RemoveAll(s => s == null);
         skiControllers.Add(this);
         self = GetComponent<InteractableObject>();
         fX = GetComponent<FXActivator>();

@@ -248,5 +248,226 @@ namespace Game.Tests
             Assert.Single(Now(forge).RequiredWorkers);
             NoErrors();
         }
+
+        /// <summary>The building panel of the level's canvas: three buttons, each with a picture and hover triggers.</summary>
+        static BuildingPanel ChoicePanel(LevelBuilder b)
+        {
+            var area = Go("choice_area", b.Controller.transform, true);
+            ((RectTransform)area.transform).sizeDelta = new Vector2(1920, 1080);
+            var panel = Go("choice_panel", area.transform, true);
+            for (int i = 0; i < 3; i++)
+            {
+                var button = Go("choice" + i, panel.transform, true);
+                button.AddComponent<Image>();
+                button.AddComponent<Button>();
+                Go("aim", button.transform, true).AddComponent<Image>();
+                button.AddComponent<UnityEngine.EventSystems.EventTrigger>().triggers.AddRange(new[] {
+                    new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerEnter },
+                    new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerExit } });
+            }
+            return panel.AddComponent<BuildingPanel>();
+        }
+
+        /// <summary>A crystal of the light chain on go: its ray under a pivot, aimed at target.</summary>
+        static T Crystal<T>(GameObject go, CrystalChain target) where T : CrystalChain
+        {
+            var ray = Go("ray", Go("pivot", go.transform).transform).AddComponent<ParticleSystem>();
+            return Driver.Add<T>(go, ("_target", target), ("_ray", ray));
+        }
+
+        static CrystalChain Source(LevelBuilder b, Vector3 position, CrystalChain target)
+        {
+            var go = Go("source", null);
+            go.transform.position = position;
+            b.Roots.Add(go);
+            return Crystal<CrystalChainStart>(go, target);
+        }
+
+        /// <summary>A crystal to build, then to aim through the building panel (its "override" state loops).</summary>
+        static InteractableObject AimedCrystal(LevelBuilder b, Vector3 position, CrystalChain target)
+        {
+            var crystal = b.Building("crystal", position, State("Build", Res(("wood", 2)), Res(), 1f, E_PEOPLE_TYPE.E_WORKER),
+                State("override", Res(), Res(), 1f, E_PEOPLE_TYPE.E_WORKER));
+            Driver.Set(crystal.GetComponent<StateController>(), "CycleIndex", 1);
+            Go("glow", crystal.transform).AddComponent<Animator>();
+            Crystal<CrystalChain>(crystal.gameObject, target);
+            var generator = crystal.gameObject.AddComponent(typeof(CrystalChain).Assembly.GetType("Interactable.CrystalStateGenerator"));
+            Driver.Set(generator, "_crystalSpriteUI", Icon("crystal"));
+            OnClicks(crystal, ((MultipleStateChoice)generator).ShowBuildingPanel);
+            return crystal;
+        }
+
+        /// <summary>The gate that three lit chains open: its state is blocked by a light sprite until then.</summary>
+        static InteractableObject Gate(LevelBuilder b)
+        {
+            var gate = b.Building("gate", Points[6], State("open", Res(("wood", 1)), Res(), 1f, E_PEOPLE_TYPE.E_WORKER));
+            Now(gate).Price.SpecialRequirementsSprite = Icon("light");
+            Go("glow", gate.transform).AddComponent<Animator>();
+            Crystal<CrystalChainBlock>(gate.gameObject, null);
+            return gate;
+        }
+
+        [Fact]
+        public void ABuiltCrystalOffersThreeAimsAndTheRightOneLightsTheChainThatWithTwoOthersOpensTheGate()
+        {
+            InteractableObject gate = null, crystal = null;
+            BuildingPanel panel = null;
+            var level = Play(1, b =>
+            {
+                gate = Gate(b);
+                var block = gate.GetComponent<CrystalChain>();
+                Source(b, new Vector3(8, 5), block);
+                Source(b, new Vector3(8, 1), block);
+                crystal = AimedCrystal(b, Points[5], block);
+                Source(b, new Vector3(2, 5), crystal.GetComponent<CrystalChain>());
+                panel = ChoicePanel(b);
+            });
+            StartPlaying();
+            var glow = crystal.transform.Find("glow").GetComponent<Animator>();
+            var pivot = crystal.transform.Find("pivot");
+            Click(crystal);
+            Assert.Equal("8", level.Counters[1].text);
+            Assert.True(Driver.RunUntil(() => Now(crystal).StateName == "override", 10f));
+            Assert.True(glow.GetBool("Power"));
+            Assert.True(crystal.GetComponentInChildren<ParticleSystem>().isPlaying);
+            Click(gate);
+            Assert.Equal("8", level.Counters[1].text);
+
+            Click(crystal);
+            Assert.Equal(-10f, panel.transform.position.z);
+            var aims = panel.GetComponentsInChildren<Button>().Select(button => button.GetComponentsInChildren<Image>()[1]).ToArray();
+            Assert.All(aims, a => Assert.Same(Icon("crystal"), a.sprite));
+            var aim = crystal.GetComponent<CrystalChain>().GetTargetDirection();
+            Assert.Single(aims, a => a.transform.localRotation == aim);
+            Driver.Click(aims.First(a => a.transform.localRotation == aim).transform.parent.gameObject);
+            Assert.Equal("7", level.Counters[0].text);
+            Assert.True(Driver.RunUntil(() => pivot.localRotation == aim, 10f));
+            Assert.True(Driver.RunUntil(() => gate.GetComponentInChildren<Animator>().GetBool("Next"), 2f));
+            Assert.Null(Now(gate).Price.SpecialRequirementsSprite);
+            Click(gate);
+            Assert.Equal("7", level.Counters[1].text);
+            NoErrors();
+        }
+
+        [Fact]
+        public void TheCloudBridgeComesDownWithItsOwnersProgressSettlesAndBouncesWhenAWorkerStepsOnIt()
+        {
+            InteractableObject bridge = null;
+            var level = Play(1, b =>
+            {
+                bridge = b.Building("bridge", Points[5], State("raise", Res(), Res(), 2f, E_PEOPLE_TYPE.E_WORKER));
+                var cloud = Go("cloud", bridge.transform);
+                cloud.transform.position = Points[4];
+                cloud.AddComponent<CloudBridgePart>();
+            });
+            StartPlaying();
+            var part = bridge.transform.Find("cloud");
+            float rest = Points[4].y;
+            Assert.Equal(rest + 20, part.position.y, 3);
+
+            Click(bridge);
+            Assert.True(Driver.RunUntil(() => Now(bridge).Progres >= 0.5f, 10f));
+            Assert.InRange(part.position.y, rest + 5, rest + 10.5f);
+            Assert.True(Driver.RunUntil(() => Now(bridge) == null, 10f));
+            Assert.Equal(8, part.gameObject.layer);
+            Assert.True(Driver.RunUntil(() => Object.FindObjectsOfType<CWorker>().All(w => w.IsInHome()), 10f));
+            Driver.Run(3f);
+            Assert.Equal(rest, part.position.y, 1);
+
+            Click(level.Forest);
+            Assert.True(Driver.RunUntil(() => part.position.y < rest - 0.02f, 5f));
+            NoErrors();
+        }
+
+        [Fact]
+        public void TheTransportCarriesACopyOfTheStatesHeroWhileTheHeroIsHiddenAndShownAgainAfterIt()
+        {
+            InteractableObject portal = null;
+            var skin = new Texture2D(1, 1);
+            var level = Play(1, b =>
+            {
+                var hero = b.Worker("hero", E_PEOPLE_TYPE.E_HERO_SMALL);
+                var image = hero.transform.Find("image");
+                image.gameObject.AddComponent<PropertyBlockHolder>();
+                Driver.Set(image.Find("tool").gameObject.AddComponent<PropertyBlockHolder>(), "_MainTex", skin);
+                b.AddBase("hall", Points[6], hero, 1);
+                portal = b.Building("portal", Points[2], State("teleport", Res(), Res(), 5f, E_PEOPLE_TYPE.E_HERO_SMALL));
+                var transport = Go("boat", portal.transform).transform;
+                Go("Heroes", portal.transform).SetActive(false);
+                var teleport = portal.gameObject.AddComponent<TeleportFeatures>();
+                var start = Driver.Get<Interactable.UnityEventFloat>(teleport, "StartWorking");
+                start.AddListener(_ => teleport.GlueHeroesTo(transport));
+                start.AddListener(_ => teleport.TeleportAway());
+                start.AddListener(_ => teleport.TeleportInGame());
+            });
+            StartPlaying();
+            var hero = Object.FindObjectsOfType<CWorker>().Single(w => w.hero_type == E_PEOPLE_TYPE.E_HERO_SMALL);
+            var heroes = portal.transform.Find("Heroes").gameObject;
+            Click(portal);
+            Assert.True(Driver.RunUntil(() => portal.IsWorkInProgress, 10f));
+            var copy = portal.transform.Find("boat").GetChild(0);
+            Assert.Same(skin, copy.GetComponent<PropertyBlockHolder>().MainTex);
+            Assert.False(hero.transform.Find("image").gameObject.activeSelf);
+            Assert.True(heroes.activeSelf);
+            Driver.Run(3.6f);
+            Assert.True(hero.transform.Find("image").gameObject.activeSelf);
+            Assert.True(hero.GetComponentInChildren<SpriteRenderer>().enabled);
+            Assert.False(heroes.activeSelf);
+            NoErrors();
+        }
+
+        /// <summary>Three ski pieces to pick up; each one picked leaves the count, and the reward is 5 gold.</summary>
+        static InteractableObject[] SkiPieces(LevelBuilder b)
+        {
+            var reward = Driver.Add<AddResourseScript>(b.Prefabs.gameObject, ("_item", Res(("gold", 5))));
+            return new[] { Points[1], Points[2], Points[4] }.Select(p =>
+            {
+                var piece = b.Building("ski", p, State("pick", Res(), Res(), 1f, E_PEOPLE_TYPE.E_WORKER));
+                piece.gameObject.AddComponent<FXActivator>();
+                var ski = Driver.Add<SkiController>(piece.gameObject, ("_res", reward));
+                Now(piece).interaction.EndInteraction.AddListener(ski.RemoveController);
+                return piece;
+            }).ToArray();
+        }
+
+        [Fact]
+        public void WhenOnlyOneSkiPieceIsLeftTheRewardIsAdded()
+        {
+            InteractableObject[] pieces = null;
+            var level = Play(1, b => pieces = SkiPieces(b));
+            StartPlaying();
+            Click(pieces[0]);
+            Assert.True(Driver.RunUntil(() => Now(pieces[0]) == null, 10f));
+            Driver.Run(1f);
+            Assert.Equal("0", level.Counters[3].text);
+            Click(pieces[1]);
+            Assert.True(Driver.RunUntil(() => Now(pieces[1]) == null, 10f));
+            Assert.True(Driver.RunUntil(() => level.Counters[3].text == "5", 3f));
+            Assert.False(pieces[2].GetComponent<FXActivator>().enabled);
+            NoErrors();
+        }
+
+        [Fact]
+        public void AfterARestartTheSkiPiecesOfTheLastPlayNoLongerCount()
+        {
+            var level = Play(1, b => SkiPieces(b));
+            StartPlaying();
+            var piece = Object.FindObjectsOfType<SkiController>().First().GetComponent<InteractableObject>();
+            Click(piece);
+            Assert.True(Driver.RunUntil(() => Now(piece) == null, 10f));
+            Driver.Click(level.Controller.transform.Find("menu_button").gameObject);
+            Driver.Click(level.InGameMenu.transform.Find("Restart").gameObject);
+            Driver.Click(level.InGameMenu.transform.Find("simple_panel/yes_button").gameObject);
+            Assert.True(Driver.RunUntil(() => CLevelController.Instance != null && CLevelController.Instance != level.Controller, 10f));
+            Driver.Frames(2);
+
+            StartPlaying();
+            var pieces = Object.FindObjectsOfType<SkiController>().Select(s => s.GetComponent<InteractableObject>()).ToArray();
+            Click(pieces[0]);
+            Assert.True(Driver.RunUntil(() => Now(pieces[0]) == null, 10f));
+            Click(pieces[1]);
+            Assert.True(Driver.RunUntil(() => Level.Counters[3].text == "5", 10f));
+            NoErrors();
+        }
     }
 }
