@@ -19,6 +19,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> _messages = new Dictionary<(Type, string), MethodInfo>();
         internal static readonly List<Action> Tickers = new List<Action>();
         static string _pendingScene;
+        static float _fixedTime;
         static int _sceneHandle = 1;
         internal static Scene ActiveScene = new Scene("", 0);
         internal static readonly Scene DontDestroyScene = new Scene("DontDestroyOnLoad", -1);
@@ -32,7 +33,7 @@ namespace UnityEngine
         {
             _objects.Clear(); _coroutines.Clear(); _destroys.Clear(); _invokes.Clear(); _asyncLoads.Clear();
             Tickers.Clear(); Exceptions.Clear(); SceneBuilders.Clear();
-            _pendingScene = null; ActiveScene = new Scene("", 0);
+            _pendingScene = null; ActiveScene = new Scene("", 0); _fixedTime = 0;
             SceneManager.ResetEvents();
         }
 
@@ -265,6 +266,10 @@ namespace UnityEngine
             Time.Advance(dt);
             foreach (var b in LiveBehaviours().Where(b => !b._started).ToArray())
                 if (!b._destroyed && b.isActiveAndEnabled && !b._started) { b._started = true; SendMessage(b, "Start"); }
+            // FixedUpdate runs once per fixedDeltaTime of scaled time gone by, before Update.
+            for (; _fixedTime + Time.fixedDeltaTime <= Time.time; _fixedTime += Time.fixedDeltaTime)
+                foreach (var b in LiveBehaviours().Where(b => b._started).ToArray())
+                    if (!b._destroyed && b.isActiveAndEnabled) SendMessage(b, "FixedUpdate");
             foreach (var b in LiveBehaviours().Where(b => b._started).ToArray())
                 if (!b._destroyed && b.isActiveAndEnabled) SendMessage(b, "Update");
             RunInvokes();

@@ -469,5 +469,90 @@ namespace Game.Tests
             Assert.True(Driver.RunUntil(() => Level.Counters[3].text == "5", 10f));
             NoErrors();
         }
+
+        [Fact]
+        public void TheSceneryComponentsStartAndUpdateAndChangeWhatTheyDrive()
+        {
+            var textures = new Texture[] { new Texture2D(1, 1), new Texture2D(1, 1) };
+            var blocked = new GameObject[3];
+            Transform scenery = null, layout = null;
+            var level = Play(1, b =>
+            {
+                scenery = Go("scenery", null).transform;
+                b.Roots.Add(scenery.gameObject);
+                GameObject Part(string name) => Go(name, scenery);
+                Driver.Add<AlphaBlinker>(Part("blink"), ("CycleTime", 4f)).gameObject.AddComponent<SpriteRenderer>();
+                Go("bg_3d", Part("bg").transform).SetActive(false);
+                scenery.Find("bg").gameObject.AddComponent<BG>();
+                Part("water").AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = "water" };
+                Driver.Add<BGWaterAnimator>(scenery.Find("water").gameObject, ("AnimationTextures", textures), ("Speed", 1f));
+                Part("cone").AddComponent<Cone>();
+                Part("parallax").AddComponent<Animator>();
+                scenery.Find("parallax").gameObject.AddComponent<ParallaxController>();
+                Driver.Add<Rotetor>(Part("mill"), ("speed", 90f));
+                Part("sequoia").AddComponent<SpriteRenderer>();
+                scenery.Find("sequoia").gameObject.AddComponent<BoxCollider2D>();
+                scenery.Find("sequoia").gameObject.AddComponent<Sequoia>();
+                Part("skip").AddComponent<Animator>();
+                scenery.Find("skip").gameObject.AddComponent<AnimatorStartTimeSkiper>();
+                var skewed = Go("skewed", b.Controller.transform, true).AddComponent<Image>();
+                skewed.material = new Material((Shader)null);
+                Driver.Add<ImageMaterialAdapter>(skewed.gameObject, ("Skew", 0.3f));
+                var tinted = Part("tinted");
+                tinted.AddComponent<SpriteRenderer>();
+                Go("shade", tinted.transform).AddComponent<SpriteRenderer>();
+                tinted.transform.Find("shade").gameObject.AddComponent<PropertyBlockHolderOff>();
+                tinted.AddComponent<PropertyBlockHolder>();
+
+                layout = Go("layout", b.Prefabs, true).transform;
+                Go("picture", layout, true).AddComponent<Image>().sprite = Sprite.Create(new Texture2D(400, 100), new Rect(0, 0, 400, 100), Vector2.zero);
+                Driver.Add<UIAdvanceImageLayoutElement>(layout.Find("picture").gameObject, ("maximalWidth", 250f));
+                Go("caption", layout, true).AddComponent<Text>().text = "Odin";
+                Driver.Add<UIAdvanceTextLayoutElement>(layout.Find("caption").gameObject, ("minimalWidth", 120f));
+            });
+            Driver.Run(1f);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Equal(0.8f, scenery.Find("blink").GetComponent<SpriteRenderer>().color.a, 1);
+            Assert.True(scenery.Find("bg/bg_3d").gameObject.activeSelf);
+            Assert.Equal(21, scenery.Find("cone").GetComponent<MeshFilter>().sharedMesh.vertices.Length);
+            Assert.InRange(scenery.Find("skip").GetComponent<Animator>().GetFloat("Speed"), 0.9f, 1.2f);
+            Driver.SetMouse(new Vector3(Screen.width / 4f, 0));
+            Driver.Frame();
+            Assert.Equal(0.25f, scenery.Find("parallax").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime, 3);
+            Assert.Equal(0.3f, level.Controller.transform.Find("skewed").GetComponent<Image>().material.GetFloat("_Skew"));
+
+            var sequoia = scenery.Find("sequoia");
+            sequoia.position = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            StartPlaying();
+            Driver.Run(0.5f);
+            Assert.Equal(0.2f, sequoia.GetComponent<SpriteRenderer>().color.a, 3);
+            Assert.InRange(scenery.Find("mill").localRotation.eulerAngles.z, 45f, 50f);
+            var water = scenery.Find("water").GetComponent<Renderer>().material;
+            var shown = new HashSet<Texture>();
+            Assert.True(Driver.RunUntil(() => shown.Add(water.GetTexture("_MainTex")) && shown.Count == 2, 0.2f));
+
+            var tinted = scenery.Find("tinted");
+            tinted.GetComponent<PropertyBlockHolder>().TintColor = Color.red;
+            Color Tint(Component c) { var block = new MaterialPropertyBlock(); c.GetComponent<Renderer>().GetPropertyBlock(block); return block.GetColor(Shader.PropertyToID("_TintColor")); }
+            Assert.Equal(Color.red, Tint(tinted));
+            Assert.NotEqual(Color.red, Tint(tinted.Find("shade")));
+
+            var next = ScriptableObject.CreateInstance<RandomNextAnimation>();
+            next.probabilities.AddRange(new[] { 0f, 1f });
+            Driver.Send(next, "Awake");
+            var start = ScriptableObject.CreateInstance<StartRandomSetting>();
+            var animator = scenery.Find("parallax").GetComponent<Animator>();
+            next.OnStateEnter(animator, default, 0);
+            Assert.Equal(2, animator.GetInteger("transitionIndex"));
+            start.OnStateEnter(animator, default, 0);
+            start.OnStateUpdate(animator, default, 0);
+            Assert.InRange(animator.GetFloat("speed"), 0.9f, 1.2f);
+            Assert.Equal(1, animator.GetInteger("transitionIndex"));
+
+            var laidOut = Object.Instantiate(layout, level.Controller.transform);
+            Assert.Equal(250f, laidOut.GetComponentInChildren<UIAdvanceImageLayoutElement>().preferredWidth);
+            Assert.Equal(120f, laidOut.GetComponentInChildren<UIAdvanceTextLayoutElement>().preferredWidth);
+            NoErrors();
+        }
     }
 }

@@ -9,9 +9,9 @@ namespace UnityEngine.UI {
         [NonSerialized]
         private Image m_Image;
         [SerializeField]
-        readonly private float maximalWidth;
+        private float maximalWidth;
         [SerializeField]
-        readonly private float maximalHeght;
+        private float maximalHeght;
         [SerializeField]
         private int m_rowCount = 2;
 

@@ -10,9 +10,9 @@ namespace UnityEngine.UI {
         [NonSerialized]
         private Text m_Text;
         [SerializeField]
-        readonly private float minimalWidth;
+        private float minimalWidth;
         [SerializeField]
-        readonly private float minimalHeght;
+        private float minimalHeght;
         [SerializeField]
         private int m_rowCount = 2;
 
