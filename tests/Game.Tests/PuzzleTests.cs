@@ -42,21 +42,23 @@ namespace Game.Tests
             return button;
         }
 
+        /// <summary>A pillar lowered by pressing its colours in order: one state per colour, ten pillar pictures in pairs.</summary>
+        static Pilar Pillar(LevelBuilder b, Vector3 position, params PilarType[] types)
+        {
+            var pillar = b.Building("pillar", position, types.Select(t => State(t.ToString(), Res(), Res(), 1f, E_PEOPLE_TYPE.E_WORKER)).ToArray());
+            var image = Go("main_image", pillar.transform);
+            image.AddComponent<Animator>();
+            var pilars = Go("Pilars", image.transform);
+            for (int i = 0; i < 10; i++) Go("pilar" + i, pilars.transform).AddComponent<SpriteRenderer>().sprite = Icon("pilar" + i);
+            return Driver.Add<Pilar>(pillar.gameObject, ("types", types));
+        }
+
         [Fact]
         public void PressingTheColoursInThePillarsOrderLowersItAndAWrongColourRaisesItBack()
         {
-            InteractableObject pillar = null;
             Pilar pilar = null;
-            var level = Play(1, b =>
-            {
-                pillar = b.Building("pillar", Points[5], State("red", Res(), Res(), 1f, E_PEOPLE_TYPE.E_WORKER),
-                    State("blue", Res(), Res(), 1f, E_PEOPLE_TYPE.E_WORKER), State("green", Res(), Res(), 1f, E_PEOPLE_TYPE.E_WORKER));
-                var image = Go("main_image", pillar.transform);
-                image.AddComponent<Animator>();
-                var pilars = Go("Pilars", image.transform);
-                for (int i = 0; i < 10; i++) Go("pilar" + i, pilars.transform).AddComponent<SpriteRenderer>().sprite = Icon("pilar" + i);
-                pilar = Driver.Add<Pilar>(pillar.gameObject, ("types", new[] { PilarType.RED_PILAR, PilarType.BLUE_PILAR, PilarType.GREEN_PILAR }));
-            });
+            var level = Play(1, b => pilar = Pillar(b, Points[5], PilarType.RED_PILAR, PilarType.BLUE_PILAR, PilarType.GREEN_PILAR));
+            var pillar = pilar.GetComponent<InteractableObject>();
             var red = UiButton(level, "red", pilar.ButtonPressRed);
             var blue = UiButton(level, "blue", pilar.ButtonPressBlue);
             StartPlaying();
@@ -72,14 +74,14 @@ namespace Game.Tests
             Driver.Click(red);
             Assert.True(animator.GetBool("down"));
             Driver.Run(1.1f);
-            Assert.Equal("blue", Now(pillar).StateName);
+            Assert.Equal("BLUE_PILAR", Now(pillar).StateName);
             Driver.Click(blue);
             Driver.Run(1.1f);
-            Assert.Equal("green", Now(pillar).StateName);
+            Assert.Equal("GREEN_PILAR", Now(pillar).StateName);
             Driver.Click(red);
             Assert.True(animator.GetBool("up"));
             Driver.Run(1.1f);
-            Assert.Equal("red", Now(pillar).StateName);
+            Assert.Equal("RED_PILAR", Now(pillar).StateName);
             NoErrors();
         }
 
@@ -136,7 +138,7 @@ namespace Game.Tests
             Driver.Enter(forest.gameObject);
             Driver.Run(0.3f);
             Driver.Exit(forest.gameObject);
-            return level.Bubble.bubble.transform.Find("LeftRow/text0").GetComponent<Text>().text;
+            return Row(level, "LeftRow");
         }
 
         [Fact]
@@ -307,6 +309,16 @@ namespace Game.Tests
             return gate;
         }
 
+        /// <summary>Clicks the crystal and picks the right aim in its panel, or a wrong one; returns the aim picked.</summary>
+        static Quaternion Aim(InteractableObject crystal, BuildingPanel panel, bool right)
+        {
+            Click(crystal);
+            var target = crystal.GetComponent<CrystalChain>().GetTargetDirection();
+            var aim = panel.GetComponentsInChildren<Button>().Select(b => b.GetComponentsInChildren<Image>()[1].transform).First(a => (a.localRotation == target) == right);
+            Driver.Click(aim.parent.gameObject);
+            return aim.localRotation;
+        }
+
         [Fact]
         public void ABuiltCrystalOffersThreeAimsAndTheRightOneLightsTheChainThatWithTwoOthersOpensTheGate()
         {
@@ -333,13 +345,11 @@ namespace Game.Tests
             Click(gate);
             Assert.Equal("8", level.Counters[1].text);
 
-            Click(crystal);
-            Assert.Equal(-10f, panel.transform.position.z);
+            var aim = Aim(crystal, panel, true);
+            Assert.Equal(100f, panel.transform.position.z);
             var aims = panel.GetComponentsInChildren<Button>().Select(button => button.GetComponentsInChildren<Image>()[1]).ToArray();
             Assert.All(aims, a => Assert.Same(Icon("crystal"), a.sprite));
-            var aim = crystal.GetComponent<CrystalChain>().GetTargetDirection();
             Assert.Single(aims, a => a.transform.localRotation == aim);
-            Driver.Click(aims.First(a => a.transform.localRotation == aim).transform.parent.gameObject);
             Assert.Equal("7", level.Counters[0].text);
             Assert.True(Driver.RunUntil(() => pivot.localRotation == aim, 10f));
             Assert.True(Driver.RunUntil(() => gate.GetComponentInChildren<Animator>().GetBool("Next"), 2f));
@@ -359,13 +369,21 @@ namespace Game.Tests
                 var cloud = Go("cloud", bridge.transform);
                 cloud.transform.position = Points[4];
                 cloud.AddComponent<CloudBridgePart>();
+                var free = Go("free_cloud", null);
+                free.transform.position = Points[1];
+                free.AddComponent<CloudBridgePart>();
+                b.Roots.Add(free);
             });
             StartPlaying();
             var part = bridge.transform.Find("cloud");
             float rest = Points[4].y;
             Assert.Equal(rest + 20, part.position.y, 3);
+            var freePart = GameObject.Find("free_cloud");
+            Assert.Equal(8, freePart.layer);
+            Assert.Equal(Points[1].y, freePart.transform.position.y, 3);
 
             Click(bridge);
+            Assert.True(Driver.RunUntil(() => freePart.transform.position.y < Points[1].y - 0.02f, 3f));
             Assert.True(Driver.RunUntil(() => Now(bridge).Progres >= 0.5f, 10f));
             Assert.InRange(part.position.y, rest + 5, rest + 10.5f);
             Assert.True(Driver.RunUntil(() => Now(bridge) == null, 10f));
@@ -391,7 +409,8 @@ namespace Game.Tests
                 image.gameObject.AddComponent<PropertyBlockHolder>();
                 Driver.Set(image.Find("tool").gameObject.AddComponent<PropertyBlockHolder>(), "_MainTex", skin);
                 b.AddBase("hall", Points[6], hero, 1);
-                portal = b.Building("portal", Points[2], State("teleport", Res(), Res(), 5f, E_PEOPLE_TYPE.E_HERO_SMALL));
+                portal = b.Building("portal", Points[2], State("charge", Res(), Res(), 1f, E_PEOPLE_TYPE.E_WORKER),
+                    State("teleport", Res(), Res(), 5f, E_PEOPLE_TYPE.E_HERO_SMALL));
                 var transport = Go("boat", portal.transform).transform;
                 Go("Heroes", portal.transform).SetActive(false);
                 var teleport = portal.gameObject.AddComponent<TeleportFeatures>();
@@ -403,6 +422,10 @@ namespace Game.Tests
             StartPlaying();
             var hero = Object.FindObjectsOfType<CWorker>().Single(w => w.hero_type == E_PEOPLE_TYPE.E_HERO_SMALL);
             var heroes = portal.transform.Find("Heroes").gameObject;
+            Click(portal);
+            Assert.True(Driver.RunUntil(() => Now(portal).StateName == "teleport", 10f));
+            Assert.Equal(0, portal.transform.Find("boat").childCount);
+            Assert.False(heroes.activeSelf);
             Click(portal);
             Assert.True(Driver.RunUntil(() => portal.IsWorkInProgress, 10f));
             var copy = portal.transform.Find("boat").GetChild(0);
@@ -552,6 +575,61 @@ namespace Game.Tests
             var laidOut = Object.Instantiate(layout, level.Controller.transform);
             Assert.Equal(250f, laidOut.GetComponentInChildren<UIAdvanceImageLayoutElement>().preferredWidth);
             Assert.Equal(120f, laidOut.GetComponentInChildren<UIAdvanceTextLayoutElement>().preferredWidth);
+            NoErrors();
+        }
+
+        [Fact]
+        public void QuickPressesAreTakenInTurnByEveryPillarAndALoweredPillarIgnoresFurtherPresses()
+        {
+            Pilar first = null, second = null;
+            Play(1, b =>
+            {
+                first = Pillar(b, Points[5], PilarType.RED_PILAR, PilarType.BLUE_PILAR);
+                second = Pillar(b, Points[2], PilarType.BLUE_PILAR, PilarType.RED_PILAR);
+            });
+            StartPlaying();
+            first.ButtonPressRed();
+            second.ButtonPressBlue();
+            Driver.Run(2.1f);
+            Assert.Null(Now(first));
+            Assert.Equal("RED_PILAR", Now(second).StateName);
+            first.ButtonPressRed();
+            Driver.Run(1.1f);
+            Assert.Null(Now(first));
+            Assert.Null(Now(second));
+            NoErrors();
+        }
+
+        [Fact]
+        public void AWrongAimLeavesTheNextCrystalDarkAndTurningALitCrystalAwayDarkensItAgain()
+        {
+            InteractableObject first = null, second = null;
+            BuildingPanel panel = null;
+            var level = Play(1, b =>
+            {
+                second = AimedCrystal(b, Points[3], Gate(b).GetComponent<CrystalChain>());
+                first = AimedCrystal(b, Points[5], second.GetComponent<CrystalChain>());
+                Source(b, new Vector3(2, 5), first.GetComponent<CrystalChain>());
+                panel = ChoicePanel(b);
+            });
+            StartPlaying();
+            Click(first);
+            Click(second);
+            Assert.True(Driver.RunUntil(() => Now(first).StateName == "override" && Now(second).StateName == "override", 10f));
+            var glow = second.transform.Find("glow").GetComponent<Animator>();
+            var pivot = first.transform.Find("pivot");
+            Assert.False(glow.GetBool("Power"));
+            Assert.False(second.GetComponentInChildren<ParticleSystem>().isPlaying);
+
+            var wrong = Aim(first, panel, false);
+            Assert.True(Driver.RunUntil(() => pivot.localRotation == wrong, 10f));
+            Driver.Run(1.5f);
+            Assert.False(glow.GetBool("Power"));
+            Aim(first, panel, true);
+            Assert.True(Driver.RunUntil(() => glow.GetBool("Power"), 10f));
+            Aim(first, panel, false);
+            Assert.True(Driver.RunUntil(() => !glow.GetBool("Power"), 10f));
+            Assert.Equal("1", level.Counters[0].text);
             NoErrors();
         }
     }
