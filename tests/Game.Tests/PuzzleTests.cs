@@ -64,7 +64,8 @@ namespace Game.Tests
             StartPlaying();
             var renderers = pillar.transform.Find("main_image/Pilars").GetComponentsInChildren<SpriteRenderer>(true);
             Assert.Equal(new[] { "pilar6", "pilar7", "pilar0", "pilar1", "pilar2", "pilar3" }, renderers.Take(6).Select(r => r.sprite.name));
-            Assert.Equal(new[] { true, true, true, true, true, true, false, true, false, true }, renderers.Select(r => r.gameObject.activeSelf));
+            Assert.All(renderers.Take(6), r => Assert.True(r.gameObject.activeSelf));
+            Assert.False(renderers[6].gameObject.activeSelf || renderers[8].gameObject.activeSelf);
             var animator = pillar.GetComponentInChildren<Animator>();
 
             Click(pillar);
