@@ -134,11 +134,17 @@ namespace Game.Tests
             return forest;
         }
 
+        /// <summary>The mouse rests on the object until its bubble shows, then leaves.</summary>
+        static void Hover(Component o)
+        {
+            Driver.Enter(o.gameObject);
+            Driver.Run(0.3f);
+            Driver.Exit(o.gameObject);
+        }
+
         static string TreesLeft(LevelBuilder level, Component forest)
         {
-            Driver.Enter(forest.gameObject);
-            Driver.Run(0.3f);
-            Driver.Exit(forest.gameObject);
+            Hover(forest);
             return Row(level, "LeftRow");
         }
 
@@ -155,10 +161,8 @@ namespace Game.Tests
             StartPlaying();
             var trees = wood.transform.Find("TreeHolder").GetComponentsInChildren<InteractableObject>();
             Assert.False(wood.GetComponentInChildren<SpriteRenderer>().enabled);
-            Driver.Enter(wood.gameObject);
-            Driver.Run(0.3f);
-            Assert.Equal("2", level.Bubble.bubble.transform.Find("IncomeRow/text0").GetComponent<Text>().text);
             Assert.Equal("4", TreesLeft(level, wood));
+            Assert.Equal("2", Row(level, "IncomeRow"));
 
             Click(wood);
             Assert.True(trees[2].IsWorkTarget);
@@ -224,9 +228,7 @@ namespace Game.Tests
             var title = level.Bubble.bubble.transform.Find("Title").GetComponent<Text>();
             var dayMark = forge.transform.Find("day_mark(Clone)").gameObject;
             var nightMark = forge.transform.Find("night_mark(Clone)").gameObject;
-            Driver.Enter(forge.gameObject);
-            Driver.Run(0.3f);
-            Driver.Exit(forge.gameObject);
+            Hover(forge);
             Assert.Equal("forge_name\nOnly at night", title.text);
             Assert.True(dayMark.activeSelf);
             Assert.False(nightMark.activeSelf);
@@ -234,9 +236,7 @@ namespace Game.Tests
             Click(level.Forest);
             Assert.True(Driver.RunUntil(() => nightMark.activeSelf, 6f));
             Assert.False(dayMark.activeSelf);
-            Driver.Enter(forge.gameObject);
-            Driver.Run(0.3f);
-            Driver.Exit(forge.gameObject);
+            Hover(forge);
             Assert.Equal("forge_name", title.text);
             Assert.Equal("6", Row(level, "NeedRow"));
 
