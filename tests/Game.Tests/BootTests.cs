@@ -10,8 +10,8 @@ namespace Game.Tests
 {
     public class BootTests : GameTest
     {
-        string SettingsFile => Path.Combine(Home, ".local/share/DalvetraEntertainment", Application.companyName, Application.productName, "common_settings");
-        string ProfileFolder => Path.Combine(Home, ".config/DalvetraEntertainment", Application.companyName, Application.productName);
+        string SettingsFile => Path.Combine(GameFolder(".local/share"), "common_settings");
+        string ProfileFolder => GameFolder(".config");
 
         [Fact]
         public void StartKeepsOneOfEachManagerAndLoadsTheLastPlayer()

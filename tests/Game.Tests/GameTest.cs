@@ -82,6 +82,13 @@ namespace Game.Tests
         }
         static readonly Dictionary<object, object> _contents = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 
+        /// <summary>The game's folder under a HOME folder: its company folder, then company and product.</summary>
+        protected string GameFolder(string root)
+        {
+            var vendor = Directory.GetDirectories(Path.Combine(Home, root)).Single(d => Directory.Exists(Path.Combine(d, Application.companyName)));
+            return Path.Combine(vendor, Application.companyName, Application.productName);
+        }
+
         /// <summary>A copy of Assets in the temporary folder, for a test that changes data files.</summary>
         protected string CopyAssets()
         {

@@ -12,7 +12,7 @@ namespace Game.Tests
     {
         Transform _menu;
 
-        string ProfileFile(string name) => Path.Combine(Home, ".config/DalvetraEntertainment", Application.companyName, Application.productName, name + ".xml");
+        string ProfileFile(string name) => Path.Combine(GameFolder(".config"), name + ".xml");
 
         /// <summary>Saves these players (the last one played last), as earlier runs of the game would have.</summary>
         void SavePlayers(params string[] players)
