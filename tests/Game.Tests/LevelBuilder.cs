@@ -6,6 +6,7 @@ using Interactable;
 using Spine.Unity;
 using StandIn;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -148,6 +149,24 @@ namespace Game.Tests
                 icon.AddComponent<CImageHolder>().Sprites.AddRange(new[] { Icon("worker_out"), Icon("worker_home") });
             }
             return Driver.Add<CUnitController>(go, ("WorkerPrefrab", prefab), ("InitialWorkersNumber", workers));
+        }
+
+        /// <summary>The building panel of the level's canvas: three buttons, each with a picture and hover triggers.</summary>
+        public BuildingPanel BuildingPanel()
+        {
+            var area = Go("panel_area", Controller.transform, true);
+            ((RectTransform)area.transform).sizeDelta = new Vector2(1920, 1080);
+            var panel = Go("building_panel", area.transform, true);
+            for (int i = 0; i < 3; i++)
+            {
+                var button = Go("variant" + i, panel.transform, true);
+                button.AddComponent<Image>();
+                button.AddComponent<Button>();
+                Go("picture", button.transform, true).AddComponent<Image>();
+                button.AddComponent<EventTrigger>().triggers.AddRange(new[] { EventTriggerType.PointerEnter, EventTriggerType.PointerExit }
+                    .Select(id => new EventTrigger.Entry { eventID = id }));
+            }
+            return panel.AddComponent<BuildingPanel>();
         }
 
         public InteractableObject Building(string name, Vector3 position, params State[] states) => Building<InteractionController>(name, position, states);

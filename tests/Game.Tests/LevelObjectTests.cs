@@ -229,24 +229,6 @@ namespace Game.Tests
             NoErrors();
         }
 
-        /// <summary>The variant panel of the level's canvas: three buttons, each with a picture and hover triggers.</summary>
-        static BuildingPanel VariantPanel(LevelBuilder b)
-        {
-            var area = Go("panel_area", b.Controller.transform, true);
-            ((RectTransform)area.transform).sizeDelta = new Vector2(1920, 1080);
-            var panel = Go("building_panel", area.transform, true);
-            for (int i = 0; i < 3; i++)
-            {
-                var button = Go("variant" + i, panel.transform, true);
-                button.AddComponent<Image>();
-                button.AddComponent<Button>();
-                Go("picture", button.transform, true).AddComponent<Image>();
-                button.AddComponent<EventTrigger>().triggers.AddRange(new[] { EventTriggerType.PointerEnter, EventTriggerType.PointerExit }
-                    .Select(id => new EventTrigger.Entry { eventID = id }));
-            }
-            return panel.AddComponent<BuildingPanel>();
-        }
-
         [Fact]
         public void ThePanelOffersThreeVariantsWithTheirPricesAndTheChosenOneIsBuilt()
         {
@@ -260,7 +242,7 @@ namespace Game.Tests
                     State("stone_hut", Res(("stone", 3)), Res(("food", 4)), 1f, E_PEOPLE_TYPE.E_WORKER),
                     State("food_hut", Res(("food", 4)), Res(("wood", 6)), 1f, E_PEOPLE_TYPE.E_WORKER) }));
                 OnLeftClick(hut, choice.ShowBuildingPanel);
-                panel = VariantPanel(b);
+                panel = b.BuildingPanel();
             });
             StartPlaying();
             Click(hut);

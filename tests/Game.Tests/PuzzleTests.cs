@@ -252,25 +252,6 @@ namespace Game.Tests
             NoErrors();
         }
 
-        /// <summary>The building panel of the level's canvas: three buttons, each with a picture and hover triggers.</summary>
-        static BuildingPanel ChoicePanel(LevelBuilder b)
-        {
-            var area = Go("choice_area", b.Controller.transform, true);
-            ((RectTransform)area.transform).sizeDelta = new Vector2(1920, 1080);
-            var panel = Go("choice_panel", area.transform, true);
-            for (int i = 0; i < 3; i++)
-            {
-                var button = Go("choice" + i, panel.transform, true);
-                button.AddComponent<Image>();
-                button.AddComponent<Button>();
-                Go("aim", button.transform, true).AddComponent<Image>();
-                button.AddComponent<UnityEngine.EventSystems.EventTrigger>().triggers.AddRange(new[] {
-                    new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerEnter },
-                    new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerExit } });
-            }
-            return panel.AddComponent<BuildingPanel>();
-        }
-
         /// <summary>A crystal of the light chain on go: its ray under a pivot, aimed at target.</summary>
         static T Crystal<T>(GameObject go, CrystalChain target) where T : CrystalChain
         {
@@ -333,7 +314,7 @@ namespace Game.Tests
                 Source(b, new Vector3(8, 1), block);
                 crystal = AimedCrystal(b, Points[5], block);
                 Source(b, new Vector3(2, 5), crystal.GetComponent<CrystalChain>());
-                panel = ChoicePanel(b);
+                panel = b.BuildingPanel();
             });
             StartPlaying();
             var glow = crystal.transform.Find("glow").GetComponent<Animator>();
@@ -611,7 +592,7 @@ namespace Game.Tests
                 second = AimedCrystal(b, Points[3], Gate(b).GetComponent<CrystalChain>());
                 first = AimedCrystal(b, Points[5], second.GetComponent<CrystalChain>());
                 Source(b, new Vector3(2, 5), first.GetComponent<CrystalChain>());
-                panel = ChoicePanel(b);
+                panel = b.BuildingPanel();
             });
             StartPlaying();
             Click(first);
