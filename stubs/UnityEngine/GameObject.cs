@@ -71,7 +71,6 @@ namespace UnityEngine
                 return rt;
             }
             var c = (Component)Activator.CreateInstance(type, true);
-            c.name = name;
             Attach(c);
             SerializedFieldRules.FillDefaults(c);
             if (activeInHierarchy) Engine.Awaken(c);
@@ -79,7 +78,6 @@ namespace UnityEngine
         }
         internal void AddClonedComponent(Component c)
         {
-            c.name = name;
             if (c is Transform t) { c._gameObject = this; Components[0] = t; }
             else Attach(c);
         }

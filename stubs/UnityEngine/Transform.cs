@@ -6,7 +6,8 @@ namespace UnityEngine
 {
     public partial class Transform : Component, IEnumerable
     {
-        internal Transform _parent;
+        // The hierarchy link is not a serialized value: Instantiate builds the clone's hierarchy.
+        [System.NonSerialized] internal Transform _parent;
         internal readonly List<Transform> _children = new List<Transform>();
         Vector3 _localPosition;
         Quaternion _localRotation = Quaternion.identity;
