@@ -158,9 +158,7 @@ namespace StandIn
         // ---- serialized fields ---------------------------------------------------------------------
         public static T Set<T>(T target, string field, object value) where T : class
         {
-            FieldInfo f = null;
-            for (var t = target.GetType(); t != null && f == null; t = t.BaseType)
-                f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            var f = SerializedFieldRules.FindField(target.GetType(), field);
             if (f == null) throw new MissingFieldException(target.GetType().Name, field);
             f.SetValue(target, value);
             return target;

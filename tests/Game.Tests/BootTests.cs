@@ -27,8 +27,7 @@ namespace Game.Tests
             Application.Quit();
             Assert.True(File.Exists(SettingsFile));
 
-            Driver.Reset();
-            Host.Scenes.Register();
+            Restart();
             Boot(toMainMenu: true);
             Assert.Equal("Astrid", ProfileManager.GetCurrentProfileName());
         }
@@ -82,7 +81,7 @@ namespace Game.Tests
             Assert.Equal("level_7_name", TextReplaceController.GetTextWithParameter("ToLevelName", 7));
             Assert.Equal("Level 1", TextReplaceController.GetLevelName(1));
 
-            Driver.Reset();
+            Restart();
             var assets = CopyAssets();
             File.Delete(Path.Combine(assets, "StreamingAssets/Strings/strings_en.xml"));
             Boot();
