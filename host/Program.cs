@@ -17,6 +17,9 @@ namespace Host
             Debug.Logged += (message, type) => Console.WriteLine("[" + type + "] " + message);
             UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("scene: " + scene.name);
             Scenes.Register();
+            // The system's part: the user's application-data folders exist, as they always do on Windows.
+            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create);
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
             Driver.Boot(Scenes.Logo, typeof(GameInitializer).Assembly);
             bool up = Driver.RunUntil(() => Driver.ActiveScene == "MainMenuScene" && UnityEngine.Object.FindObjectOfType<CMainMenuScene>() != null, 60f);
             Driver.Run(1f);

@@ -18,8 +18,8 @@ public class ImageMaterialAdapter : MonoBehaviour
         var materialCopy = new Material(originalMaterial.shader);    
         materialCopy.CopyPropertiesFromMaterial(originalMaterial);
 
-        img.material = originalMaterial;
-        _mat = originalMaterial;
+        img.material = materialCopy;
+        _mat = materialCopy;
     }
 
     private void Update()

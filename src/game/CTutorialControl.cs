@@ -6,6 +6,8 @@ namespace game
     public class CTutorialControl : MonoBehaviour
     {
         private Canvas _canvas;
+        [SerializeField]
+        private Panel _skipMenu;
         public bool isPanelTutorial { get; set; }
 
         /// <summary>
@@ -23,6 +25,7 @@ namespace game
 
         public void ShowSkipMenu()
         {
+            _skipMenu.Open();
         }
 
         public void OffTutorial()

@@ -33,6 +33,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheStartOnAHomeWithoutItsDataFoldersMakesThemAndSavesUnderThem()
+        {
+            Directory.Delete(Path.Combine(Home, ".config"));
+            Directory.Delete(Path.Combine(Home, ".local"), true);
+            Assert.Equal(0, Host.Program.Main());
+            Assert.True(File.Exists(Path.Combine(ProfileFolder, "player.xml")));
+            Assert.True(File.Exists(SettingsFile));
+        }
+
+        [Fact]
         public void LogosShowForTheirTimeAndAKeySkipsASkippableOne()
         {
             var assets = CopyAssets();

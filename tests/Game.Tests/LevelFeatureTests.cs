@@ -180,21 +180,29 @@ namespace Game.Tests
             return prefab.AddComponent<CTutorialArrow>();
         }
 
-        /// <summary>A tutorial hint on the tutorial canvas: its text box and its arrows.</summary>
+        /// <summary>A tutorial hint on the tutorial canvas: its text box with its skip button, and its arrows.</summary>
         static CTutorialHint Hint(Transform tutorial, CTutorialArrow arrow, CTutorialHint next, params TutorialArrowConfig[] arrows)
         {
             var hint = Go("hint", tutorial, true);
             Go("box", hint.transform, true).AddComponent<Image>();
-            return Driver.Add<CTutorialHint>(hint, ("TutorialArrowConfigs", arrows), ("TutorialArrowPrefrab", arrow), ("nextHint", next));
+            var added = Driver.Add<CTutorialHint>(hint, ("TutorialArrowConfigs", arrows), ("TutorialArrowPrefrab", arrow), ("nextHint", next));
+            Go("skip", hint.transform.Find("box"), true).AddComponent<Button>().onClick.AddListener(added.SkipTutorial);
+            return added;
         }
 
-        /// <summary>Two hints: the first points twice at a sign button (by the button, and by its name), the next at the forest.</summary>
+        /// <summary>The tutorial canvas with its skip menu (switch off, close) and two hints: the first points twice at a sign button (by the button, and by its name), the next at the forest.</summary>
         static (CTutorialHint first, CTutorialHint next, Button sign) Tutorial(LevelBuilder b)
         {
             var tutorial = Go("tutorial", null, true);
             b.Roots.Add(tutorial);
             tutorial.AddComponent<Canvas>();
-            var control = tutorial.AddComponent<CTutorialControl>();
+            var menu = Go("skip_menu", tutorial.transform, true);
+            Go("off", menu.transform, true).AddComponent<Button>();
+            Go("close", menu.transform, true).AddComponent<Button>().onClick.AddListener(() => menu.SetActive(false));
+            menu.SetActive(false);
+            var control = Driver.Add<CTutorialControl>(tutorial, ("_skipMenu", menu.AddComponent<Panel>()));
+            menu.transform.Find("off").GetComponent<Button>().onClick.AddListener(control.OffTutorial);
+            menu.transform.Find("off").GetComponent<Button>().onClick.AddListener(() => menu.SetActive(false));
             var sign = Go("sign", b.Controller.transform, true).AddComponent<Button>();
             var arrow = ArrowPrefab(b.Prefabs);
             var next = Hint(tutorial.transform, arrow, null, new TutorialArrowConfig { universalObject = b.Farm });
@@ -206,7 +214,7 @@ namespace Game.Tests
         static CTutorialArrow[] Arrows() => Object.FindObjectsOfType<CTutorialArrow>().Where(a => a.IsVisible()).ToArray();
 
         [Fact]
-        public void TheTutorialChainStartsAtTheFirstClickItsArrowsGoAfterTheirCountsAndItCanBeSwitchedOff()
+        public void TheTutorialChainStartsAtTheFirstClickAndItsArrowsGoAfterTheirCounts()
         {
             (CTutorialHint first, CTutorialHint next, Button sign) t = default;
             var level = Play(1, b => t = Tutorial(b));
@@ -237,8 +245,30 @@ namespace Game.Tests
             Driver.Frames(2);
             Assert.Empty(Arrows());
             Assert.False(t.next.gameObject.activeSelf);
+            NoErrors();
+        }
 
-            t.first.transform.parent.GetComponent<CTutorialControl>().OffTutorial();
+        [Fact]
+        public void TheSkipMenuClosesWithTheHintsRunningOrSwitchesTheTutorialOffForGood()
+        {
+            (CTutorialHint first, CTutorialHint next, Button sign) t = default;
+            var level = Play(1, b => t = Tutorial(b));
+            StartPlaying();
+            Click(level.Forest);
+            Driver.Frames(3);
+            var menu = t.first.transform.parent.Find("skip_menu");
+            Driver.Click(t.first.transform.Find("box/skip"));
+            Assert.True(menu.gameObject.activeSelf);
+            Driver.Click(menu.Find("close"));
+            Assert.False(menu.gameObject.activeSelf);
+            Assert.Equal(2, Arrows().Length);
+            Assert.True(ProfileCommonProperty.CheckShowHint());
+
+            Driver.Click(t.first.transform.Find("box/skip"));
+            Driver.Click(menu.Find("off"));
+            Assert.False(menu.gameObject.activeSelf);
+            Assert.Empty(Arrows());
+            Assert.False(t.first.gameObject.activeSelf || t.next.gameObject.activeSelf);
             Assert.False(ProfileCommonProperty.CheckShowHint());
             level.Controller.MoveToScene("Restart");
             Assert.True(Driver.RunUntil(() => Level != level && Driver.ActiveScene == "Level_1", 10f));

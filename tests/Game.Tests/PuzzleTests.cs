@@ -502,6 +502,7 @@ namespace Game.Tests
                 scenery.Find("skip").gameObject.AddComponent<AnimatorStartTimeSkiper>();
                 var skewed = Go("skewed", b.Controller.transform, true).AddComponent<Image>();
                 skewed.material = new Material((Shader)null);
+                Go("plain", b.Controller.transform, true).AddComponent<Image>().material = skewed.material;
                 Driver.Add<ImageMaterialAdapter>(skewed.gameObject, ("Skew", 0.3f));
                 var tinted = Part("tinted");
                 tinted.AddComponent<SpriteRenderer>();
@@ -525,6 +526,7 @@ namespace Game.Tests
             Driver.Frame();
             Assert.Equal(0.25f, scenery.Find("parallax").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime, 3);
             Assert.Equal(0.3f, level.Controller.transform.Find("skewed").GetComponent<Image>().material.GetFloat("_Skew"));
+            Assert.Equal(0f, level.Controller.transform.Find("plain").GetComponent<Image>().material.GetFloat("_Skew"));
 
             var sequoia = scenery.Find("sequoia");
             sequoia.position = Camera.main.ScreenToWorldPoint(Input.mousePosition);
