@@ -197,12 +197,13 @@ namespace Game.Tests
             b.Roots.Add(tutorial);
             tutorial.AddComponent<Canvas>();
             var menu = Go("skip_menu", tutorial.transform, true);
-            Go("off", menu.transform, true).AddComponent<Button>();
-            Go("close", menu.transform, true).AddComponent<Button>().onClick.AddListener(() => menu.SetActive(false));
-            menu.SetActive(false);
             var control = Driver.Add<CTutorialControl>(tutorial, ("_skipMenu", menu.AddComponent<Panel>()));
-            menu.transform.Find("off").GetComponent<Button>().onClick.AddListener(control.OffTutorial);
-            menu.transform.Find("off").GetComponent<Button>().onClick.AddListener(() => menu.SetActive(false));
+            UnityEngine.Events.UnityAction hide = () => menu.SetActive(false);
+            var off = Go("off", menu.transform, true).AddComponent<Button>();
+            off.onClick.AddListener(control.OffTutorial);
+            off.onClick.AddListener(hide);
+            Go("close", menu.transform, true).AddComponent<Button>().onClick.AddListener(hide);
+            menu.SetActive(false);
             var sign = Go("sign", b.Controller.transform, true).AddComponent<Button>();
             var arrow = ArrowPrefab(b.Prefabs);
             var next = Hint(tutorial.transform, arrow, null, new TutorialArrowConfig { universalObject = b.Farm });
@@ -257,14 +258,15 @@ namespace Game.Tests
             Click(level.Forest);
             Driver.Frames(3);
             var menu = t.first.transform.parent.Find("skip_menu");
-            Driver.Click(t.first.transform.Find("box/skip"));
+            var skip = t.first.transform.Find("box/skip");
+            Driver.Click(skip);
             Assert.True(menu.gameObject.activeSelf);
             Driver.Click(menu.Find("close"));
             Assert.False(menu.gameObject.activeSelf);
             Assert.Equal(2, Arrows().Length);
             Assert.True(ProfileCommonProperty.CheckShowHint());
 
-            Driver.Click(t.first.transform.Find("box/skip"));
+            Driver.Click(skip);
             Driver.Click(menu.Find("off"));
             Assert.False(menu.gameObject.activeSelf);
             Assert.Empty(Arrows());
