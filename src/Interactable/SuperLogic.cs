@@ -93,9 +93,10 @@ namespace Interactable
             // Once every colour is lit, further presses are ignored, so the light stays on.
             if (CurrentActive >= Types.Length) return;
             Animator animator;
-            // Presses of colours this light does not use are ignored.
+            // Presses of colours this light does not use are ignored, and so is a press that
+            // leaves its colour as it is.
             ColorAnimators.TryGetValue(type, out animator);
-            if (animator == null) return;
+            if (animator == null || animator.GetBool("isActive") == isActive) return;
             animator.SetBool("isActive", isActive);
 
             // For example, with 3 colours and 2 active, progress is 2/3. The last colour starts the

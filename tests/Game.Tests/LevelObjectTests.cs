@@ -674,7 +674,9 @@ namespace Game.Tests
             green.ButtonPress(true);
             Assert.Equal(0f, Now(lamp).Progres);
             red.ButtonPress(true);
+            red.ButtonPress(true);
             Assert.Equal(0.5f, Now(lamp).Progres);
+            Assert.False(lamp.IsWorkInProgress);
             Assert.True(lights.GetChild(0).GetComponent<Animator>().GetBool("isActive"));
             red.ButtonPress(false);
             Assert.Equal(0f, Now(lamp).Progres);
