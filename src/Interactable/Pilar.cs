@@ -46,11 +46,12 @@ namespace Interactable
             {
                 sprites[i] = renderers[i].sprite;
             }
-            // Slots beyond the configured number of colours are hidden, but only the first
-            // renderer of each pair is switched off.
+            // Slots beyond the configured number of colours are hidden, both renderers of each
+            // pair.
             for (int i = cutTypeCount; i < typeCount; i++)
             {
                 renderers[i * 2].gameObject.SetActive(false);
+                renderers[i * 2 + 1].gameObject.SetActive(false);
             }
 
             for (int i = 0; i < cutTypeCount; i++)

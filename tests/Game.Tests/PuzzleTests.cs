@@ -65,7 +65,7 @@ namespace Game.Tests
             var renderers = pillar.transform.Find("main_image/Pilars").GetComponentsInChildren<SpriteRenderer>(true);
             Assert.Equal(new[] { "pilar6", "pilar7", "pilar0", "pilar1", "pilar2", "pilar3" }, renderers.Take(6).Select(r => r.sprite.name));
             Assert.All(renderers.Take(6), r => Assert.True(r.gameObject.activeSelf));
-            Assert.False(renderers[6].gameObject.activeSelf || renderers[8].gameObject.activeSelf);
+            Assert.All(renderers.Skip(6), r => Assert.False(r.gameObject.activeSelf));
             var animator = pillar.GetComponentInChildren<Animator>();
 
             Click(pillar);
