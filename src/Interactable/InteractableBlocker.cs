@@ -53,9 +53,9 @@ namespace Interactable {
            var amount = ResourseLevelManager.Instance.GetInventoryObjectCount(NeedRes.GetFirstResource());
            text.text = $"{amount}/{NeedRes[NeedRes.GetFirstResource()]}";
 
-           // Unlocks once the count held reaches the number of blockers; the listener is then
+           // Unlocks once the count held reaches the needed total shown; the listener is then
            // removed so this runs once.
-           if (Blockers.Count <= amount)
+           if (NeedRes[NeedRes.GetFirstResource()] <= amount)
            {
                ResourseLevelManager.Instance.OnResourceCountChange.RemoveListener(BlockCheck);
                Self.CurrentState.Price.SpecialRequirementsSprite = null;
