@@ -222,7 +222,7 @@ namespace Interactable
                     yield return null;
                 }
             }
-            SetNormalColor();
+            ResetTempColor();
         }
     }
 }
