@@ -73,13 +73,19 @@ public class StreamFileIO
     {
         ZipArchive archive = new ZipArchive(new FileStream(path, fileMode), zipMode);
         var entry = getPart(archive)?.Open();
-        archive.Dispose();
-        return entry;
+        if (entry == null)
+        {
+            archive.Dispose();
+            return null;
+        }
+        return new ZipPartStream(entry, archive);
     }
 
     private ZipArchiveEntry GetOrCreateEntry(ZipArchive archive, string partName)
     {
-        return archive.GetEntry(partName) ?? archive.CreateEntry(partName);
+        // A part written again is replaced whole, so a shorter write leaves none of the old bytes.
+        archive.GetEntry(partName)?.Delete();
+        return archive.CreateEntry(partName);
     }
 
     private ZipArchiveEntry GetLastWriteEntry(ZipArchive archive)
@@ -114,5 +120,42 @@ public class StreamFileIO
         }
 
         return Path.Combine(_path, name);
+    }
+
+    /// <summary>
+    /// The stream of one part; the archive reads the part from its file, and writes it there, until
+    /// it is disposed, so it is disposed with this stream.
+    /// </summary>
+    private sealed class ZipPartStream : Stream
+    {
+        private readonly Stream _part;
+        private readonly ZipArchive _archive;
+
+        public ZipPartStream(Stream part, ZipArchive archive)
+        {
+            _part = part;
+            _archive = archive;
+        }
+
+        public override bool CanRead => _part.CanRead;
+        public override bool CanSeek => _part.CanSeek;
+        public override bool CanWrite => _part.CanWrite;
+        public override long Length => _part.Length;
+        public override long Position { get => _part.Position; set => _part.Position = value; }
+        public override void Flush() => _part.Flush();
+        public override int Read(byte[] buffer, int offset, int count) => _part.Read(buffer, offset, count);
+        public override long Seek(long offset, SeekOrigin origin) => _part.Seek(offset, origin);
+        public override void SetLength(long value) => _part.SetLength(value);
+        public override void Write(byte[] buffer, int offset, int count) => _part.Write(buffer, offset, count);
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _part.Dispose();
+                _archive.Dispose();
+            }
+            base.Dispose(disposing);
+        }
     }
 }

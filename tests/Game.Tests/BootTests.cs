@@ -122,5 +122,16 @@ namespace Game.Tests
             Assert.Equal(READ_PROFILE_RESULT.HASH_DOES_NOT_MATCH, ProfileManager.LoadProfile("Sigrun"));
             Assert.Equal(0, ProfileProperty.GetLevelMedal(4));
         }
+
+        [Fact]
+        public void AZipSaveKeepsEachPartAsLastWritten()
+        {
+            var io = new StreamFileIO(Home);
+            foreach (var text in new[] { "a longer first save", "second" })
+                using (var writer = new StreamWriter(io.WriteToFile("saves/game.zip", "state")))
+                    writer.Write(text);
+            using (var reader = new StreamReader(io.LoadFromFile("saves/game.zip", "state")))
+                Assert.Equal("second", reader.ReadToEnd());
+        }
     }
 }
