@@ -71,6 +71,10 @@ namespace NutsGame
 
         private void OnTriggerEnter2D(Collider2D col)
         {
+            // Only a falling nut lands: one crushed or caught already stays as it is.
+            if (!_isFalling)
+                return;
+
             if (col.tag == "ground")
             {
                 OnCrush();

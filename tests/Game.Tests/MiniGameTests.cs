@@ -204,6 +204,7 @@ namespace Game.Tests
                 bool caught = !seen.Contains((nut.Type, true)) || (seen.Contains((nut.Type, false)) && nut.Type != Nut.Types.BAD);
                 float fill = _timeline.fillAmount;
                 Driver.Trigger(nut.gameObject, caught ? _catcher : _ground);
+                Driver.Trigger(nut.gameObject, _catcher);
                 if (caught && nut.Type != Nut.Types.BAD) score++;
                 if (caught == (nut.Type == Nut.Types.BAD)) lost++;
                 Driver.Run(0.15f);
