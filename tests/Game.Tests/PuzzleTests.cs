@@ -558,7 +558,10 @@ namespace Game.Tests
 
             var laidOut = Object.Instantiate(layout, level.Controller.transform);
             Assert.Equal(250f, laidOut.GetComponentInChildren<UIAdvanceImageLayoutElement>().preferredWidth);
-            Assert.Equal(120f, laidOut.GetComponentInChildren<UIAdvanceTextLayoutElement>().preferredWidth);
+            var caption = laidOut.GetComponentInChildren<UIAdvanceTextLayoutElement>();
+            Assert.Equal(120f, caption.preferredWidth);
+            caption.RowCount = 1;
+            Assert.Equal(120f, caption.preferredWidth);
             NoErrors();
         }
 

@@ -64,9 +64,9 @@ namespace UnityEngine.UI {
 
         public virtual float preferredWidth {
             get {
-                // With RowCount 2 the divisor is 1. Text 300 wide with minimalWidth 120 gives 300,
-                // and text 80 wide gives 120.
-                return Mathf.Max(text.preferredWidth/(RowCount-1), minimalWidth);
+                // With RowCount 2 or 1 the divisor is 1. Text 300 wide with minimalWidth 120 gives
+                // 300, and text 80 wide gives 120.
+                return Mathf.Max(text.preferredWidth/Mathf.Max(1, RowCount-1), minimalWidth);
             }
         }
 
