@@ -54,6 +54,7 @@ public class CScreenResolutionController : MonoBehaviour
 
     private void SetFullScreen()
     {
+        IsCurentFullScreen = true;
         PlayerPrefs.SetInt("UnitySelectMonitor", 0);
         Screen.SetResolution(fullScreenResolution.width, fullScreenResolution.height, true);
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
