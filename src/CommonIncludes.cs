@@ -97,7 +97,7 @@ public class CommonIncludes : MonoBehaviour
     /// Reference direction for AngleByVector: 22.5 degrees off vertical, half of one 45-degree
     /// sector.
     /// </summary>
-    static Vector2 baseV = new Vector2(-Mathf.Sin(22.5f * Mathf.Deg2Rad),1);
+    static Vector2 baseV = new Vector2(-Mathf.Sin(22.5f * Mathf.Deg2Rad),Mathf.Cos(22.5f * Mathf.Deg2Rad));
 
     static float Dot(Vector2 lhs, Vector2 rhs)
     {
