@@ -78,7 +78,7 @@ public class ToolsActivator : MonoBehaviour
             // A negative angle hides the boat but still starts a rotation.
             boat.gameObject.SetActive(angle >= 0);
             if(rotation != null) StopCoroutine(rotation);
-            rotation = StartCoroutine(rotationTo(angle));
+            rotation = StartCoroutine(rotationTo(boat, angle));
         }
     }
     
@@ -90,16 +90,16 @@ public class ToolsActivator : MonoBehaviour
             // Boat is always hidden here, so boat must exist whenever fly does.
             boat.gameObject.SetActive(false);
             if(rotation != null) StopCoroutine(rotation);
-            rotation = StartCoroutine(rotationTo(angle));
+            rotation = StartCoroutine(rotationTo(fly, angle));
         }
     }
 
     /// <summary>
-    /// Rotates the boat only, at about 500 degrees per second around Y.
+    /// Rotates the given boat or fly, at about 500 degrees per second around Y.
     /// </summary>
-    public IEnumerator rotationTo(float angle)
+    public IEnumerator rotationTo(Transform target, float angle)
     {
-        var startRotation = boat.localRotation;
+        var startRotation = target.localRotation;
         var endRotation = Quaternion.Euler(0, angle, 0);
         // Equal angles make fullTime zero; the step becomes infinite and the loop ends after one
         // frame.
@@ -107,11 +107,11 @@ public class ToolsActivator : MonoBehaviour
         
         for (float t = 0; t < 1; t+= Time.deltaTime / fullTime)
         {
-            boat.localRotation = Quaternion.Lerp(startRotation, endRotation, t);
+            target.localRotation = Quaternion.Lerp(startRotation, endRotation, t);
             yield return null;
         }
             
-        boat.localRotation = endRotation;
+        target.localRotation = endRotation;
 
         rotation = null;
     }
