@@ -10,7 +10,11 @@ public class TransformFolower : MonoBehaviour
 	void Start()
     {
 		if (VirtualParent == null)
+		{
+			// Destroy takes effect at the end of the frame; disabled, Update no longer runs before it.
+			enabled = false;
 			Destroy(this);
+		}
 	}
 
     void Update()
