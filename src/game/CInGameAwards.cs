@@ -98,7 +98,7 @@ namespace game
                     AddProgress("ach_nonMagicHeat", 1);
 
                 if (level_awards["ach_magicWand"] < 0)
-                    level_awards.Remove("ach_magicWand");
+                    level_awards["ach_magicWand"] = 0;
 
                 foreach (var kvp in level_awards)
                     ProfileProperty.SetAchiment(kvp.Key, ProfileProperty.GetAchiment(kvp.Key) + kvp.Value);
@@ -112,8 +112,8 @@ namespace game
 
 
             /// <summary>
-            /// Levels not listed give no extra award. Add throws if the key is already present, so
-            /// this must not run twice before the key is removed.
+            /// Levels not listed give no extra award; a listed level sets its key to 1 at each save, a
+            /// replay included.
             /// </summary>
             void AddExtraAwardProgress(int level)
             {
@@ -168,7 +168,7 @@ namespace game
                     default:
                         return;
                 }
-                level_awards.Add(k, 1);
+                level_awards[k] = 1;
                 CheckAchievment(k);
             }
 

@@ -382,11 +382,15 @@ namespace Game.Tests
             GameController.CurrentLevelNumber = 8;
             CInGameAwards.Instance.AddProgress("ach_magicWand", 2);
             CInGameAwards.Instance.SaveResults();
+            CInGameAwards.Instance.AddProgress("ach_magicWand", -1);
+            CInGameAwards.Instance.SaveResults();
+            GameController.CurrentLevelNumber = 4;
+            CInGameAwards.Instance.SaveResults();
 
             ProfileManager.LoadProfile(ProfileManager.GetCurrentProfileName());
             Assert.Equal(12, ProfileProperty.GetAchiment("ach_wood"));
-            Assert.Equal(1, ProfileProperty.GetAchiment("ach_1"));
-            Assert.Equal(1, ProfileProperty.GetAchiment("ach_nonMagicHeat"));
+            Assert.Equal(2, ProfileProperty.GetAchiment("ach_1"));
+            Assert.Equal(2, ProfileProperty.GetAchiment("ach_nonMagicHeat"));
             Assert.Equal(2, ProfileProperty.GetAchiment("ach_magicWand"));
         }
 
