@@ -28,7 +28,7 @@ namespace game
 
         /// <summary>
         /// Profiles live in a per-user folder: AppData on Windows, Library/Application Support on
-        /// macOS, persistent data on Android.
+        /// macOS, persistent data on Android and other platforms.
         /// </summary>
         public override void Init()
         {
@@ -45,12 +45,12 @@ namespace game
                 _fullPath = Path.Combine(_fullPath, "Library");
                 _fullPath = Path.Combine(_fullPath, "Application Support");
             }
-            else if(Application.platform == RuntimePlatform.Android)
+            else
             {
+                // Android and every other platform: the engine's persistent data folder.
                 _fullPath = Application.persistentDataPath;
             }
 
-            // On other platforms _fullPath is still null here and these combines start from it.
             _fullPath = Path.Combine(_fullPath, "DalvetraEntertainment");
             _fullPath = Path.Combine(_fullPath, Application.companyName);
             _fullPath = Path.Combine(_fullPath, Application.productName);

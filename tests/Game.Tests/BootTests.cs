@@ -43,6 +43,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OnAnotherPlatformTheStartKeepsProfilesInThePersistentDataFolder()
+        {
+            Application.platform = RuntimePlatform.LinuxPlayer;
+            Boot(toMainMenu: true);
+            ProfileManager.SaveProfile();
+            Assert.True(File.Exists(Path.Combine(GameFolder("persistent"), "player.xml")));
+        }
+
+        [Fact]
         public void LogosShowForTheirTimeAndAKeySkipsASkippableOne()
         {
             var assets = CopyAssets();
