@@ -59,7 +59,7 @@ namespace game
 
             // Config and logo files are read once here; a missing file throws here, before the
             // later File.Exists checks are reached.
-            _configText = new StreamReader(_configPath).ReadToEnd();
+            _configText = File.ReadAllText(_configPath);
             _xmlElement = XElement.Parse(_configText);
             string test = File.ReadAllText(_logoPath);
             // No resolver, so the logo XML can't pull in external entities or DTDs.
@@ -213,7 +213,7 @@ namespace game
                 return null;
             }
 
-            string xmlText = new StreamReader(path).ReadToEnd();
+            string xmlText = File.ReadAllText(path);
             return GetDictionaryElements(xmlText);
         }
 
