@@ -30,8 +30,8 @@ namespace game
         /// </summary>
         public CUserProfile(CUserProfile sample) : this()
         {
-            propertyDictionary["sound_volume"] = sample.propertyDictionary["sound_volume"];
-            propertyDictionary["music_volume"] = sample.propertyDictionary["music_volume"];
+            propertyDictionary["sound_volume"] = sample.GetProperty("sound_volume");
+            propertyDictionary["music_volume"] = sample.GetProperty("music_volume");
         }
 
         public int GetProperty(string _name)
