@@ -92,7 +92,7 @@ namespace game
 					ShowIncomeText(res.Key, res.Value, pos, bonus[res.Key]);
 					// Base resources have their own counters in _resourceText, so only the other
 					// kinds go to the inventory UI.
-					if (!ResourceList.isBase(res.Key))
+					if (!ResourceList.isBase(res.Key) && res.Value > 0)
 					{
 						CUIinventory.ChangeInventoryObject(res.Key, res.Value + bonus[res.Key]);
 					}					
