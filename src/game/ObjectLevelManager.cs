@@ -4,8 +4,8 @@ using UnityEngine;
 namespace game
 {
     /// <summary>
-    /// Per-level registry of interactable objects; Instance points to the live one and is cleared
-    /// on disable.
+    /// Per-level registry of interactable objects; Instance points to the live one, set on enable
+    /// and cleared on its disable.
     /// </summary>
     public class ObjectLevelManager : MonoBehaviour
     {
@@ -155,9 +155,15 @@ namespace game
             return LevelObjectsList.Find(item => item.PlacePos == place_pos);
         }
 
+        private void OnEnable()
+        {
+            Instance = this;
+        }
+
         private void OnDisable()
         {
-            Instance = null;
+            if (Instance == this)
+                Instance = null;
         }
     }
 }
