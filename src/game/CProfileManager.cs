@@ -33,12 +33,11 @@ namespace game
 
         private void Awake()
         {            
-            // This runs before the duplicate check. Every copy's Awake reloads the static store
-            // from disk, including copies destroyed just below.
-            InstansePlayerPrefs();
-
             if (!isInstance)
             {
+                // Only the first copy loads the static store from disk; a later copy would drop
+                // changes not yet saved.
+                InstansePlayerPrefs();
                 isInstance = true;
                 GameObject.DontDestroyOnLoad(gameObject);
                 Instance = this;
