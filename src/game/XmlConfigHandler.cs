@@ -28,7 +28,7 @@ namespace game
 
         /// <summary>
         /// Profiles live in a per-user folder: AppData on Windows, Library/Application Support on
-        /// macOS, persistent data on Android.
+        /// macOS, persistent data on Android and other platforms.
         /// </summary>
         public override void Init()
         {
@@ -45,12 +45,12 @@ namespace game
                 _fullPath = Path.Combine(_fullPath, "Library");
                 _fullPath = Path.Combine(_fullPath, "Application Support");
             }
-            else if(Application.platform == RuntimePlatform.Android)
+            else
             {
+                // Android and every other platform: the engine's persistent data folder.
                 _fullPath = Application.persistentDataPath;
             }
 
-            // On other platforms _fullPath is still null here and these combines start from it.
             _fullPath = Path.Combine(_fullPath, "DalvetraEntertainment");
             _fullPath = Path.Combine(_fullPath, Application.companyName);
             _fullPath = Path.Combine(_fullPath, Application.productName);
@@ -59,7 +59,7 @@ namespace game
 
             // Config and logo files are read once here; a missing file throws here, before the
             // later File.Exists checks are reached.
-            _configText = new StreamReader(_configPath).ReadToEnd();
+            _configText = File.ReadAllText(_configPath);
             _xmlElement = XElement.Parse(_configText);
             string test = File.ReadAllText(_logoPath);
             // No resolver, so the logo XML can't pull in external entities or DTDs.
@@ -213,7 +213,7 @@ namespace game
                 return null;
             }
 
-            string xmlText = new StreamReader(path).ReadToEnd();
+            string xmlText = File.ReadAllText(path);
             return GetDictionaryElements(xmlText);
         }
 
