@@ -56,9 +56,9 @@ namespace game
             NeedRow.DefaultColor = CLevelController.Instance.Discount ? new Color(0f, 0.5f, 0f): Color.black;
             NeedRow.FillBubbleLine(bubbleInfo.needRes, true, false);
             WorkerNeedRow.FillBubbleLine(bubbleInfo.needWorkers, false, false);
-            // Income is shown with bonuses applied, and the bonused list replaces the stored one.
-            bubbleInfo.incomRes = ResourseLevelManager.Instance.UseAllIncomeResourcesBonus(bubbleInfo.incomRes);
-            IncomeRow.FillBubbleLine(bubbleInfo.incomRes, false, bubbleInfo.isChoice);
+            // Income is shown with bonuses applied; the stored list stays without them, so a
+            // second ShowBubble with the same info does not apply them again.
+            IncomeRow.FillBubbleLine(ResourseLevelManager.Instance.UseAllIncomeResourcesBonus(bubbleInfo.incomRes), false, bubbleInfo.isChoice);
             Picture.sprite = bubbleInfo.bigSprite;
             Picture.gameObject.SetActive(Picture.sprite != null);
             // The secondary sprite goes into slot 1 and the primary into slot 0 of the same rows;

@@ -251,6 +251,10 @@ namespace Game.Tests
             Assert.Equal(-10f, panel.transform.position.z);
             Assert.Equal(new[] { "wood", "stone", "food" }, pictures.Select(p => p.sprite.name));
             Assert.Equal(new[] { 1f, 0.5f, 1f }, pictures.Select(p => p.color.a));
+            level.Resources.AddBonusIncomeResource(Icon("food"), 1);
+            for (int i = 0; i < 2; i++) Driver.Enter(buttons[0].gameObject);
+            Driver.Frame();
+            Assert.Equal("3", Row(level, "IncomeRow"));
             Driver.Enter(buttons[2].gameObject);
             Driver.Frame();
             Assert.Equal("food_hut", level.Bubble.bubble.transform.Find("Title").GetComponent<Text>().text);
