@@ -17,6 +17,10 @@ namespace game
         void OnEnable()
         {
             Instance = this;
+            // The slots are built on the first enable only; a later enable keeps them and the
+            // items they hold.
+            if (inventoryUI_list != null)
+                return;
             inventoryUI_list = new CInventoryUIObject[6];
             for (int i = 0; i < inventoryUI_list.Length; i++)
             {

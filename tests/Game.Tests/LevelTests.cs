@@ -145,6 +145,10 @@ namespace Game.Tests
             Assert.Same(LevelBuilder.Icon("amulet"), slot.Find("icon").GetComponent<Image>().sprite);
             Assert.Equal("1", slot.GetComponentInChildren<Text>().text);
             Assert.False(level.Inventory.GetChild(1).gameObject.activeSelf);
+            var inventory = level.Controller.GetComponent<CUIinventory>();
+            inventory.enabled = false;
+            inventory.enabled = true;
+            Assert.Same(LevelBuilder.Icon("amulet"), slot.Find("icon").GetComponent<Image>().sprite);
             Text[] Floating() => level.IncomeTexts.GetComponentsInChildren<Text>().Where(t => t.text != "").ToArray();
             var texts = Floating();
             Assert.Equal(new[] { "5" }, texts.Select(t => t.text));
