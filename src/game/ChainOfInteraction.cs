@@ -98,13 +98,21 @@ namespace game
         {
             do
             {
+                bool waited = false;
                 for (int i = 0; i < Interactions.Length; ++i)
                 {
                     // Near-zero times fire without yielding a frame.
                     if (Times[i] > float.Epsilon)
+                    {
+                        waited = true;
                         yield return new WaitForSeconds(Times[i]);
+                    }
                     Interactions[i].Invoke();
                 }
+                // A looping pass that waited nowhere yields a frame, so the loop never holds the
+                // main thread.
+                if (IsLoop && !waited)
+                    yield return null;
             } while (IsLoop);
         }
     }

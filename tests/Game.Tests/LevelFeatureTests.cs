@@ -603,6 +603,13 @@ namespace Game.Tests
             moover.MoveTo(level.Forest.transform);
             Driver.Run(2f);
             Assert.Equal(level.Forest.transform.position, moover.transform.position);
+
+            int passes = 0;
+            chain.Interactions[0].AddListener(() => chain.IsLoop = ++passes < 50);
+            chain.IsLoop = true;
+            chain.StartInteraction(0f);
+            Driver.Frame();
+            Assert.Equal(2, passes);
             NoErrors();
         }
     }
