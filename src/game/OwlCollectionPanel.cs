@@ -26,9 +26,9 @@ namespace game
                 owlGameobject.GetComponentInChildren<Animator>().enabled = isUnlock;
                 if (!isUnlock)
                 {
-                    // This writes to the shared material, so the locked texture also shows on
-                    // every other renderer that uses that material.
-                    owlGameobject.GetComponentInChildren<MeshRenderer>().sharedMaterial.mainTexture = owlItem.NotCollected;
+                    // The renderer's own copy of the material takes the locked texture, so other
+                    // renderers that share the material keep theirs.
+                    owlGameobject.GetComponentInChildren<MeshRenderer>().material.mainTexture = owlItem.NotCollected;
                 }
             }
         }

@@ -229,6 +229,7 @@ namespace Game.Tests
             Renderer Model(int i) => owls.GetChild(i).GetComponentInChildren<MeshRenderer>();
             Assert.False(owls.GetChild(0).GetComponentInChildren<Animator>().enabled);
             Assert.Equal("not_collected", Model(0).sharedMaterial.mainTexture.name);
+            Assert.Equal("owl1", _root.Find("Prefabs/OwlPrefab1/Model").GetComponent<MeshRenderer>().sharedMaterial.mainTexture.name);
             Assert.True(owls.GetChild(1).GetComponentInChildren<Animator>().enabled);
             Assert.Equal("owl2", Model(1).sharedMaterial.mainTexture.name);
         }
