@@ -68,11 +68,12 @@ namespace game
 
             string key = _stringsKey + _currentString;
 
-            // A key with no translation comes back unchanged, which marks the end of the dialog.
+            // A key with no translation comes back unchanged, which marks the end of the dialog;
+            // so does a line past the last speaker.
             string text = key;
             if (TextReplaceController.IsInstance)
                 text = TextReplaceController.GetTextByKey(key);
-            if (text == key)
+            if (text == key || _currentString > _dialogInfo.DialogSpeakers.Count)
             {
                 HidePanel();
                 return;

@@ -51,6 +51,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADialogWithMoreLinesThanSpeakersEndsAfterItsLastSpeaker()
+        {
+            var level = Play(1, b => Resources.Load<LevelDialog>("Dialogs/Level_1").DialogSpeakers.RemoveAt(1));
+            Driver.Click(level.StartButton);
+            Driver.Click(level.DialogNext);
+            Assert.False(level.DialogPanel.gameObject.activeSelf);
+            Assert.Equal(1f, Time.timeScale);
+            NoErrors();
+        }
+
+        [Fact]
         public void AClickedBuildingIsPaidAndAWorkerWalksAroundTheBlockerWorksAndCarriesTheIncomeHome()
         {
             var level = Play(1, b => Driver.Set(b.Building("rock", LevelBuilder.Points[2],
