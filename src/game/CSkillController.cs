@@ -326,9 +326,8 @@ namespace game
         IEnumerator SKILL_FAST_RES_GENERATE()
         {
             int addCount = 2;
-            // Deferred LINQ: the building list is queried again after the wait, so buildings added
-            // or removed meanwhile may be restored unevenly.
-            var generators = ObjectLevelManager.Instance.LevelObjectsList.Select(o => o.GetComponent<BuildingResource>()).Where(r => r != null);
+            // Taken once as a list, so the generators sped up are the ones restored after the wait.
+            var generators = ObjectLevelManager.Instance.LevelObjectsList.Select(o => o.GetComponent<BuildingResource>()).Where(r => r != null).ToList();
             foreach (var gen in generators)
                 gen.ChangeGenerateTime(0 - addCount);
 
