@@ -91,10 +91,9 @@ namespace game
 
                 float bWidth = RTB0.sizeDelta.x;
 
-                // After sorting these are zero or negative, so the 1.5-width tests pass only when
-                // x positions are equal.
-                float sizeX01 = RTB0.anchoredPosition.x - RTB1.anchoredPosition.x;
-                float sizeX12 = RTB1.anchoredPosition.x - RTB2.anchoredPosition.x;
+                // The gaps between neighbours, zero or positive after sorting.
+                float sizeX01 = RTB1.anchoredPosition.x - RTB0.anchoredPosition.x;
+                float sizeX12 = RTB2.anchoredPosition.x - RTB1.anchoredPosition.x;
                 if (sizeX01 > bWidth * 1.5)
                 {
                     ResolvTwoButtonColision(RTB1, RTB2, 0);
