@@ -38,7 +38,8 @@ namespace game
                 HidePanel();
                 return;
             }
-            audioSource = gameObject.AddComponent<AudioSource>();
+            if (audioSource == null)
+                audioSource = gameObject.AddComponent<AudioSource>();
             _stringsKey = _dialogInfo.DialogKey;
             if (!TextReplaceController.IsInstance || _stringsKey == "" || _dialogInfo.DialogSpeakers.Count <= 0)
             {
