@@ -65,7 +65,7 @@ namespace game
             
             button.interactable = false;
             setSkillBritenes(false);
-            skillImage.sprite = activeSkill;
+            skillImage.sprite = _inactiveSkill;
             active.sprite = activeSkill;
             skillImage.SetNativeSize();
         }
@@ -112,7 +112,7 @@ namespace game
         void OnMouseEnter()
         {
             setSkillBritenes(true);
-            BubbleInfo info = new BubbleInfo(TextReplaceController.GetTextByKey(skillImage.sprite.name), transform.position + new Vector3(0, 0.5f, 0));
+            BubbleInfo info = new BubbleInfo(TextReplaceController.GetTextByKey(activeSkill.name), transform.position + new Vector3(0, 0.5f, 0));
             info.deltaTime = 0.01f;
             CLevelController.Instance.Bubble.ShowBubble(info);
         }
