@@ -23,15 +23,19 @@ namespace game
         private SpriteRenderer SecondSpriteRenderer;
 
         /// <summary>
-        /// A new child "SecondSprite" is created on every enable.
+        /// The child "SecondSprite" is created on the first enable; later enables reuse it and
+        /// clear it.
         /// </summary>
         protected void OnEnable()
         {
-            GameObject secondSprite = new GameObject("SecondSprite");
-            SecondSpriteRenderer = secondSprite.AddComponent<SpriteRenderer>();
-            SecondSpriteRenderer.transform.SetParent(transform);
-            SecondSpriteRenderer.transform.localPosition = Vector3.zero;
-            SecondSpriteRenderer.transform.localScale = Vector3.one;
+            if (SecondSpriteRenderer == null)
+            {
+                GameObject secondSprite = new GameObject("SecondSprite");
+                SecondSpriteRenderer = secondSprite.AddComponent<SpriteRenderer>();
+                SecondSpriteRenderer.transform.SetParent(transform);
+                SecondSpriteRenderer.transform.localPosition = Vector3.zero;
+                SecondSpriteRenderer.transform.localScale = Vector3.one;
+            }
             SecondSpriteRenderer.color = TransparentColor;
             base.OnEnable();
             // Copies layer, material and flips after base.OnEnable has found spriteRenderer, so
