@@ -70,8 +70,8 @@ namespace game
 
         public void OnMouseExitImage()
         {
+            // OnMouseExit runs the subclass's exit hook as well.
             OnMouseExit();
-            PanelOnMouseExit();
         }
 
         public void OnMouseDownImage(Image curent)
