@@ -91,10 +91,9 @@ namespace game
 
                 float bWidth = RTB0.sizeDelta.x;
 
-                // After sorting these are zero or negative, so the 1.5-width tests pass only when
-                // x positions are equal.
-                float sizeX01 = RTB0.anchoredPosition.x - RTB1.anchoredPosition.x;
-                float sizeX12 = RTB1.anchoredPosition.x - RTB2.anchoredPosition.x;
+                // The gaps between neighbours, zero or positive after sorting.
+                float sizeX01 = RTB1.anchoredPosition.x - RTB0.anchoredPosition.x;
+                float sizeX12 = RTB2.anchoredPosition.x - RTB1.anchoredPosition.x;
                 if (sizeX01 > bWidth * 1.5)
                 {
                     ResolvTwoButtonColision(RTB1, RTB2, 0);
@@ -326,9 +325,8 @@ namespace game
         IEnumerator SKILL_FAST_RES_GENERATE()
         {
             int addCount = 2;
-            // Deferred LINQ: the building list is queried again after the wait, so buildings added
-            // or removed meanwhile may be restored unevenly.
-            var generators = ObjectLevelManager.Instance.LevelObjectsList.Select(o => o.GetComponent<BuildingResource>()).Where(r => r != null);
+            // Taken once as a list, so the generators sped up are the ones restored after the wait.
+            var generators = ObjectLevelManager.Instance.LevelObjectsList.Select(o => o.GetComponent<BuildingResource>()).Where(r => r != null).ToList();
             foreach (var gen in generators)
                 gen.ChangeGenerateTime(0 - addCount);
 

@@ -51,6 +51,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADialogWithMoreLinesThanSpeakersEndsAfterItsLastSpeaker()
+        {
+            var level = Play(1, b => Resources.Load<LevelDialog>("Dialogs/Level_1").DialogSpeakers.RemoveAt(1));
+            Driver.Click(level.StartButton);
+            Driver.Click(level.DialogNext);
+            Assert.False(level.DialogPanel.gameObject.activeSelf);
+            Assert.Equal(1f, Time.timeScale);
+            NoErrors();
+        }
+
+        [Fact]
         public void AClickedBuildingIsPaidAndAWorkerWalksAroundTheBlockerWorksAndCarriesTheIncomeHome()
         {
             var level = Play(1, b => Driver.Set(b.Building("rock", LevelBuilder.Points[2],
@@ -145,6 +156,10 @@ namespace Game.Tests
             Assert.Same(LevelBuilder.Icon("amulet"), slot.Find("icon").GetComponent<Image>().sprite);
             Assert.Equal("1", slot.GetComponentInChildren<Text>().text);
             Assert.False(level.Inventory.GetChild(1).gameObject.activeSelf);
+            var inventory = level.Controller.GetComponent<CUIinventory>();
+            inventory.enabled = false;
+            inventory.enabled = true;
+            Assert.Same(LevelBuilder.Icon("amulet"), slot.Find("icon").GetComponent<Image>().sprite);
             Text[] Floating() => level.IncomeTexts.GetComponentsInChildren<Text>().Where(t => t.text != "").ToArray();
             var texts = Floating();
             Assert.Equal(new[] { "5" }, texts.Select(t => t.text));
