@@ -117,7 +117,7 @@ namespace Interactable
 
         IEnumerator Patrol()
         {
-            if(Waypoints == null || Waypoints.Count == 0)
+            if(Waypoints == null || Waypoints.Count < 2)
             {
                 yield break;
             }
@@ -156,6 +156,7 @@ namespace Interactable
                         MoveToPoint(Waypoints[moveIndex]);
                         yield return null;
                     }
+                    moveIndex = 2;
                 }
             }
         }

@@ -179,7 +179,7 @@ namespace Game.Tests
             Assert.True(Driver.RunUntil(() => !field.IsWorkInProgress, 2f));
             Assert.True(clicker.IsWorkerInPanic());
             Assert.True(Driver.RunUntil(() => At(raider, 4), 5f));
-            Assert.True(Driver.RunUntil(() => At(raider, 6), 5f));
+            Assert.True(Driver.RunUntil(() => At(raider, 5), 5f));
             Assert.True(Driver.RunUntil(clicker.IsInHome, 3f));
             Assert.True(Driver.RunUntil(() => raiders.Count(r => r.gameObject.activeSelf) == 2, 2f));
 
@@ -638,14 +638,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APatrolOfTwoPointsIsOneTripAndOneThatComesBackToItsSecondPointGoesRoundThatLoop()
+        public void APatrolOfTwoPointsIsOneTripOneThatComesBackToItsSecondPointGoesRoundThatLoopAndAnOpenOneTurnsAtItsSecond()
         {
-            InteractableObject trip = null, loop = null;
+            InteractableObject trip = null, loop = null, line = null;
             Play(1, b =>
             {
                 trip = Nest(b, "trip", 1, 1f, 4, 5);
                 loop = Nest(b, "loop", 1, 1f, 2, 1, 3, 5, 1);
-                foreach (var nest in new[] { trip, loop })
+                line = Nest(b, "line", 1, 1f, 6, 5, 4);
+                foreach (var nest in new[] { trip, loop, line })
                     Driver.Set(Driver.Get<InteractableObject>(nest.GetComponent<EnemyBase>(), "EnemyPrefrab"), "dangerWeight", 0);
             });
             StartPlaying();
@@ -655,6 +656,9 @@ namespace Game.Tests
             foreach (var point in new[] { 3, 5, 4, 1, 2, 3, 5, 4 })
                 Assert.True(Driver.RunUntil(() => At(looper, point), 2f), "at " + point);
             Assert.True(At(tripper, 5));
+            var liner = line.GetComponentInChildren<Enemy>(true);
+            Assert.True(Driver.RunUntil(() => At(liner, 5), 2f));
+            Assert.False(Driver.RunUntil(() => At(liner, 6), 5f));
             NoErrors();
         }
 
