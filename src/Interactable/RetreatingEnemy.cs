@@ -92,7 +92,7 @@ namespace Interactable {
         }
 
         private IEnumerator FlyTo(int direction){
-            _threatZone.enabled = false;
+            if (_threatZone != null) _threatZone.enabled = false;
             GetComponent<Collider2D>().enabled = false;
             // curentIndex starts at 0, so the enemy is at the first road point when it first takes
             // off.
@@ -116,7 +116,7 @@ namespace Interactable {
             // There is no return timer at the first point, because there is nothing behind it to
             // go back to.
             if (curentIndex > 0) StartCoroutine(Countdown());
-            _threatZone.enabled = true;
+            if (_threatZone != null) _threatZone.enabled = true;
             GetComponent<Collider2D>().enabled = true;
             StartCoroutine(Rotator.rotationTo(transform.position + Vector3.down));
         }

@@ -725,6 +725,7 @@ namespace Game.Tests
                 Route(wolf, 1, 2, 3);
                 Driver.Set(wolf, "ReturnTime", 2f);
                 Driver.Set(wolf, "IsRunAway", true);
+                wolf.transform.Find("radar_zone").name = "no radar zone";
             });
             StartPlaying();
             var states = wolf.GetComponent<StateController>();
