@@ -62,8 +62,9 @@ namespace Interactable {
             }
 
             RoadPoints.Add(Self.workerController.PlacePos);
-            RoadParticles.Add(Instantiate(ParticlePrefab, transform.position, ParticlePrefab.transform.rotation,
-                transform.parent));
+            if (ParticlePrefab != null)
+                RoadParticles.Add(Instantiate(ParticlePrefab, transform.position, ParticlePrefab.transform.rotation,
+                    transform.parent));
             Self.PlacePos = RoadPoints[RoadPoints.Count - 1];
             transform.position = new Vector3(RoadPoints[RoadPoints.Count - 1].position.x,
                 RoadPoints[RoadPoints.Count - 1].position.y, transform.position.z);
@@ -116,7 +117,7 @@ namespace Interactable {
         }
 
         private IEnumerator FlyTo(int direction){
-            _threatZone.enabled = false;
+            if (_threatZone != null) _threatZone.enabled = false;
             GetComponent<Collider2D>().enabled = false;
             if (curentIndex >= 0) RoadPoints[curentIndex].RemoveObject(Self);
             
@@ -157,7 +158,7 @@ namespace Interactable {
             if(curentIndex >= 0 && curentIndex < interactables.Count)
                 StartCoroutine(Countdown());
 
-            _threatZone.enabled = true;
+            if (_threatZone != null) _threatZone.enabled = true;
             GetComponent<Collider2D>().enabled = true;
             StartCoroutine(Rotator.rotationTo(transform.position + Vector3.down));
         }
@@ -170,8 +171,8 @@ namespace Interactable {
             if (curentIndex < 0)
                 curentIndex = interactables.Count - 1;
             
-            // When the first four interactables have no current state, the enemy goes to its own
-            // place. This needs at least four interactables.
+            // When the first four interactables (all of them, if fewer) have no current state, the
+            // enemy goes to its own place.
             if (CheckMirror()){
                 curentIndex = RoadPoints.Count - 1;
             }
@@ -198,7 +199,7 @@ namespace Interactable {
         }
 
         private bool CheckMirror(){
-            for (int i = 0; i < 4; i++){
+            for (int i = 0; i < 4 && i < interactables.Count; i++){
                 if (interactables[i].stateController.currentStateIndex != -1)
                     return false;
             }
@@ -207,7 +208,7 @@ namespace Interactable {
         }
 
         private void SetParticleColor(int index, Color color){
-            if (index < 0)
+            if (index < 0 || RoadParticles.Count == 0)
                 return;
 
             // An index past the interactables falls back to the first particle.

@@ -402,6 +402,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARavenWithOneBuildingNoMarkersAndNoRadarZoneGoesHomeOnceItIsDone()
+        {
+            RavenEnemyRetreat raven = null;
+            InteractableObject hut = null;
+            Play(1, b =>
+            {
+                Heroes(b);
+                hut = b.Building("hut", P[2], LevelBuilder.State("mend", LevelBuilder.Res(), LevelBuilder.Res(), 0.5f, E_PEOPLE_TYPE.E_WORKER));
+                raven = Flyer<RavenEnemyRetreat>(b, "raven", P[6], Fight("a"), Fight("home"));
+                raven.transform.Find("radar_zone").name = "no radar zone";
+                Driver.Set(raven, "interactables", new List<InteractableObject> { hut });
+            });
+            StartPlaying();
+
+            Click(hut);
+            Assert.True(Driver.RunUntil(() => hut.GetComponent<StateController>().CurrentState == null, 10f));
+            Click(raven);
+            Assert.True(Driver.RunUntil(() => raven.GetComponent<Collider2D>().enabled && raven.GetComponent<StateController>().CurrentState.StateName == "home", 10f));
+            Driver.Run(0.5f);
+            Click(raven);
+            Assert.True(Driver.RunUntil(() => Object.FindObjectOfType<DeathFx>() != null, 10f));
+            NoErrors();
+        }
+
+        [Fact]
         public void EachUsedRavenArenaLightsUpToTwoIdleHoldersAndTheLastOfFiveOpensWhenFourAreDone()
         {
             var holders = new InteractableObject[5];
