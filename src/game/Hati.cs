@@ -110,15 +110,15 @@ namespace game
 
         public void KillBoss(bool withAnimation)
         {
-            timer.OnTimerComplete.RemoveAllListeners();
-            timer.gameObject.SetActive(false);
-            
             if (isDarknessActive)
             {
-                // Turns the darkness off on death; that call also starts a new timer, which stays
-                // on the hidden timer object.
+                // Turns the darkness off on death; that call also starts a new timer, which the
+                // lines below stop and hide.
                 ChangeDarknessState();
             }
+
+            timer.OnTimerComplete.RemoveAllListeners();
+            timer.gameObject.SetActive(false);
 
             if (withAnimation)
             {

@@ -510,6 +510,10 @@ namespace Game.Tests
             Assert.False(darkness.activeSelf);
             Driver.Run(1f);
             Assert.True(darkness.activeSelf);
+            hati.RestartBossCycle();
+            Assert.False(darkness.activeSelf);
+            Driver.Run(1.5f);
+            Assert.True(darkness.activeSelf);
 
             hati.KillBoss(true);
             Assert.False(darkness.activeSelf);
