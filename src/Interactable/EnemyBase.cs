@@ -131,6 +131,8 @@ namespace Interactable
         public void DisableBase()
         {
             Enable = false;    
+            // EnableBase starts the release loop afresh, so a waiting one must not run on beside it.
+            StopAllCoroutines();
         }
 
         private void CreateNewEnemy()
