@@ -71,7 +71,7 @@ namespace Interactable {
             // -1 means the enemy sits at its own start place, which is outside the interactables'
             // indices.
             curentIndex = -1;
-            SetRoadParticle(0);
+            SetRoadParticle(curentIndex);
         }
         private void OnStateProgress(EventInfo info)
         {
