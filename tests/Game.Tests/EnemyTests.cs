@@ -179,7 +179,7 @@ namespace Game.Tests
             Assert.True(Driver.RunUntil(() => !field.IsWorkInProgress, 2f));
             Assert.True(clicker.IsWorkerInPanic());
             Assert.True(Driver.RunUntil(() => At(raider, 4), 5f));
-            Assert.True(Driver.RunUntil(() => At(raider, 6), 5f));
+            Assert.True(Driver.RunUntil(() => At(raider, 5), 5f));
             Assert.True(Driver.RunUntil(clicker.IsInHome, 3f));
             Assert.True(Driver.RunUntil(() => raiders.Count(r => r.gameObject.activeSelf) == 2, 2f));
 
@@ -398,6 +398,31 @@ namespace Game.Tests
             Assert.True(Driver.RunUntil(() => Object.FindObjectOfType<DeathFx>() != null, 10f));
             Assert.False(raven.transform.Find("image").gameObject.activeSelf);
             Assert.False(Way(6).IsDangerous);
+            NoErrors();
+        }
+
+        [Fact]
+        public void ARavenWithOneBuildingNoMarkersAndNoRadarZoneGoesHomeOnceItIsDone()
+        {
+            RavenEnemyRetreat raven = null;
+            InteractableObject hut = null;
+            Play(1, b =>
+            {
+                Heroes(b);
+                hut = b.Building("hut", P[2], LevelBuilder.State("mend", LevelBuilder.Res(), LevelBuilder.Res(), 0.5f, E_PEOPLE_TYPE.E_WORKER));
+                raven = Flyer<RavenEnemyRetreat>(b, "raven", P[6], Fight("a"), Fight("home"));
+                raven.transform.Find("radar_zone").name = "no radar zone";
+                Driver.Set(raven, "interactables", new List<InteractableObject> { hut });
+            });
+            StartPlaying();
+
+            Click(hut);
+            Assert.True(Driver.RunUntil(() => hut.GetComponent<StateController>().CurrentState == null, 10f));
+            Click(raven);
+            Assert.True(Driver.RunUntil(() => raven.GetComponent<Collider2D>().enabled && raven.GetComponent<StateController>().CurrentState.StateName == "home", 10f));
+            Driver.Run(0.5f);
+            Click(raven);
+            Assert.True(Driver.RunUntil(() => Object.FindObjectOfType<DeathFx>() != null, 10f));
             NoErrors();
         }
 
@@ -638,14 +663,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APatrolOfTwoPointsIsOneTripAndOneThatComesBackToItsSecondPointGoesRoundThatLoop()
+        public void APatrolOfTwoPointsIsOneTripOneThatComesBackToItsSecondPointGoesRoundThatLoopAndAnOpenOneTurnsAtItsSecond()
         {
-            InteractableObject trip = null, loop = null;
+            InteractableObject trip = null, loop = null, line = null;
             Play(1, b =>
             {
                 trip = Nest(b, "trip", 1, 1f, 4, 5);
                 loop = Nest(b, "loop", 1, 1f, 2, 1, 3, 5, 1);
-                foreach (var nest in new[] { trip, loop })
+                line = Nest(b, "line", 1, 1f, 6, 5, 4);
+                foreach (var nest in new[] { trip, loop, line })
                     Driver.Set(Driver.Get<InteractableObject>(nest.GetComponent<EnemyBase>(), "EnemyPrefrab"), "dangerWeight", 0);
             });
             StartPlaying();
@@ -655,6 +681,9 @@ namespace Game.Tests
             foreach (var point in new[] { 3, 5, 4, 1, 2, 3, 5, 4 })
                 Assert.True(Driver.RunUntil(() => At(looper, point), 2f), "at " + point);
             Assert.True(At(tripper, 5));
+            var liner = line.GetComponentInChildren<Enemy>(true);
+            Assert.True(Driver.RunUntil(() => At(liner, 5), 2f));
+            Assert.False(Driver.RunUntil(() => At(liner, 6), 5f));
             NoErrors();
         }
 
@@ -721,6 +750,7 @@ namespace Game.Tests
                 Route(wolf, 1, 2, 3);
                 Driver.Set(wolf, "ReturnTime", 2f);
                 Driver.Set(wolf, "IsRunAway", true);
+                wolf.transform.Find("radar_zone").name = "no radar zone";
             });
             StartPlaying();
             var states = wolf.GetComponent<StateController>();
