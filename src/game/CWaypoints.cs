@@ -267,8 +267,8 @@ namespace game
         /// </summary>
         private void AddToList(List<Point> l, Point item)
         {
-            int findInd = l.BinarySearch(item, new PointComparer());
             l.Remove(item);
+            int findInd = l.BinarySearch(item, new PointComparer());
             if (findInd < 0)
                 l.Insert(~findInd, item);
             else
