@@ -224,8 +224,8 @@ namespace game
 
         /// <summary>
         /// A best-first search from "from" over the whole graph. A step into a point costs 1 plus
-        /// Danger * MaxCount. Example: three clear steps weigh 3, while one blocker of danger 1
-        /// adds 1001, which makes everything past it unreachable.
+        /// Danger * dangerMultiply (MaxCount, or 0 for a flyer). Example: three clear steps weigh 3,
+        /// while one blocker of danger 1 adds 1001, which makes everything past it unreachable.
         /// </summary>
         private void ReadWay(Point from, Point to, int dangerMultiply)
         {
@@ -245,7 +245,7 @@ namespace game
                 queue.RemoveAt(0);
                 foreach (Point n in cur.neighbours)
                 {
-                    int weight = n.Danger * MaxCount + 1;
+                    int weight = n.Danger * dangerMultiply + 1;
 
                     if (n.weight > cur.weight + weight)
                     {

@@ -659,6 +659,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFlyingEnemyTakesTheShortRouteOverARockThatWalkersGoRound()
+        {
+            InteractableObject nest = null;
+            Play(1, b =>
+            {
+                nest = Nest(b, "nest", 1, 1f, 1, 3);
+                Driver.Set(b.Building("rock", P[2], Fight("clear")), "dangerWeight", 1);
+            });
+            StartPlaying();
+            var raider = nest.GetComponentInChildren<Enemy>(true);
+            Assert.True(Driver.RunUntil(() => At(raider, 2), 3f));
+            Assert.True(Driver.RunUntil(() => At(raider, 3), 1f));
+            NoErrors();
+        }
+
+        [Fact]
         public void ANestWithAStartTimerReleasesSoonerAndHoldsItsEnemiesWhileHeroesAreSentToIt()
         {
             InteractableObject nest = null;
