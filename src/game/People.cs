@@ -258,8 +258,8 @@ public class People : MonoBehaviour
 		nextPos.z += nextPos.y * CommonIncludes.PlaneAngle;
 
 		// Recurses until a target differs from the current position; arrival returns the current
-		// position, which is why arrival is flagged before that return.
-		if (nextPos == transform.position)
+		// position, and its flag ends the recursion.
+		if (!isArrived && nextPos == transform.position)
         {
             return GetNextTarget();
         }

@@ -99,6 +99,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWorkerSentToAPointAtHeightZeroArrivesAndWorks()
+        {
+            InteractableObject well = null;
+            Play(1, b =>
+            {
+                b.Graph.points.Add(new GraphVertice { point = new Vector3(2, 0) });
+                b.Graph.edges.Add(new Edge { start = 1, end = 7 });
+                well = b.Building("well", new Vector3(2, 0), LevelBuilder.State("dig", LevelBuilder.Res(), LevelBuilder.Res(), 1f, E_PEOPLE_TYPE.E_WORKER));
+            });
+            StartPlaying();
+            Click(well);
+            Assert.True(Driver.RunUntil(() => well.IsWorkInProgress, 5f));
+            NoErrors();
+        }
+
+        [Fact]
         public void HoveringABuildingShowsItsTitlePriceInRedWhenShortWorkersAndIncome()
         {
             var level = Play(1, b => b.Config.start_resorce = LevelBuilder.Res(("wood", 3)));
