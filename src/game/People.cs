@@ -220,6 +220,7 @@ public class People : MonoBehaviour
         isMoving = true;
         isArrived = false;
         peopleTarget = null;
+        isRandomMove = false;
         startShift = 0;
         if (road.Count > 1)
         {
