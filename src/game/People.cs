@@ -310,7 +310,7 @@ public class People : MonoBehaviour
         }
         List<Point> scopeList = new List<Point>();
 		// Random wandering picks among non-dangerous neighbours of the current point; with none,
-		// Random.Range returns 0 and indexing the empty list throws.
+		// the walk ends at that point as a road does.
 		for (int i = 0; i < p1.neighbours.Count; i++)
         {
 			if (!p1.neighbours[i].IsDangerous)
@@ -318,6 +318,8 @@ public class People : MonoBehaviour
 		        scopeList.Add(p1.neighbours[i]);
 	        }
 		}
+		if (scopeList.Count == 0)
+			return NextTargetRoad();
 		var rand = UnityEngine.Random.Range(0, scopeList.Count);
         var p = scopeList[rand];
         road[0] = p;
