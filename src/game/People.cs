@@ -343,6 +343,8 @@ public class People : MonoBehaviour
 	public void MoveTo(Point to, Vector2 offset, Vector3 targetPosition)
 	{
 		MoveTo(to);
+		if (road.Count == 0)
+			return;
 		
         // The offset is expressed in a frame built from the direction from the final road point to
         // targetPosition: y along it, x across it.
