@@ -312,7 +312,7 @@ namespace game
                 if (_enemy != null)
                 {
                     if (_enemy == target)
-                        if (speed > 0.0000001)
+                        if (speed > 0.0000001f)
                         {
                             StopCoroutineMove();
                             Arrived();
