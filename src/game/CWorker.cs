@@ -268,7 +268,9 @@ namespace game
         }
         public void StopWorking(Interactable.WorkerController obj, bool isFirst = true)
         {
-            if (!gameObject.activeSelf && obj != target)
+            // An inactive worker, or one bound to another target, ignores a stop from a controller
+            // that is not its target.
+            if ((!gameObject.activeSelf || target != null) && obj != target)
                 return;
             if (timing_slider != null)
                 timing_slider.gameObject.SetActive(false);
