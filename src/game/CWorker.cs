@@ -37,8 +37,7 @@ namespace game
         public static readonly int floatDirection = Animator.StringToHash("Direction");
         public static readonly int boolPortal = Animator.StringToHash("isPortal");
         /// <summary>
-        /// Compared against both shortNameHash and fullPathHash below, so the home states must keep
-        /// these exact names.
+        /// Compared against shortNameHash below, so the home states must keep these exact names.
         /// </summary>
         public static readonly int stateGoBack = Animator.StringToHash("GoBack");
         public static readonly int stateInHome = Animator.StringToHash("InHome");
@@ -114,7 +113,7 @@ namespace game
         }
         public bool IsWorkerInSave()
         {
-            return StateMachine.GetCurrentAnimatorStateInfo(0).fullPathHash == stateInHome;
+            return StateMachine.GetCurrentAnimatorStateInfo(0).shortNameHash == stateInHome;
         }
         public AnimatorStateInfo GetCurrentStateInfo()
         {
