@@ -205,11 +205,12 @@ namespace game
 	        Vector3 t3minust1 = t3 - t1;
 	        Vector3 pminust1 = p - t1;
 
-	        // Solves p - t1 = b*(t2-t1) + d*(t3-t1); a vertical t2-t1 edge divides by zero.
+	        // Solves p - t1 = b*(t2-t1) + d*(t3-t1) by cross products; only a flat triangle divides by
+	        // zero.
 	        float d = (pminust1.x * t2minust1.y - t2minust1.x * pminust1.y) / (t3minust1.x * t2minust1.y - t2minust1.x * t3minust1.y);
 	        if (d >= 0 && d <= 1)
 	        {
-		        float b = (pminust1.x - d * t3minust1.x) / t2minust1.x;
+		        float b = (pminust1.x * t3minust1.y - t3minust1.x * pminust1.y) / (t2minust1.x * t3minust1.y - t3minust1.x * t2minust1.y);
 		        if (b >= 0 && (d + b) <= 1)
 		        {
 			        return true;

@@ -323,6 +323,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWallCutsItsSpriteIntoTrianglesThatHoldNoOtherCorner()
+        {
+            var wall = Go("wall", null);
+            wall.transform.localScale = new Vector3(2, 2, 1);
+            var shape = wall.AddComponent<PolygonCollider2D>();
+            shape.points = new[] { new Vector2(0, 2), new Vector2(-4, 0), new Vector2(-1, 0), new Vector2(0, -2) };
+            var image = wall.AddComponent<SpriteRenderer>();
+            image.sprite = Icon("wall");
+            Driver.Add<Wall>(wall, ("spriteRenderer", image), ("polygonCollider", shape));
+            wall.SetActive(true);
+            Driver.Frame();
+            Assert.Equal(new ushort[] { 0, 1, 2, 0, 2, 3 }, image.sprite.triangles);
+        }
+
+        [Fact]
         public void GatesAKeyGateOpensOnGatheredItemsABrokenWellBlocksItsAreaAndASafeZoneBlocksWhileWorkersStandInIt()
         {
             InteractableObject gate = null, well = null, field = null, bridge = null;
