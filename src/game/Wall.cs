@@ -97,9 +97,9 @@ namespace game
 			transform.position = new Vector3(0, 0, transform.position.z);
 			//делаем normal scele
 			transform.localScale = new Vector3(
-                1.0f / transform.lossyScale.x, 
-                1.0f / transform.lossyScale.y, 
-                1.0f / transform.lossyScale.z);
+                transform.localScale.x / transform.lossyScale.x, 
+                transform.localScale.y / transform.lossyScale.y, 
+                transform.localScale.z / transform.lossyScale.z);
 
             // Indices are ushort, limiting the polygon to 65535 vertices.
             List<ushort> 				tri = new List<ushort>();

@@ -323,7 +323,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AWallCutsItsSpriteIntoTrianglesThatHoldNoOtherCorner()
+        public void AWallCutsItsSpriteIntoTrianglesThatHoldNoOtherCornerAndDrawsItAtWorldScaleOne()
         {
             var wall = Go("wall", null);
             wall.transform.localScale = new Vector3(2, 2, 1);
@@ -335,6 +335,7 @@ namespace Game.Tests
             wall.SetActive(true);
             Driver.Frame();
             Assert.Equal(new ushort[] { 0, 1, 2, 0, 2, 3 }, image.sprite.triangles);
+            Assert.Equal(Vector3.one, wall.transform.lossyScale);
         }
 
         [Fact]
