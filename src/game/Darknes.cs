@@ -165,13 +165,13 @@ namespace game
             var v2 = t3 - t1;
             var v3 = p - t1;
 
-            // Solves p = t1 + a*v2 + b*v1; it divides by zero for collinear triangle points, and
-            // by v1.x for a vertical edge.
+            // Solves p = t1 + a*v2 + b*v1 by cross products; it divides by zero only for collinear
+            // triangle points.
             var a = (v3.x * v1.y - v1.x * v3.y) / (v2.x * v1.y - v1.x * v2.y);
 
             if (a >= 0 && a <= 1)
             {
-                var b = (v3.x - a * v2.x) / v1.x;
+                var b = (v3.x * v2.y - v2.x * v3.y) / (v1.x * v2.y - v2.x * v1.y);
 
                 if (b >= 0 && (a + b) <= 1)
                 {
