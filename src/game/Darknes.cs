@@ -16,7 +16,8 @@ namespace game
 
         void OnDestroy()
         {
-            first = null;
+            if (first == this)
+                first = null;
         }
         // Use this for initialization
         private void Start()
