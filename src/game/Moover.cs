@@ -62,7 +62,7 @@ public class Moover : MonoBehaviour
 		// t overshoots 1 on the last frame, so position and rotation are snapped to their exact
 		// end values.
 		curentTransform.position = startPosition + Horizontal;
-		curentTransform.rotation = new Quaternion();
+		curentTransform.rotation = Quaternion.identity;
 	}
 
 	public void Jumping(Vector3 position)
