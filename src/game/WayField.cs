@@ -193,6 +193,7 @@ public class WayField : MonoBehaviour
     List<Point> FindPath(Point start, Point goal, ROAD_CELL_TYPE need, ROAD_CELL_TYPE block)
     {
         List<Point> openList = new List<Point>();
+        List<Point> closedList = new List<Point>();
         openList.Add(start);
 
 		Cell startCell = getCell(start);
@@ -211,6 +212,7 @@ public class WayField : MonoBehaviour
 
             Point current = openList[0];
             openList.RemoveAt(0);
+            closedList.Add(current);
             int costF = getCell(current).cost + 1;
             var neighbours = getNeighbours(current);
 
@@ -223,7 +225,11 @@ public class WayField : MonoBehaviour
                 if (Point.Compare(neighbourPoint, goal))
                     return getPassForNode(goal);
 
-                if (isPassClose(neighbourPoint, need, block))
+                // Expanded cells are closed, so they are not queued again.
+                if (isPassClose(neighbourPoint, need, block) || closedList.Exists(delegate (Point node)
+                {
+                	return Point.Compare(node, neighbourPoint);
+           		}))
                 {
                     continue;
                 }
