@@ -221,9 +221,13 @@ public class WayField : MonoBehaviour
                 Point neighbourPoint = neighbours[i];
 				
                 // The goal is accepted as soon as it is a neighbour, even if its own cell would be
-                // blocked; its previous link is whatever it last held.
+                // blocked; it is linked back to the current cell, unless it is the start itself.
                 if (Point.Compare(neighbourPoint, goal))
+                {
+                    if (!Point.Compare(goal, start))
+                        getCell(goal).previous = current;
                     return getPassForNode(goal);
+                }
 
                 // Expanded cells are closed, so they are not queued again.
                 if (isPassClose(neighbourPoint, need, block) || closedList.Exists(delegate (Point node)
