@@ -37,8 +37,7 @@ namespace game
         public static readonly int floatDirection = Animator.StringToHash("Direction");
         public static readonly int boolPortal = Animator.StringToHash("isPortal");
         /// <summary>
-        /// Compared against both shortNameHash and fullPathHash below, so the home states must keep
-        /// these exact names.
+        /// Compared against shortNameHash below, so the home states must keep these exact names.
         /// </summary>
         public static readonly int stateGoBack = Animator.StringToHash("GoBack");
         public static readonly int stateInHome = Animator.StringToHash("InHome");
@@ -114,7 +113,7 @@ namespace game
         }
         public bool IsWorkerInSave()
         {
-            return StateMachine.GetCurrentAnimatorStateInfo(0).fullPathHash == stateInHome;
+            return StateMachine.GetCurrentAnimatorStateInfo(0).shortNameHash == stateInHome;
         }
         public AnimatorStateInfo GetCurrentStateInfo()
         {
@@ -268,7 +267,9 @@ namespace game
         }
         public void StopWorking(Interactable.WorkerController obj, bool isFirst = true)
         {
-            if (!gameObject.activeSelf && obj != target)
+            // An inactive worker, or one bound to another target, ignores a stop from a controller
+            // that is not its target.
+            if ((!gameObject.activeSelf || target != null) && obj != target)
                 return;
             if (timing_slider != null)
                 timing_slider.gameObject.SetActive(false);
@@ -312,7 +313,7 @@ namespace game
                 if (_enemy != null)
                 {
                     if (_enemy == target)
-                        if (speed > 0.0000001)
+                        if (speed > 0.0000001f)
                         {
                             StopCoroutineMove();
                             Arrived();

@@ -220,6 +220,7 @@ public class People : MonoBehaviour
         isMoving = true;
         isArrived = false;
         peopleTarget = null;
+        isRandomMove = false;
         startShift = 0;
         if (road.Count > 1)
         {
@@ -258,8 +259,8 @@ public class People : MonoBehaviour
 		nextPos.z += nextPos.y * CommonIncludes.PlaneAngle;
 
 		// Recurses until a target differs from the current position; arrival returns the current
-		// position, which is why arrival is flagged before that return.
-		if (nextPos == transform.position)
+		// position, and its flag ends the recursion.
+		if (!isArrived && nextPos == transform.position)
         {
             return GetNextTarget();
         }
@@ -309,7 +310,7 @@ public class People : MonoBehaviour
         }
         List<Point> scopeList = new List<Point>();
 		// Random wandering picks among non-dangerous neighbours of the current point; with none,
-		// Random.Range returns 0 and indexing the empty list throws.
+		// the walk ends at that point as a road does.
 		for (int i = 0; i < p1.neighbours.Count; i++)
         {
 			if (!p1.neighbours[i].IsDangerous)
@@ -317,6 +318,8 @@ public class People : MonoBehaviour
 		        scopeList.Add(p1.neighbours[i]);
 	        }
 		}
+		if (scopeList.Count == 0)
+			return NextTargetRoad();
 		var rand = UnityEngine.Random.Range(0, scopeList.Count);
         var p = scopeList[rand];
         road[0] = p;
@@ -340,6 +343,8 @@ public class People : MonoBehaviour
 	public void MoveTo(Point to, Vector2 offset, Vector3 targetPosition)
 	{
 		MoveTo(to);
+		if (road.Count == 0)
+			return;
 		
         // The offset is expressed in a frame built from the direction from the final road point to
         // targetPosition: y along it, x across it.

@@ -193,6 +193,7 @@ public class WayField : MonoBehaviour
     List<Point> FindPath(Point start, Point goal, ROAD_CELL_TYPE need, ROAD_CELL_TYPE block)
     {
         List<Point> openList = new List<Point>();
+        List<Point> closedList = new List<Point>();
         openList.Add(start);
 
 		Cell startCell = getCell(start);
@@ -211,6 +212,7 @@ public class WayField : MonoBehaviour
 
             Point current = openList[0];
             openList.RemoveAt(0);
+            closedList.Add(current);
             int costF = getCell(current).cost + 1;
             var neighbours = getNeighbours(current);
 
@@ -219,11 +221,19 @@ public class WayField : MonoBehaviour
                 Point neighbourPoint = neighbours[i];
 				
                 // The goal is accepted as soon as it is a neighbour, even if its own cell would be
-                // blocked; its previous link is whatever it last held.
+                // blocked; it is linked back to the current cell, unless it is the start itself.
                 if (Point.Compare(neighbourPoint, goal))
+                {
+                    if (!Point.Compare(goal, start))
+                        getCell(goal).previous = current;
                     return getPassForNode(goal);
+                }
 
-                if (isPassClose(neighbourPoint, need, block))
+                // Expanded cells are closed, so they are not queued again.
+                if (isPassClose(neighbourPoint, need, block) || closedList.Exists(delegate (Point node)
+                {
+                	return Point.Compare(node, neighbourPoint);
+           		}))
                 {
                     continue;
                 }
