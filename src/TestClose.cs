@@ -8,7 +8,7 @@ public class TestClose : MonoBehaviour
         if (!focus)
         {
             var i = GetActiveWindow();
-            ShowWindow(i, SW_MINIMIZE);
+            ShowWindow(i, SW_SHOWMINIMIZED);
         }
     }
 
@@ -20,5 +20,5 @@ public class TestClose : MonoBehaviour
     private static extern System.IntPtr GetActiveWindow();
 
 
-    private const int SW_MINIMIZE = 2;
+    private const int SW_SHOWMINIMIZED = 2;
 }
