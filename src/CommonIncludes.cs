@@ -54,8 +54,7 @@ public class CommonIncludes : MonoBehaviour
         {
             if (Tex2D.Equals(null) == false)
             {
-                Sprite Sp = Sprite.Create(Tex2D, new Rect(0, 0, Tex2D.width, Tex2D.height), new Vector2(0, 0), PixelsPerUnit);
-                return Sp;
+                return Sprite.Create(Tex2D, new Rect(0, 0, Tex2D.width, Tex2D.height), new Vector2(0, 0), PixelsPerUnit);
             }
         }
         return null;

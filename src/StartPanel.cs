@@ -13,8 +13,7 @@ public class StartPanel : Panel
 
         Transform content = transform.Find("content");
         int level = game.GameController.CurrentLevelNumber;
-        Text lvlT = content.Find("Episode").GetComponent<Text>();
-        lvlT.text = TextReplaceController.GetLevelName(level);
+        content.Find("Episode").GetComponent<Text>().text = TextReplaceController.GetLevelName(level);
         content.Find("Level_text").GetComponent<Text>().text = TextReplaceController.GetTextThroughParameter<int>("ToLevelString", level);
         Transform goals = content.Find("Goals");
         var objectives = game.CLevelConfig.Objectives.Value;

@@ -7,8 +7,7 @@ public class TestClose : MonoBehaviour
     {
         if (!focus)
         {
-            var i = GetActiveWindow();
-            ShowWindow(i, SW_SHOWMINIMIZED);
+            ShowWindow(GetActiveWindow(), SW_SHOWMINIMIZED);
         }
     }
 

@@ -18,9 +18,8 @@ namespace MiniGame
                 CInGameAwards.Instance.SaveResults();
             }
             title.text = TextReplaceController.GetLevelName(GameController.CurrentLevelNumber);
-            StarScore s = this.transform.parent.GetComponentInChildren<StarScore>();
             // The result is 0 to 2 and is clamped so it is never negative.
-            int medalCount = s.getCurenResult();
+            int medalCount = this.transform.parent.GetComponentInChildren<StarScore>().getCurenResult();
             if (medalCount < 0)
                 medalCount = 0;
             

@@ -12,7 +12,6 @@ namespace Profile
 
         public void Start()
         {
-            SettingsData settingsData = new SettingsData();
         }
 
         /// <summary>
