@@ -183,7 +183,7 @@ public class CommonIncludes : MonoBehaviour
     {
         // Depth is stretched by sqrt2 when 2D input is lifted into the x/z plane.
         Vector3 vector3 = new Vector3(vector.x, 0.0f, vector.y * sqrt2);
-        return Quaternion.FromToRotation((Vector3)Vector2.left, vector3);
+        return Quaternion.FromToRotation(Vector2.left, vector3);
     }
 
 }

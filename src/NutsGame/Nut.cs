@@ -52,7 +52,7 @@ namespace NutsGame
                return false;
             
             // Stage order matters: each stage's index is also the index of its child object.
-            SetCurrentStage((Stages) (CurrentStage + 1));
+            SetCurrentStage(CurrentStage + 1);
 
             return true;
         }
