@@ -122,14 +122,14 @@ public class CLevelController : MonoBehaviour
 
     private float FinishMove()
     {
-        FinishLevel[] finish2 = FindObjectsOfType<FinishLevel>();
-        foreach (var item in finish2)
+        FinishLevel[] finishObjects = FindObjectsOfType<FinishLevel>();
+        foreach (var item in finishObjects)
         {
             item.CompleteLevel();
         }
 
         // No finish objects means no extra delay; otherwise 5 s plus the per-level extension.
-        if (finish2.Count() <= 0) return 0;
+        if (finishObjects.Count() <= 0) return 0;
         return 5 + CLevelConfig.Instance.ExtendFinalLevelTime;
     }
 

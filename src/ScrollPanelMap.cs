@@ -12,8 +12,8 @@ public class ScrollPanelMap : MonoBehaviour
     {
         this.gameObject.SetActive(true);
         var nameText = transform.Find("Header").GetComponent<Text>();
-        var de = transform.Find("Text").GetComponent<Text>();
+        var descriptionText = transform.Find("Text").GetComponent<Text>();
         nameText.text = TextReplaceController.GetTextByKey(key + "_name");
-        de.text = TextReplaceController.GetTextByKey(key + "_text");
+        descriptionText.text = TextReplaceController.GetTextByKey(key + "_text");
     }
 }

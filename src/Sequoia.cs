@@ -20,15 +20,15 @@ public class Sequoia : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        var a = (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        var mousePoint = (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition);
         // The collider is only enabled for the overlap test, keeping it from receiving other hits
         // the rest of the time.
         hitbox.enabled = true;
-        color.a += Time.deltaTime * 2f * (hitbox.OverlapPoint(a) ? -1 : 1);
+        color.a += Time.deltaTime * 2f * (hitbox.OverlapPoint(mousePoint) ? -1 : 1);
         hitbox.enabled = false;
         // Alpha stays in [0.2, 1] and changes by up to 2 per second.
         color.a = Mathf.Min(Mathf.Max(color.a, 0.2f), 1);
         render.color = color;
-        Debug.Log(hitbox.OverlapPoint(a));
+        Debug.Log(hitbox.OverlapPoint(mousePoint));
     }
 }

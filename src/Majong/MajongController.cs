@@ -263,10 +263,10 @@ namespace Majong
                     SwapChips(activeChips[chip1], activeChips[chip2]);
                 }
 
-                var chip2Chips = activeChips[chip2];
+                var secondChip = activeChips[chip2];
 
                 activeChips.Remove(activeChips[chip1]);
-                activeChips.Remove(chip2Chips);
+                activeChips.Remove(secondChip);
             }
 
             disabledChips.AddRange(activeChips);
@@ -280,19 +280,19 @@ namespace Majong
                 SwapChips(disabledChips[chip1], disabledChips[chip2]);
 
 
-                var chip2Chips = disabledChips[chip2];
+                var secondChip = disabledChips[chip2];
 
                 disabledChips.Remove(disabledChips[chip1]);
-                disabledChips.Remove(chip2Chips);
+                disabledChips.Remove(secondChip);
             }
         }
 
         void SwapChips(MajongChip chip1, MajongChip chip2, bool instant = false)
         {
-            Sprite chip1t = chip1.GetTypeS();
+            Sprite chip1Sprite = chip1.GetTypeS();
 
             chip1.ChangeTypeS(chip2.GetTypeS());
-            chip2.ChangeTypeS(chip1t);
+            chip2.ChangeTypeS(chip1Sprite);
         }
 
         bool CheckResolvability ()
