@@ -54,8 +54,7 @@ public class CommonIncludes : MonoBehaviour
         {
             if (Tex2D.Equals(null) == false)
             {
-                Sprite Sp = Sprite.Create(Tex2D, new Rect(0, 0, Tex2D.width, Tex2D.height), new Vector2(0, 0), PixelsPerUnit);
-                return Sp;
+                return Sprite.Create(Tex2D, new Rect(0, 0, Tex2D.width, Tex2D.height), new Vector2(0, 0), PixelsPerUnit);
             }
         }
         return null;
@@ -184,7 +183,7 @@ public class CommonIncludes : MonoBehaviour
     {
         // Depth is stretched by sqrt2 when 2D input is lifted into the x/z plane.
         Vector3 vector3 = new Vector3(vector.x, 0.0f, vector.y * sqrt2);
-        return Quaternion.FromToRotation((Vector3)Vector2.left, vector3);
+        return Quaternion.FromToRotation(Vector2.left, vector3);
     }
 
 }
