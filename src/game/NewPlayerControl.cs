@@ -92,17 +92,17 @@ namespace game
             transform.localPosition = Vector3.zero;
 
             var lastPlayerName = ProfileManager.GetString("last_player_name", defaultValue);
-            bool isFail;
-            isFail = SafetyLoadProfile(lastPlayerName);
+            bool isLoaded;
+            isLoaded = SafetyLoadProfile(lastPlayerName);
 
             if (playersNames.Count > 0)
             {
                 SelectActivePlayer(false);
             }
 
-            // A failed load of the last player closes the picker only if it is the current panel,
-            // since Panel.Close does nothing otherwise.
-            if (isFail && self.IsCurrent)
+            // A successful load of the last player closes the picker only if it is the current
+            // panel, since Panel.Close does nothing otherwise.
+            if (isLoaded && self.IsCurrent)
             {
                 self.Close();
             }
