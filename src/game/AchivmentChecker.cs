@@ -64,8 +64,8 @@ namespace game
             // levels with medal value 3 count.
             for (int i = 1; i <= _levelData.StandartLevelActivators.Length; i++)
             {
-                int level = ProfileProperty.GetLevelMedal(i);
-                if (level == 3)
+                int medal = ProfileProperty.GetLevelMedal(i);
+                if (medal == 3)
                     ++count;
             }
             return count;

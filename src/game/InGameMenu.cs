@@ -14,10 +14,10 @@ namespace game
             panel.Find("title").GetComponent<Text>().text = TextReplaceController.GetTextByKey(scene_name + "_title");
             panel.GetComponent<Panel>().Open();
 
-            var button = panel.Find("yes_button").GetComponent<Button>().onClick;
+            var yesClick = panel.Find("yes_button").GetComponent<Button>().onClick;
             // Clears earlier listeners so that the yes button only goes to the latest scene.
-            button.RemoveAllListeners();
-            button.AddListener(() => { moveToScene(scene_name); });
+            yesClick.RemoveAllListeners();
+            yesClick.AddListener(() => { moveToScene(scene_name); });
         }
 
         /// <summary>

@@ -16,10 +16,10 @@ namespace game
 
 
             int cartoonidtemp = cartoonButtonTemp[_cartoonID];
-            int leveltemp = ProfileProperty.GetLevelMedal(cartoonidtemp);
-            Debug.Log(leveltemp);
+            int medal = ProfileProperty.GetLevelMedal(cartoonidtemp);
+            Debug.Log(medal);
 
-            _cartoonButton.interactable = leveltemp > 0;
+            _cartoonButton.interactable = medal > 0;
         }
     }
 }
