@@ -42,14 +42,14 @@ namespace game
         private void OnEnable()
         {
             // The bonus chapter opens once level 50 has any medal, or always with map cheats on.
-            var flg = ProfileProperty.GetLevelMedal(50) > 0;
-            flg |= GameController.IsMapCheats;
-            _button.enabled = flg;
+            var isUnlocked = ProfileProperty.GetLevelMedal(50) > 0;
+            isUnlocked |= GameController.IsMapCheats;
+            _button.enabled = isUnlocked;
             // The Button component is turned off when locked, so clicks reach OnPointerClick,
             // which shows the requirement tooltip.
             _button.interactable = _button.enabled;
 
-            if (!flg)
+            if (!isUnlocked)
             {
                 if (_button.spriteState.disabledSprite != null)
                     _buttonImage.sprite = _button.spriteState.disabledSprite;

@@ -11,7 +11,7 @@ namespace game
         {
             // The part after the last underscore must be an integer level number; "level_12" shows
             // the name of level 12.
-            ShowBubble(_button, (string nl, string nr) => { return TextReplaceController.GetLevelName(int.Parse(nr)); });
+            ShowBubble(_button, (string prefix, string number) => { return TextReplaceController.GetLevelName(int.Parse(number)); });
         }
 
         public void ShowNamedBubble(Button _button)

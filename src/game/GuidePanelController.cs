@@ -47,7 +47,7 @@ namespace game
             ButtoUp = upPanelTransform.Find("ButtonUP").GetComponent<Button>();
             ButtonDown = upPanelTransform.Find("ButtonDown").GetComponent<Button>();
 
-            var t = PointerTransform.anchoredPosition;
+            var pointerPosition = PointerTransform.anchoredPosition;
 
             TextsLength = Texts.Length;
             ScrollbarVertical = gameObject.GetComponentInChildren<ScrollRect>().verticalScrollbar;
@@ -64,7 +64,7 @@ namespace game
                 setCurentIndex(0);
             }
 
-            PointerTransform.anchoredPosition = t;
+            PointerTransform.anchoredPosition = pointerPosition;
         }
 
         void setCurentIndex(int newIndex)

@@ -18,9 +18,9 @@ namespace game
         public CDialog DialogSystem => _dialogSystem;
         public void Init()
         {
-            var transform1 = transform.Find("fireworks");
-            if (transform1 != null)
-                transform1.gameObject.SetActive(false);
+            var fireworks = transform.Find("fireworks");
+            if (fireworks != null)
+                fireworks.gameObject.SetActive(false);
 
             var levelNumberTransform = transform.Find("level_number_text");
             // The level name is only set when the text controller instance exists.

@@ -55,9 +55,9 @@ namespace game
             : this()
         {
 
-            foreach (var sprite1 in BaseResources)
+            foreach (var baseSprite in BaseResources)
             {
-                base[sprite1] = 0;
+                base[baseSprite] = 0;
             }
             AddResource(sprite,count);
         }

@@ -19,7 +19,7 @@ namespace game
             content.Find("Episode").GetComponent<Text>().text = TextReplaceController.GetTextWithParameter<int>("Episode", level);
             content.Find("Level_text").GetComponent<Text>().text = TextReplaceController.GetLevelName(level);
             var goals = content.Find("Goals");
-            var cOb = CLevelConfig.Instance.objectives;
+            var objectives = CLevelConfig.Instance.objectives;
             int nextindex = 0;
             // Only children whose name contains "goal" take objectives, in child order. Surplus
             // slots are hidden, and objectives beyond the slot count are not shown.
@@ -28,10 +28,10 @@ namespace game
                 var goal = goals.GetChild(i);
                 if (goal.name.Contains("goal"))
                 {
-                    if (cOb.Count > nextindex)
+                    if (objectives.Count > nextindex)
                     {
                         // Runs of four spaces are removed from the text key before lookup.
-                        goal.GetComponent<Text>().text = TextReplaceController.GetTextWithParameter<int>(cOb[nextindex].dict_text.Replace("    ", ""), cOb[nextindex].need_count);
+                        goal.GetComponent<Text>().text = TextReplaceController.GetTextWithParameter<int>(objectives[nextindex].dict_text.Replace("    ", ""), objectives[nextindex].need_count);
                     } else
                     {
                         goal.gameObject.SetActive(false);

@@ -61,11 +61,11 @@ namespace game
 
                     // Hides the first two child sprites under main_image; both children must
                     // exist.
-                    var mi = transform.Find("main_image");
-                    if(mi != null)
+                    var mainImage = transform.Find("main_image");
+                    if(mainImage != null)
                     {
-                        mi.GetChild(0).GetComponentInChildren<SpriteRenderer>().enabled = false;
-                        mi.GetChild(1).GetComponentInChildren<SpriteRenderer>().enabled = false;
+                        mainImage.GetChild(0).GetComponentInChildren<SpriteRenderer>().enabled = false;
+                        mainImage.GetChild(1).GetComponentInChildren<SpriteRenderer>().enabled = false;
                     }
 
                     // Either stops here or restarts the count from zero.

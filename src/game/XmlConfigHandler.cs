@@ -61,10 +61,10 @@ namespace game
             // later File.Exists checks are reached.
             _configText = File.ReadAllText(_configPath);
             _xmlElement = XElement.Parse(_configText);
-            string test = File.ReadAllText(_logoPath);
+            string logoText = File.ReadAllText(_logoPath);
             // No resolver, so the logo XML can't pull in external entities or DTDs.
             _xmlDocument.XmlResolver = null;
-            _xmlDocument.LoadXml(test);
+            _xmlDocument.LoadXml(logoText);
 
         }
 
