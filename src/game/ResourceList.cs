@@ -69,8 +69,7 @@ namespace game
             {
                 if ((ContainsKey(key)))
                 {
-                    var val = key;
-                    base[val] = base[key] + resourceList[key];
+                    base[key] = base[key] + resourceList[key];
                 }
                 else
                 {
@@ -125,8 +124,7 @@ namespace game
             {
                 if ((ContainsKey(key)))
                 {
-                    var val = key;
-                    base[val] = base[key] - resourceList[key];
+                    base[key] = base[key] - resourceList[key];
                 }
                 else
                 {
@@ -139,8 +137,7 @@ namespace game
         {
             if ((ContainsKey(sprite)))
             {
-                var val1 = sprite;
-                base[val1] = base[sprite] + count;
+                base[sprite] = base[sprite] + count;
             }
             else
             {

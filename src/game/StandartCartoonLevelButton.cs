@@ -15,8 +15,7 @@ namespace game
             }
 
 
-            int cartoonidtemp = cartoonButtonTemp[_cartoonID];
-            int medal = ProfileProperty.GetLevelMedal(cartoonidtemp);
+            int medal = ProfileProperty.GetLevelMedal(cartoonButtonTemp[_cartoonID]);
             Debug.Log(medal);
 
             _cartoonButton.interactable = medal > 0;

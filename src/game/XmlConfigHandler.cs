@@ -223,8 +223,7 @@ namespace game
         /// </summary>
         public override IEnumerable<(XAttribute Key, XAttribute Value)> LoadDictionaryElements()
         {
-            var result = TryLoadDictionaryElements();
-            return result ?? GetDictionaryElements(LoadDefaultInstruction(DefaultConfigName));
+            return TryLoadDictionaryElements() ?? GetDictionaryElements(LoadDefaultInstruction(DefaultConfigName));
         }
 
         public string LoadDefaultInstruction(string DefaultConfigName)
