@@ -50,7 +50,7 @@ namespace game
             // The panel is placed at the first info's position, with z -10.
             bubbleRectTransform.position = new Vector3(bubbleInfos[0].position.x, bubbleInfos[0].position.y, -10);
 
-            SetButtonsPosition((Vector3)(bubbleRectTransform.anchoredPosition));
+            SetButtonsPosition(bubbleRectTransform.anchoredPosition);
             foreach (var button in GetComponentsInChildren<Button>())
             {
                 int n = i++;

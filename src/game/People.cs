@@ -354,7 +354,7 @@ public class People : MonoBehaviour
 
     	var tangent = new Vector2(-normal.y, normal.x);
 
-    	finalPointOffset = (Vector3) (offset.x * tangent + offset.y * normal);
+    	finalPointOffset = offset.x * tangent + offset.y * normal;
     	
 		Debug.Log("Offset " + finalPointOffset.ToString());
 	}
@@ -424,7 +424,7 @@ public class People : MonoBehaviour
 
     public virtual void NextDirection(Vector3 p_next_position, bool immediately = false)
     {
-        Vector2 normalNext = (Vector2)(p_next_position - transform.position);
+        Vector2 normalNext = p_next_position - transform.position;
 
         if (normalNext.sqrMagnitude <= float.Epsilon)
         {

@@ -116,7 +116,7 @@ namespace game
 			CIncomeText incomText = Instantiate(_incomeTextPrefrab);
 
 			incomText.transform.SetParent(_incomParent); 
-			StartCoroutine(incomText.show(s, resSprite, (Vector2)pos));            
+			StartCoroutine(incomText.show(s, resSprite, pos));            
 		}
 		
 		/// <summary>
