@@ -115,7 +115,7 @@ namespace Interactable
         internal virtual void AddBubbleInfo(BubbleInfo info)
         {
             var needRes = new ResourceList();
-            var needWNeedWorkersDeficit = new ResourceList();
+            var needWorkersDeficit = new ResourceList();
             foreach (var item in ColorAnimators)
             {
                 // Each colour is shown as 1 if lit and -1 if not. Unlit colours are also listed as
@@ -124,11 +124,11 @@ namespace Interactable
                 needRes.Add(InterfaceColors[(int)item.Key], value);
                 if (value < 0)
                 {
-                    needWNeedWorkersDeficit.Add(InterfaceColors[(int)item.Key], 1);
+                    needWorkersDeficit.Add(InterfaceColors[(int)item.Key], 1);
                 }
             }
             info.needWorkers = needRes;
-            info.needWorkersDeficit = needWNeedWorkersDeficit;
+            info.needWorkersDeficit = needWorkersDeficit;
         }
     }
 }
