@@ -76,14 +76,14 @@ namespace Interactable
                 return;
             }
             
-            var gettedWorkers = self.CurrentState.RequiredWorkers;
-            List<E_PEOPLE_TYPE> weights = new List<E_PEOPLE_TYPE>(gettedWorkers.Count);
-            foreach (var weight in gettedWorkers)
+            var requiredWorkers = self.CurrentState.RequiredWorkers;
+            List<E_PEOPLE_TYPE> workerTypes = new List<E_PEOPLE_TYPE>(requiredWorkers.Count);
+            foreach (var requiredWorker in requiredWorkers)
             {
-                weights.Add(weight.workerType);
+                workerTypes.Add(requiredWorker.workerType);
             }
 
-            isWorkersEnough = CUnitController.HeroesExist(weights);
+            isWorkersEnough = CUnitController.HeroesExist(workerTypes);
             SetIconColor();
         }
         
@@ -119,9 +119,9 @@ namespace Interactable
             }
             icon.sprite = FirstGreenSprite;
             
-            var gettedWorkers = self.CurrentState.RequiredWorkers;
+            var requiredWorkers = self.CurrentState.RequiredWorkers;
             // Icons of a specific type show only if that type leads the list.
-            if (type != E_PEOPLE_TYPE.E_WORKER && (gettedWorkers.Count == 0 || type != gettedWorkers[0].workerType))
+            if (type != E_PEOPLE_TYPE.E_WORKER && (requiredWorkers.Count == 0 || type != requiredWorkers[0].workerType))
             {
                 icon.sprite = null;
                 return;
