@@ -56,7 +56,7 @@ namespace Interactable
             // This overwrites the override state's price, and every generated state shares that
             // same price list.
             _targetState.Price.Resources = new ResourceList(new []{3,0,0,0,0});
-            State suffix = new State()
+            State template = new State()
             {
                 Incom =
                 {
@@ -83,7 +83,7 @@ namespace Interactable
             State[] states = new State[_staitsCount];
             for (int i = 0; i < _staitsCount; i++) states[i] = new State();
             {// copy data
-                states[0].CopyFrom(suffix);
+                states[0].CopyFrom(template);
                 states[0].StateName = "ValideCrystalState";
                 // Local copies are taken because targetDirection keeps changing in the loop below.
                 Quaternion tempRotation = targetDirection;
@@ -94,7 +94,7 @@ namespace Interactable
                 _stateToRotation.Add(states[0], targetDirection);
                 for (int i = 1; i < _staitsCount; i++)
                 {
-                    states[i].CopyFrom(suffix);
+                    states[i].CopyFrom(template);
                     // Each choice is about 120 degrees plus or minus 10 from the one before. With
                     // three choices they roughly cover the circle.
                     targetDirection *= Quaternion.Euler(0, 0, 120f + Random.Range(-10f, 10f));

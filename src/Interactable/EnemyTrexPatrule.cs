@@ -50,9 +50,9 @@ namespace Interactable
         {
             // Alternates between road points 1 and 0; the collider is on only while heading to
             // point 0.
-            var f = isFace ? 1 : 0;
+            var pointIndex = isFace ? 1 : 0;
             boxCollider.enabled = !isFace;
-            trex.Move(f);
+            trex.Move(pointIndex);
             isFace = !isFace;
             timer.StartFilling(time);
         }

@@ -77,10 +77,10 @@ namespace Interactable
         }
         public void SetStageByName(string _name)
         {
-            var clmp = stages.FindIndex(stage => stage.StageName == _name);
+            var index = stages.FindIndex(stage => stage.StageName == _name);
             // An unknown name leaves the current stage unchanged.
-            if (clmp >= 0)
-                current_stage = clmp + 1;
+            if (index >= 0)
+                current_stage = index + 1;
         }
 
         public game.Stage GetCurrentStage()
