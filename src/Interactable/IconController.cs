@@ -133,7 +133,6 @@ namespace Interactable
 
         void OnStateProgress(EventInfo info)
         {
-            var prg = info.f;
             if (timebar)
             {
                 timebar.SetFilling(info.f);

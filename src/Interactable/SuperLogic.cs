@@ -62,7 +62,6 @@ namespace Interactable
 
         public void OnStartObject()
         {
-            Transform lights = transform.Find("main_image").Find("Lights");
             OnValidate();
             AllListener.Add(this);
             Self = GetComponent<InteractableObject>();
