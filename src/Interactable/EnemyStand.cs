@@ -87,8 +87,7 @@ namespace Interactable
         }
         public virtual void Defeat()
         {
-            var clip = game.CLevelController.Instance.DeathEnemyAnimationPrefab;
-            GameObject.Instantiate(clip).transform.position = transform.position;
+            GameObject.Instantiate(game.CLevelController.Instance.DeathEnemyAnimationPrefab).transform.position = transform.position;
         }
     }
 }

@@ -90,8 +90,7 @@ namespace Interactable
 
         public void CancelAllInteractions()
         {
-            var wc = GetComponentsInChildren<WorkerController>();
-            foreach(var w in wc)
+            foreach(var w in GetComponentsInChildren<WorkerController>())
             {
                 w.CancelInteraction();
             }

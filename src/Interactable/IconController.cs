@@ -95,9 +95,8 @@ namespace Interactable
                 return;
             }
             
-            var Control = CLevelController.Instance;
             // With a discount, the half price is checked, matching what will be charged.
-            isResourcesEnough = Control.Discount ? ResourseLevelManager.Instance.EnoughResources(StateController.GetHalfPrice(self.CurrentState.Price.Resources), false)
+            isResourcesEnough = CLevelController.Instance.Discount ? ResourseLevelManager.Instance.EnoughResources(StateController.GetHalfPrice(self.CurrentState.Price.Resources), false)
                     : ResourseLevelManager.Instance.EnoughResources(self.CurrentState.Price.Resources, false);
             SetIconColor();
         }

@@ -38,8 +38,7 @@ namespace Interactable
         }
         protected override bool GetResult()
         {
-            var list = CUnitController.GetWorkersInZone(_zone, false);
-            return list.Count == 0;
+            return CUnitController.GetWorkersInZone(_zone, false).Count == 0;
         }
 
 
