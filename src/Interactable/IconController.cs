@@ -76,14 +76,14 @@ namespace Interactable
                 return;
             }
             
-            var gettedWorkers = self.CurrentState.RequiredWorkers;
-            List<E_PEOPLE_TYPE> weights = new List<E_PEOPLE_TYPE>(gettedWorkers.Count);
-            foreach (var weight in gettedWorkers)
+            var requiredWorkers = self.CurrentState.RequiredWorkers;
+            List<E_PEOPLE_TYPE> workerTypes = new List<E_PEOPLE_TYPE>(requiredWorkers.Count);
+            foreach (var requiredWorker in requiredWorkers)
             {
-                weights.Add(weight.workerType);
+                workerTypes.Add(requiredWorker.workerType);
             }
 
-            isWorkersEnough = CUnitController.HeroesExist(weights);
+            isWorkersEnough = CUnitController.HeroesExist(workerTypes);
             SetIconColor();
         }
         
@@ -95,9 +95,8 @@ namespace Interactable
                 return;
             }
             
-            var Control = CLevelController.Instance;
             // With a discount, the half price is checked, matching what will be charged.
-            isResourcesEnough = Control.Discount ? ResourseLevelManager.Instance.EnoughResources(StateController.GetHalfPrice(self.CurrentState.Price.Resources), false)
+            isResourcesEnough = CLevelController.Instance.Discount ? ResourseLevelManager.Instance.EnoughResources(StateController.GetHalfPrice(self.CurrentState.Price.Resources), false)
                     : ResourseLevelManager.Instance.EnoughResources(self.CurrentState.Price.Resources, false);
             SetIconColor();
         }
@@ -119,9 +118,9 @@ namespace Interactable
             }
             icon.sprite = FirstGreenSprite;
             
-            var gettedWorkers = self.CurrentState.RequiredWorkers;
+            var requiredWorkers = self.CurrentState.RequiredWorkers;
             // Icons of a specific type show only if that type leads the list.
-            if (type != E_PEOPLE_TYPE.E_WORKER && (gettedWorkers.Count == 0 || type != gettedWorkers[0].workerType))
+            if (type != E_PEOPLE_TYPE.E_WORKER && (requiredWorkers.Count == 0 || type != requiredWorkers[0].workerType))
             {
                 icon.sprite = null;
                 return;
@@ -133,7 +132,6 @@ namespace Interactable
 
         void OnStateProgress(EventInfo info)
         {
-            var prg = info.f;
             if (timebar)
             {
                 timebar.SetFilling(info.f);
