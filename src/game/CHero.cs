@@ -8,8 +8,6 @@ public class CHero : CWorker
 	bool isAutoConnect = true; 
 	void Start ()
 	{
-		// The instance is created with new and never used.
-		CHero hero = new CHero();
 		// A negative world x scale is flipped on the local x axis so the hero never appears
 		// mirrored.
 		if(transform.lossyScale.x<0)
