@@ -275,7 +275,7 @@ namespace game
             CUnitController.SpeedUpByPercent(50);
             // Durations are read by fixed index into SkillActiveTime, so the list order must match
             // the skill enum.
-            yield return new WaitForSeconds(SkillActiveTime[0]);
+            yield return new WaitForSeconds(SkillActiveTime[(int)E_SKILL_TYPE.E_SKILL_FAST_SPEED]);
             CUnitController.SpeedUpByPercent(0);
         }
 
@@ -289,7 +289,7 @@ namespace game
         IEnumerator SKILL_ADD_WORKER()
         {
             CUnitController.BonusWorker.isInactive = false;
-            yield return new WaitForSeconds(SkillActiveTime[5]);
+            yield return new WaitForSeconds(SkillActiveTime[(int)E_SKILL_TYPE.E_SKILL_PLUS_WORKER]);
             CUnitController.BonusWorker.isInactive = true;
         }
 
@@ -301,7 +301,7 @@ namespace game
             {
                 ResourseLevelManager.Instance.AddBonusIncomeResource(ResourceList.BaseResources[resourcesSet[i]], addCount);
             }
-            yield return new WaitForSeconds(SkillActiveTime[4]);
+            yield return new WaitForSeconds(SkillActiveTime[(int)E_SKILL_TYPE.E_SKILL_MORE_RES]);
             for (int i = 0; i < resourcesSet.Length; i++)
             {
                 ResourseLevelManager.Instance.AddBonusIncomeResource(ResourceList.BaseResources[resourcesSet[i]], -addCount);
@@ -330,7 +330,7 @@ namespace game
             foreach (var gen in generators)
                 gen.ChangeGenerateTime(0 - addCount);
 
-            yield return new WaitForSeconds(SkillActiveTime[2]);
+            yield return new WaitForSeconds(SkillActiveTime[(int)E_SKILL_TYPE.E_SKILL_FAST_RES_GENERATE]);
 
             foreach (var gen in generators)
                 gen.ChangeGenerateTime(0 + addCount);
@@ -375,7 +375,7 @@ namespace game
         {
             CLevelController.Instance.Discount = true;
             ResourseLevelManager.Instance.OnResourceCountChange.Invoke();
-            yield return new WaitForSeconds(SkillActiveTime[12]);
+            yield return new WaitForSeconds(SkillActiveTime[(int)E_SKILL_TYPE.E_SKILL_DISCOUNT]);
             CLevelController.Instance.Discount = false;
             ResourseLevelManager.Instance.OnResourceCountChange.Invoke();
         }
