@@ -32,11 +32,10 @@ namespace game
         {
             gameObject.SetActive(!string.IsNullOrEmpty(text));
            
-            int imageIndex = index;
-            Texts[imageIndex].text = text;
-            TextReplaceController.SetTextParametr(Texts[imageIndex]);
-            Images[imageIndex].sprite = sprite;
-            Images[imageIndex].gameObject.SetActive(sprite);
+            Texts[index].text = text;
+            TextReplaceController.SetTextParametr(Texts[index]);
+            Images[index].sprite = sprite;
+            Images[index].gameObject.SetActive(sprite);
 
             return gameObject.activeSelf;
         }

@@ -417,8 +417,7 @@ namespace game
 
         private static bool IsWorkerInZone(CWorker worker, Bounds zone)
         {
-            Vector3 worker_position = worker.transform.position;
-            return zone.Contains(worker_position);
+            return zone.Contains(worker.transform.position);
         }
 
         /// <summary>

@@ -324,9 +324,8 @@ namespace game
         public int GetRoadDangerousPointIndex(List<Point> road)
         {
             // The first and last points are ignored, so a blocker at either end does not count.
-            int ret = road.FindIndex((Point point) =>
+            return road.FindIndex((Point point) =>
                   point.IsDangerous && point != road[0] && point != road[road.Count - 1]);
-            return ret;
         }
 
         public Point GetRoadDangerousPoint(Point from, Point to, bool isShow = false)
