@@ -157,14 +157,14 @@ namespace game
             Vector2 pos = bubbleRectTransform.anchoredPosition;
 
             // Check top border
-            Vector2 sizeDelta = bubble.transform.parent.GetComponent<RectTransform>().sizeDelta/2;
+            Vector2 halfParentSize = bubble.transform.parent.GetComponent<RectTransform>().sizeDelta/2;
             // The 15 is a margin in canvas units below the top edge.
-            if (pos.y + bubbleRectTransform.sizeDelta.y + 15 >= sizeDelta.y)
+            if (pos.y + bubbleRectTransform.sizeDelta.y + 15 >= halfParentSize.y)
                 bubbleRectTransform.pivot = new Vector2(0.5f, 1.17f);
 
             // Example: parent width 1000 and bubble width 300 give a limit of 500 - 150 = 350
             // either side of centre.
-            float cornerX = sizeDelta.x - bubbleRectTransform.sizeDelta.x / 2;
+            float cornerX = halfParentSize.x - bubbleRectTransform.sizeDelta.x / 2;
             if (pos.x > cornerX)
             {
                 pos.x = cornerX;

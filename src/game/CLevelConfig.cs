@@ -23,10 +23,10 @@ public class CLevelConfig : MonoBehaviour
         /// <summary>
         /// The second argument sets needTime.
         /// </summary>
-        public Skill(E_SKILL_TYPE _skill, int _need_colla)
+        public Skill(E_SKILL_TYPE _skill, int _needTime)
         {
             skill = _skill;
-            needTime = _need_colla;
+            needTime = _needTime;
         }
     }
     private static string _objectivesPath = "Objectives/Level_";

@@ -34,8 +34,8 @@ namespace game
             }
             int time_int = (int)time;
             // Whole seconds as minutes and zero-padded seconds: 125 seconds shows as 2:05.
-            string time_text = $"{time_int / 60}:{time_int % 60:00}";
-            string result_time = TextReplaceController.GetTextWithParameter<string>("Time", time_text);
+            string formattedTime = $"{time_int / 60}:{time_int % 60:00}";
+            string result_time = TextReplaceController.GetTextWithParameter<string>("Time", formattedTime);
             Show(medal, result_time);
         }
 

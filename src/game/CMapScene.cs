@@ -71,10 +71,10 @@ namespace game
             Vector3 pos = lastPlayedLevel.transform.position;
             pos.z = 0;
             Move.position = -pos;
-            var scrollRefactor = Move.parent.parent.GetComponent<ScrollRect>();
-            Vector2 scrollPos = scrollRefactor.normalizedPosition;
+            var scrollRect = Move.parent.parent.GetComponent<ScrollRect>();
+            Vector2 scrollPos = scrollRect.normalizedPosition;
             scrollPos = Vector2.Min(Vector2.Max(scrollPos, Vector2.zero), Vector2.one);
-            scrollRefactor.normalizedPosition = scrollPos;
+            scrollRect.normalizedPosition = scrollPos;
             var isCollection = GameController.IsCollectorMode;
             // The collection mark shows only once the last debug level has a medal and level 1001
             // has none.

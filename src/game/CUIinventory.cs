@@ -53,20 +53,20 @@ namespace game
             // When all six are full, the item is dropped.
             for (int i = 0; i < Instance.inventoryUI_list.Length; i++)
             {
-                CInventoryUIObject iCUI = Instance.inventoryUI_list[i];
-                if (iCUI.getIconSprite() == _sprite)
+                CInventoryUIObject slot = Instance.inventoryUI_list[i];
+                if (slot.getIconSprite() == _sprite)
                 {
-                    iCUI.changeCount(_count);
+                    slot.changeCount(_count);
                     return;
                 }
             }
             for (int i = 0; i < Instance.inventoryUI_list.Length; i++)
             {
-                CInventoryUIObject iCUI = Instance.inventoryUI_list[i];
-                if (iCUI.getIconSprite() == null)
+                CInventoryUIObject slot = Instance.inventoryUI_list[i];
+                if (slot.getIconSprite() == null)
                 {
-                    iCUI.setIconSprite(_sprite);
-                    iCUI.changeCount(_count);
+                    slot.setIconSprite(_sprite);
+                    slot.changeCount(_count);
                     return;
                 }
             }

@@ -286,10 +286,10 @@ namespace game
             var edge = ret[0].position - ret[1].position;
             float orient = Mathf.Sign(edge.x);
             var point = StartOffset - ret[1].position;
-            float vecul = (point.x * edge.y - point.y * edge.x);
+            float cross = (point.x * edge.y - point.y * edge.x);
             // If the start lies on the first segment, between its two points, the first point is
             // dropped so the unit does not walk back to it.
-            if (Mathf.Abs(vecul) < 0.00001f && point.x * orient >= 0 && point.x * orient <= (Mathf.Abs(edge.x)))
+            if (Mathf.Abs(cross) < 0.00001f && point.x * orient >= 0 && point.x * orient <= (Mathf.Abs(edge.x)))
                 ret.RemoveAt(0);
 
             return ret;
