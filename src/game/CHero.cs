@@ -26,11 +26,11 @@ public class CHero : CWorker
 	void Update()
 	{
 		// Registration waits until the first Update, so it happens after every Start has run.
-		InstanstateWorker();
+		RegisterHero();
 		base.Update();
 	}
 
-	void InstanstateWorker()
+	void RegisterHero()
     {
 		if (isAutoConnect)
 		{

@@ -28,7 +28,7 @@ namespace game
         /// Counts how many hints name this one as nextHint; each predecessor calls chainStart once,
         /// and only the call that brings it to zero or below starts this hint.
         /// </summary>
-        private int isChainStart = 0;
+        private int pendingPredecessors = 0;
         private bool isChainEnd = false;
 
         protected bool isStartWate = false;
@@ -37,7 +37,7 @@ namespace game
         {
             // Runs in Awake so every predecessor is counted before any Start or chainStart runs.
             if (nextHint)
-                nextHint.isChainStart++;
+                nextHint.pendingPredecessors++;
         }
 
         protected virtual void Start()
@@ -64,7 +64,7 @@ namespace game
         {
             // A hint that is the target of another hint waits for that hint to call chainStart
             // instead of starting itself.
-            if (isChainStart > 0)
+            if (pendingPredecessors > 0)
                 return;
 
             // If hints are turned off in the profile, this hint and every later one are switched
@@ -107,8 +107,8 @@ namespace game
         {            
             // Each predecessor's call uses up one count; with two predecessors, the first call
             // leaves 1 and returns, and the second leaves 0 and goes on.
-            isChainStart--;
-            if (isChainStart > 0)
+            pendingPredecessors--;
+            if (pendingPredecessors > 0)
                 return;
 
             // If resources are still short, the wait restarts, and that later call decrements the
@@ -226,7 +226,7 @@ namespace game
             gameObject.SetActive(false);
             // If predecessors are still pending, this hint only marks itself ended, and a later
             // chainStart forwards the call down the chain.
-            if (isChainStart <= 0)
+            if (pendingPredecessors <= 0)
             {
                 if (nextHint)
                     nextHint.chainStart();

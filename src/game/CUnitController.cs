@@ -42,7 +42,7 @@ namespace game
         public static UnityEvent OnWorkerCountChange = new UnityEvent();
         public static Vector3 DoorPosition { get; private set; }
         static private List<CUnitController> CUnitControllers = new List<CUnitController>(3);
-        static private Coroutine SetWorkerTargets = null;
+        static private Coroutine dispatchCoroutine = null;
         public Point placePos = null;
         [SerializeField]
         bool IsMain = false;
@@ -74,7 +74,7 @@ namespace game
             // an earlier level. The coroutine runs on that base and ends with it.
             if ((CUnitControllers.Count <= 0 || CUnitControllers[0] == null))
             {
-                SetWorkerTargets = StartCoroutine(TargetToWorker());
+                dispatchCoroutine = StartCoroutine(TargetToWorker());
                 CUnitControllers.Clear();
                 workers.Clear();
             }
@@ -108,9 +108,9 @@ namespace game
             CUnitControllers.Clear();
             workerTargets.Clear();
             BonusWorker = null;
-            if (SetWorkerTargets != null)
-                StopCoroutine(SetWorkerTargets);
-            SetWorkerTargets = null;
+            if (dispatchCoroutine != null)
+                StopCoroutine(dispatchCoroutine);
+            dispatchCoroutine = null;
             OnWorkerCountChange.RemoveAllListeners();
         }
 
