@@ -8,8 +8,6 @@ public class CHero : CWorker
 	bool isAutoConnect = true; 
 	void Start ()
 	{
-		// The instance is created with new and never used.
-		CHero hero = new CHero();
 		// A negative world x scale is flipped on the local x axis so the hero never appears
 		// mirrored.
 		if(transform.lossyScale.x<0)
@@ -28,11 +26,11 @@ public class CHero : CWorker
 	void Update()
 	{
 		// Registration waits until the first Update, so it happens after every Start has run.
-		InstanstateWorker();
+		RegisterHero();
 		base.Update();
 	}
 
-	void InstanstateWorker()
+	void RegisterHero()
     {
 		if (isAutoConnect)
 		{

@@ -286,10 +286,10 @@ namespace game
             var edge = ret[0].position - ret[1].position;
             float orient = Mathf.Sign(edge.x);
             var point = StartOffset - ret[1].position;
-            float vecul = (point.x * edge.y - point.y * edge.x);
+            float cross = (point.x * edge.y - point.y * edge.x);
             // If the start lies on the first segment, between its two points, the first point is
             // dropped so the unit does not walk back to it.
-            if (Mathf.Abs(vecul) < 0.00001f && point.x * orient >= 0 && point.x * orient <= (Mathf.Abs(edge.x)))
+            if (Mathf.Abs(cross) < 0.00001f && point.x * orient >= 0 && point.x * orient <= (Mathf.Abs(edge.x)))
                 ret.RemoveAt(0);
 
             return ret;
@@ -324,9 +324,8 @@ namespace game
         public int GetRoadDangerousPointIndex(List<Point> road)
         {
             // The first and last points are ignored, so a blocker at either end does not count.
-            int ret = road.FindIndex((Point point) =>
+            return road.FindIndex((Point point) =>
                   point.IsDangerous && point != road[0] && point != road[road.Count - 1]);
-            return ret;
         }
 
         public Point GetRoadDangerousPoint(Point from, Point to, bool isShow = false)
