@@ -7,11 +7,11 @@ namespace game
 
         public override void SetCartoon(MapLevelData levelData)
         {
-            int cartoonidtemp = levelData.CeCartoonButton[_cartoonID];
-            int leveltemp = ProfileProperty.GetLevelMedal(cartoonidtemp);
+            int level = levelData.CeCartoonButton[_cartoonID];
+            int medal = ProfileProperty.GetLevelMedal(level);
 
             // As for the standard cartoons, 0 in the data means always open.
-            _cartoonButton.interactable = cartoonidtemp == 0 || leveltemp > 0;
+            _cartoonButton.interactable = level == 0 || medal > 0;
         }
     }
 }
